@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class AirSpeedTrigger : MonoBehaviour {
+	public Vector3 targetVelocity;
+}

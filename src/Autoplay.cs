@@ -1,0 +1,14 @@
+using UnityEngine;
+using Rewired;
+
+public class Autoplay : GameEngineAutoplay<Autoplay> {
+
+	public Autoplay() {
+	}
+
+	void Start() {
+	}
+
+	void Update() {
+	}
+}

@@ -1,0 +1,4 @@
+public class Menu : GameEngineMenu, INetworkManagerListener, IGameEngineNetworkManagerListener
+{
+
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds the image and label for one purchased offer entry.
+/// </summary>
+public class OfferPurchasedNode : MonoBehaviour
+{
+/* Fields */
+	public Image image;
+	public Text label;
+
+/* Methods */
+	// Use this for initialization
+	void Start()
+	{
+	}
+
+	// Update is called once per frame
+	void Update()
+	{
+	}
+}
