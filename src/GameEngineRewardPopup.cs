@@ -16,8 +16,6 @@ using UnityStandardAssets.ImageEffects;
 
 using TMPro;
 
-using GameEngine;
-using GameEngine.Dynamics;
 
 using Facebook.Unity;
 
@@ -132,23 +130,23 @@ public class GameEngineRewardPopup : Menu
         {
             // A label is changed only when the item has the key. Otherwise the label keeps the
             // text set in OnMenuOpening.
-            string tempString;
+            object tempString;
 
             if (item.itemCustomStoreData.TryGetValue("RewardTitle", out tempString) == true)
             {
-                labelTitle.text = tempString;
+                labelTitle.text = (string)tempString;
                 labelTitle.gameObject.SetActive(true);
             }
 
             if (item.itemCustomStoreData.TryGetValue("RewardDescription", out tempString) == true)
             {
-                labelDescription.text = tempString;
+                labelDescription.text = (string)tempString;
                 labelDescription.gameObject.SetActive(true);
             }
 
             if (item.itemCustomStoreData.TryGetValue("RewardButton", out tempString) == true)
             {
-                labelButton.text = tempString;
+                labelButton.text = (string)tempString;
             }
         }
         // Visibility is decided here from the final text, for every source. This overrides the

@@ -14,8 +14,6 @@ using UnityStandardAssets.ImageEffects;
 
 using TMPro;
 
-using GameEngine;
-using GameEngine.Dynamics;
 
 using Facebook.Unity;
 using ExitGames.Client.Photon;

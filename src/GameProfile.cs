@@ -512,7 +512,7 @@ public class GameProfile: GameEngineGameProfile<GameProfile>
                         unownedTestBoards.Add(skateboardDefinition);
                     }
                 }
-                else if (skateboardDefinition.itemType != Items.ITEM_TYPE_IAP)
+                else if (skateboardDefinition.itemType != GameEngineItemDefinition.ItemType.Offer)
                 {
                     currentNonTestBoardIndex++;
                 }

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Rewired;
-using Photon;
 using UnityEngine.SceneManagement;
 
 /// <summary>

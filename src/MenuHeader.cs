@@ -1,6 +1,4 @@
 using FenneVioCommon;
-using GameEngine.Modern;
-using GameEngine.SimpleJSON;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -75,7 +73,7 @@ public class MenuHeader : MonoBehaviour {
     /// The engine is initialized before any account instance is read below.
     /// </summary>
     public void Awake() {
-        GameEngine.GameEngine.Initialize();
+        GameEngineSingleton<GameEngine>.Initialize();
 
         GameEngineInAppPurchase.productPurchasedEvent += this.OnProductPurchased;
         GameEngineAppConfig.appConfigDownloadedEvent += this.OnAppConfigDownloaded;
@@ -184,7 +182,7 @@ public class MenuHeader : MonoBehaviour {
 
         // The fill is 4 units narrower than the frame at 100%. The percent is used as a fraction:
         // a 204-wide frame at 0.5 gives a fill of 100.
-        xpBarFill.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (xpBarFrame.rect.width - 4.0f) * rankInfo.xpRequiredForNextRankPercent);
+        xpBarFill.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (xpBarFrame.rect.width - 4.0f) * (float)rankInfo.xpRequiredForNextRankPercent);
     }
 
     public void OnTestIncreaseXP() {

@@ -193,7 +193,7 @@ public class MenuMatch : Menu
         }
         else
         {
-            GameEngineSingleton<NetworkManager>.Instance.AddListener(this as GameEngineNetworkListener);
+            GameEngineSingleton<NetworkManager>.Instance.AddListener(this);
 
             if (isRevenge)
             {
@@ -440,7 +440,7 @@ public class MenuMatch : Menu
 				reason = EventReason.Challenge;
 			}
 			GameEngineSingleton<GameProfile>.Instance.selectedEventReason = reason;
-            GameEngineSingleton<PlayerAccount>.Instance.StartEvent(GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration, GameEngineSingleton<NetworkManager>.Instance.opponentPlayer, reason, paid: delegate
+            GameEngineSingleton<PlayerAccount>.Instance.StartEvent(GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration, GameEngineSingleton<NetworkManager>.Instance.opponentPlayer, reason, onReadyToStart: delegate
             {
                 payingEvent = false;
                 // The local paid flag is set before the RPC goes out. This lets TrySendStart see
@@ -448,12 +448,12 @@ public class MenuMatch : Menu
                 GameEngineSingleton<NetworkManager>.Instance.localPlayer.paidFee = true;
                 SendPaid();
             }, 
-            consumeError: delegate
+            _error: delegate
             {
                 Debug.LogError("MenuMatch: PayEvent to start event (1)");
                 payingEvent = false;
                 CancelBeforePaidComplete(); 
-            }, consumeNoMoney: delegate
+            }, onInsufficientCoins: delegate
             {
                 Debug.LogError("MenuMatch: PayEvent to start event (2)");
                 payingEvent = false;
@@ -780,13 +780,13 @@ public class MenuMatch : Menu
             result.resultHandled = true;
             GameEngineSingleton<GameProfile>.Instance.multiplayerResult = result;
             ShowSpinner();
-            GameEngineSingleton<PlayerAccount>.Instance.FinishedEvent(GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration, GameEngineSingleton<GameProfile>.Instance.multiplayerResult, false, null, returnedFee: delegate
+            GameEngineSingleton<PlayerAccount>.Instance.FinishedEvent(GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration, GameEngineSingleton<GameProfile>.Instance.multiplayerResult, false, null, _result: delegate
             {
                 StopCoinCounter();
                 ShowReturnedFee();
                 HideSpinner();
                 EnableBack();
-            }, consumeError: delegate
+            }, _error: delegate
             {
                 HideSpinner();
                 EnableBack();

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using PlayFab;
+using DialogTextAndImage = Dialog; // DialogTextAndImage was joined into Dialog
 
 /// <summary>
 /// Results screen for an online match. Counts the pot over to the winner (or splits it on a draw),

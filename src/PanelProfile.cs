@@ -55,7 +55,7 @@ public class PanelProfile : MonoBehaviour {
 
     // The 4 units are taken off the frame width, e.g. a 204-wide frame at 50% gives a 100-wide
     // fill.
-    xpBarFill.SetSizeWithCurrentAnchors (RectTransform.Axis.Horizontal, (xpBarFrame.rect.width - 4f) * rankInfo.xpRequiredForNextRankPercent);
+    xpBarFill.SetSizeWithCurrentAnchors (RectTransform.Axis.Horizontal, (xpBarFrame.rect.width - 4f) * (float)rankInfo.xpRequiredForNextRankPercent);
 
     labelXP.text = string.Empty + rankInfo.xpRelativeToRank + " / " + rankInfo.xpRequiredForNextRank;
 

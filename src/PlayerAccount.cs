@@ -454,6 +454,8 @@ public class PlayerAccount : GameEnginePlayerAccount<PlayerAccount>
 		{
 			spinConfigurations = new PlayerAccountSpinConfigurations();
 		}
+
+		if (onSpinWheelConfigurationReceived != null) { onSpinWheelConfigurationReceived(); }
 	}
 
 	public bool SpinCanSpin(out int freeSpins, out int premiumSpins)

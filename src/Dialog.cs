@@ -5,13 +5,13 @@ using UnityEngine.UI;
 /// Dialog with up to three buttons; a button panel is shown only when its label has text by the
 /// time the menu opens.
 /// </summary>
-public class DialogTextAndImage : Menu
+public class Dialog : Menu
 {
-    public delegate void onLeftButtonDelegate(DialogTextAndImage dialog);
+    public delegate void onLeftButtonDelegate(Dialog dialog);
 
-    public delegate void onMiddleButtonDelegate(DialogTextAndImage dialog);
+    public delegate void onMiddleButtonDelegate(Dialog dialog);
 
-    public delegate void onRightButtonDelegate(DialogTextAndImage dialog);
+    public delegate void onRightButtonDelegate(Dialog dialog);
 
     public GameObject panelButtonLeft;
     public GameObject panelButtonRight;
@@ -23,6 +23,7 @@ public class DialogTextAndImage : Menu
     public Image image;
 
     public Text labelHeader;
+    public Text labelTitle;
     public Text labelText;
     public Text labelButtonLeft;
     public Text labelButtonRight;

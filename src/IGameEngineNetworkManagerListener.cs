@@ -1,0 +1,17 @@
+/// <summary>
+/// The connection, lobby and room events of the network manager (Photon).
+/// </summary>
+public interface IGameEngineNetworkManagerListener
+{
+	void OnNetworkConnected();
+	void OnNetworkConnectedMaster();
+	void OnNetworkDisconnected();
+	void OnNetworkConnectFailed(DisconnectCause cause);
+	void OnNetworkLobbyJoined(string name);
+	void OnNetworkLobbyStatisticsUpdated();
+	void OnNetworkRoomJoinRandomFailed(int errorCode);
+	void OnNetworkRoomJoinFailed(int errorCode);
+	void OnNetworkRoomJoined();
+	void OnNetworkPlayerJoined(NetworkPlayer player);
+	void OnNetworkPlayerDisconnected(NetworkPlayer player);
+}

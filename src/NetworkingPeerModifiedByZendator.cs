@@ -1,0 +1,6 @@
+/// <summary>
+/// Type of an unused field of GameEngineNetworkManager.
+/// </summary>
+public class NetworkingPeerModifiedByZendator
+{
+}

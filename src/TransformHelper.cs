@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Finds a child anywhere below a transform by name.
+/// </summary>
+public static class TransformHelper
+{
+	/// <summary>
+	/// The first descendant of root named name (depth first, inactive ones included), or null.
+	/// </summary>
+	public static Transform FindChiled(this Transform root, string name)
+	{
+		foreach (Transform child in root)
+		{
+			if (child.name == name)
+				return child;
+			Transform found = FindChiled(child, name);
+			if (found != null)
+				return found;
+		}
+		return null;
+	}
+}

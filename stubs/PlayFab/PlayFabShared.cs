@@ -1,0 +1,68 @@
+// Stand-in for the PlayFab client SDK's shared types (PlayFab.PlayFabSettings, PlayFabError, PlayFabErrorCode).
+using System.Collections.Generic;
+using System.Text;
+
+namespace PlayFab
+{
+    public static class PlayFabSettings
+    {
+        public static string TitleId;
+    }
+
+    public enum PlayFabErrorCode
+    {
+        Success,
+        Unknown,
+        ConnectionError,
+        NotAuthenticated,
+        InvalidParams,
+        AccountNotFound,
+        AccountBanned,
+        InvalidUsernameOrPassword,
+        InvalidEmailAddress,
+        EmailAddressNotAvailable,
+        UsernameNotAvailable,
+        AccountAlreadyLinked,
+        LinkedAccountAlreadyClaimed,
+        InvalidFacebookToken,
+        InvalidGoogleToken,
+        ClientOutOfDate,
+        ItemNotFound,
+        StoreNotFound,
+        InsufficientFunds,
+        WrongVirtualCurrency,
+        WrongPrice,
+        UsersAlreadyFriends,
+        AccountNotLinked,
+        InvalidReceipt,
+        ReceiptAlreadyUsed,
+        CloudScriptNotFound
+    }
+
+    public class PlayFabError
+    {
+        public string ApiEndpoint;
+        public int HttpCode;
+        public string HttpStatus;
+        public PlayFabErrorCode Error;
+        public string ErrorMessage;
+        public Dictionary<string, List<string>> ErrorDetails;
+
+        public string GenerateErrorReport()
+        {
+            StringBuilder report = new StringBuilder();
+            report.Append(ApiEndpoint).Append(": ").Append(ErrorMessage);
+            if (ErrorDetails != null)
+            {
+                foreach (KeyValuePair<string, List<string>> detail in ErrorDetails)
+                {
+                    foreach (string message in detail.Value)
+                    {
+                        report.Append("\n").Append(detail.Key).Append(": ").Append(message);
+                    }
+                }
+            }
+            return report.ToString();
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Stand-in for the Unity engine (UnityEngine.Debug, ILogger, Logger, LogType): the log, written to the console.
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public interface ILogger
+    {
+        bool logEnabled { get; set; }
+        void Log(LogType logType, object message);
+        void Log(object message);
+        void LogException(Exception exception);
+    }
+
+    public class Logger : ILogger
+    {
+        public bool logEnabled { get; set; }
+        internal Logger() { logEnabled = true; }
+
+        public void Log(object message) { Log(LogType.Log, message); }
+        public void Log(LogType logType, object message)
+        {
+            if (!logEnabled) return;
+            string text = message == null ? "Null" : message.ToString();
+            string line = logType == LogType.Log ? text : logType + ": " + text;
+            Console.WriteLine(line);
+            Application.RaiseLog(text, logType == LogType.Exception ? text : "", logType);
+        }
+        public void LogException(Exception exception) { Log(LogType.Exception, exception); }
+    }
+
+    public class Debug
+    {
+        static readonly Logger s_Logger = new Logger();
+        public static ILogger unityLogger { get { return s_Logger; } }
+        // A release build unless the setting UNITY_DEBUG_BUILD is "1" or "true".
+        public static bool isDebugBuild
+        {
+            get { string v = Environment.GetEnvironmentVariable("UNITY_DEBUG_BUILD"); return v == "1" || v == "true"; }
+        }
+        internal static void Reset() { s_Logger.logEnabled = true; }
+
+        public static void Log(object message) { s_Logger.Log(LogType.Log, message); }
+        public static void Log(object message, Object context) { s_Logger.Log(LogType.Log, message); }
+        public static void LogWarning(object message) { s_Logger.Log(LogType.Warning, message); }
+        public static void LogWarning(object message, Object context) { s_Logger.Log(LogType.Warning, message); }
+        public static void LogError(object message) { s_Logger.Log(LogType.Error, message); }
+        public static void LogError(object message, Object context) { s_Logger.Log(LogType.Error, message); }
+        public static void LogException(Exception exception) { s_Logger.LogException(exception); }
+        public static void LogException(Exception exception, Object context) { s_Logger.LogException(exception); }
+
+        // Nothing is drawn: there is no scene view.
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
+    }
+}

@@ -1,0 +1,62 @@
+// Stand-in for the Unity engine (UnityEngine.PlayerPrefs): key/value preferences kept in a file under persistentDataPath.
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public class PlayerPrefs
+    {
+        static Dictionary<string, object> s_Values;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+        // Loaded lazily from the file; values are ints (long in the file), floats (double) or strings.
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (s_Values == null)
+                {
+                    s_Values = new Dictionary<string, object>();
+                    if (File.Exists(FilePath))
+                    {
+                        Dictionary<string, object> read = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath));
+                        foreach (KeyValuePair<string, object> kv in read)
+                            s_Values[kv.Key] = kv.Value is long ? (object)(int)(long)kv.Value : kv.Value is double ? (object)(float)(double)kv.Value : kv.Value;
+                    }
+                }
+                return s_Values;
+            }
+        }
+
+        internal static void DropCache() { s_Values = null; }
+
+        public static void SetInt(string key, int value) { Values[key] = value; }
+        public static void SetFloat(string key, float value) { Values[key] = value; }
+        public static void SetString(string key, string value) { Values[key] = value; }
+        public static int GetInt(string key, int defaultValue = 0)
+        {
+            object v;
+            return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
+        }
+        public static float GetFloat(string key, float defaultValue = 0f)
+        {
+            object v;
+            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
+        }
+        public static string GetString(string key, string defaultValue = "")
+        {
+            object v;
+            return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
+        }
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void DeleteKey(string key) { Values.Remove(key); }
+        public static void DeleteAll() { Values.Clear(); }
+        public static void Save()
+        {
+            Dictionary<string, object> v = Values;
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(v, Formatting.Indented));
+        }
+    }
+}
