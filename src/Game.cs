@@ -121,6 +121,10 @@ public class Game : MonoBehaviour, IGameSynchronizerListener
     /// Added per distinct trick beyond the first of a run, in percent of the run's points.
     /// </summary>
     public int variationBonusPercent = 25;
+    /// <summary>
+    /// Share of its speed the board loses per second once it has rolled a second without a push.
+    /// </summary>
+    public float slowdownPerSecond = 0.25f;
 
     [Header("Tutorial")]
     public string tutorialTitle;
@@ -199,6 +203,11 @@ public class Game : MonoBehaviour, IGameSynchronizerListener
         gameSynchronizer = global.gameSynchronizer;
         gameSynchronizer.listeners.Add(this);
         multiplayer = GameEngineSingleton<NetworkManager>.Instance.IsMultiPlayer();
+        if (multiplayer)
+        {
+            // MenuMatch held the messages back while this scene loaded.
+            GameEngineSingleton<NetworkManager>.Instance.ResumeMessageQueue();
+        }
 
         GameModeDefinition gameModeDefinition = GameEngineSingleton<GameProfile>.Instance.selectedGameModeDefinition;
         gameMode = gameModeDefinition != null ? gameModeDefinition.gameMode : GameMode.Training;
@@ -392,6 +401,12 @@ public class Game : MonoBehaviour, IGameSynchronizerListener
         playerSkater.skater.pos3d = position;
         playerSkater.skater.Reset();
         playerSkater.skater.doSkating();
+
+        if (playerSkater == localPlayerSkater)
+        {
+            wasInAir = false;
+            airRotation = 0;
+        }
     }
 
     /// <summary>
@@ -584,7 +599,6 @@ public class Game : MonoBehaviour, IGameSynchronizerListener
 
         PlaceSkater(localPlayerSkater, localPlayerSkater.startPosition.position, localPlayerSkater.startPosition.rotation);
         wasCrashed = false;
-        wasInAir = false;
         ollieArmed = false;
         joypad.Reset();
 
@@ -756,6 +770,13 @@ public class Game : MonoBehaviour, IGameSynchronizerListener
     void UpdateSteering()
     {
         exitRamp = false;
+
+        // Rolling on without pushing (timerSlowdown counts since the last push) loses speed.
+        if (!skateboard.inAir && !skateboard.isGrinding && skateboard.timerSlowdown > 1f)
+        {
+            skateboard.rigid.velocity *= Mathf.Max(0f, 1f - slowdownPerSecond * deltaTime);
+        }
+
         Vector2 joy = joypad.joyL;
         if (ignoreControls || !skater.isSkating || skater.HasCrashed() || joy.magnitude < 0.2f)
         {
