@@ -42,6 +42,11 @@ public class GameEngine : GameEngineSingleton<GameEngine>
 	{
 		screenWidth = Screen.width;
 		screenHeight = Screen.height;
+		// The engine's services come up with it.
+		GameEngineSingleton<GameEngineStorage>.Initialize();
+		GameEngineSingleton<GameEngineAppConfig>.Initialize();
+		GameEngineSingleton<GameEngineAnalytics>.Initialize();
+		GameEngineSingleton<GameEngineInAppPurchase>.Initialize();
 	}
 
 	void Update()

@@ -30,7 +30,7 @@ public class MenuGameModeFreeRide : Menu
 
         scrollViewLevels.onPageChange += new GameEngineSnapScrollView.PageSnapChange(OnLevelChanged);
 
-        buttonNext.GetComponentInChildren<Text>().text = "开始";
+        buttonNext.GetComponentInChildren<Text>(true).text = "开始";
 
         labelHeader.text = "训练";
         labelHeader.transform.Find("LabelSelectJump").GetComponent<Text>().text = "选择地点";

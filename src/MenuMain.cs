@@ -223,10 +223,13 @@ public class MenuMain : Menu
 	
 	public void TryLogin()
 	{
+		ShowSpinner();
+		GameEngineSingleton<PlayerAccount>.Instance.Login(OnPlayerLoginWithResult, result => OnConnectionFailed(result, null));
 	}
 	
 	public void Disconnect()
 	{
+		GameEngineSingleton<NetworkManager>.Instance.Disconnect();
 	}
 	
 	/// <summary>
@@ -255,6 +258,7 @@ public class MenuMain : Menu
 
 	public void OnPlayOffline(Dialog dialog)
 	{
+		OnVersionOk(dialog);
     }
 
 	public void ShowInvalidVersion(string requiredVersion)
@@ -296,6 +300,7 @@ public class MenuMain : Menu
 	
 	public void OnDownloadNewVersion(Dialog dialog)
 	{
+		GameEngineSingleton<GameEngine>.Instance.AskToRateApp(true);
 	}
 	
 	public void OnMoreGamesClicked()

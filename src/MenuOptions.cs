@@ -134,8 +134,8 @@ public class MenuOptions : Menu
 		// fails here during Awake.
 		FindchildWithCondition.Instance.FindChiled(transform, "LabelGameSettings").GetComponent<Text>().text = "选项";
 		FindchildWithCondition.Instance.FindChiled(transform, "LabelSelectTeams").GetComponent<Text>().text = "配置";
-		FindchildWithCondition.Instance.FindChiled(transform, "ButtonBack").GetComponentInChildren<Text>().text = "返回";
-		FindchildWithCondition.Instance.FindChiled(transform, "GraphicsQuality").GetComponentInChildren<Text>().text = "画面质量";
-		FindchildWithCondition.Instance.FindChiled(transform, "Sound").GetComponentInChildren<Text>().text = "声音";
+		FindchildWithCondition.Instance.FindChiled(transform, "ButtonBack").GetComponentInChildren<Text>(true).text = "返回";
+		FindchildWithCondition.Instance.FindChiled(transform, "GraphicsQuality").GetComponentInChildren<Text>(true).text = "画面质量";
+		FindchildWithCondition.Instance.FindChiled(transform, "Sound").GetComponentInChildren<Text>(true).text = "声音";
 	}
 }

@@ -134,10 +134,11 @@ namespace UnityEngine
             {
                 Type t = FindType((string)jo["$type"]);
                 if (t == null) { Debug.LogError("Resources: unknown type " + jo["$type"]); return null; }
-                object o = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : CreateBlank(t);
+                object o = CreateBlank(t);
                 if (jo["name"] != null && o is Object) ((Object)o).m_Name = (string)jo["name"];
                 Fill(o, jo["fields"] as JObject, root, refs);
                 FillDefaults(o, 0);
+                if (o is ScriptableObject) AwakeAsset((ScriptableObject)o); // as the engine: after the asset's data is read
                 return o;
             }
             if (type.IsEnum) return tok.Type == JTokenType.String ? Enum.Parse(type, (string)tok, true) : Enum.ToObject(type, (long)tok);

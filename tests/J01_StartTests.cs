@@ -1,0 +1,39 @@
+using PlayFab;
+using UnityEngine;
+using Xunit;
+
+public class J01_StartTests : GameTest
+{
+    [Fact]
+    public void J01_Start_OpensMainMenuWithGuestAccount()
+    {
+        MenuMain main = StartGame();
+
+        Assert.True(GameEngine.IsAwake && GameEngineStorage.IsAwake && GameEngineAppConfig.IsAwake && GameEngineAnalytics.IsAwake
+            && GameEngineInAppPurchase.IsAwake);
+        Assert.True(Account.IsGuest());
+        Assert.Equal(PlayFabServerStandIn.currentPlayFabId, Account.userProfile.userPlayerAccountID);
+        Assert.Equal(500, Account.userProfile.coins);
+
+        Assert.Same(Manager.intialMenu, main);
+        Assert.True(main.IsInteractable());
+        // The header shows the coins the game keeps (the account's offline CN balance, 100 at first) and the rank of the XP.
+        Assert.Equal(Account.GetOfflineCurrency("CN").ToString("N0"), main.menuHeader.labelCoins.text);
+        Assert.Equal("100", main.menuHeader.labelCoins.text);
+        Assert.Equal(Profile.rankDefinition.GetRankInfo(Account.userProfile.xp).rank.ToString(), main.menuHeader.rankStatus.labelRank.text);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void J01_Start_TrainingLevelRunsItsRound()
+    {
+        Game game = StartLevel();
+        Assert.IsType<MenuPrepare>(Manager.CurrentMenu);
+
+        Global.global.hud.menuPrepare.OnPlayClicked();
+        RunUntil(() => game.start == 1);
+        EngineHost.RunFor(10f);
+        Assert.True(game.time < game.roundTime);
+        Assert.Empty(errors);
+    }
+}
