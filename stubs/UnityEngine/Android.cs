@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine (Android bridge: AndroidJavaClass, AndroidJavaObject, AndroidJNI, AndroidJNIHelper): there is no device; calls do nothing and return defaults.
+// Stand-in for the Unity engine (Android bridge: AndroidJavaClass, AndroidJavaObject, AndroidJNI, AndroidJNIHelper): there is no device; calls do nothing and
+// return defaults, except the app's activity (UnityPlayer.currentActivity), a plain stand-in: its files folder is persistentDataPath, and it answers each
+// CallAndroid(code) with that code on the next frame, as UnitySendMessage("CallAndroidHelper", "OnAndroidMessage", code).
 #pragma warning disable CS8981 // jvalue is the engine's own name
 using System;
 
@@ -11,13 +13,29 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { }
-		public void Call(string methodName, params object[] args) { }
+		readonly string className;
+		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+		public void Call(string methodName, params object[] args)
+		{
+			if (className != "currentActivity" || methodName != "CallAndroid") return;
+			Action answer = null;
+			answer = () =>
+			{
+				EngineHost.BeforeUpdate -= answer;
+				GameObject helper = GameObject.Find("CallAndroidHelper");
+				if (helper != null) helper.SendMessage("OnAndroidMessage", args[0], SendMessageOptions.DontRequireReceiver);
+			};
+			EngineHost.BeforeUpdate += answer;
+		}
 		public T Call<T>(string methodName, params object[] args) { return default(T); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 		public T Get<T>(string fieldName) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T GetStatic<T>(string fieldName)
+		{
+			if (className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity") return (T)(object)new AndroidJavaObject(fieldName);
+			return default(T);
+		}
 		public void Set<T>(string fieldName, T value) { }
 		public void SetStatic<T>(string fieldName, T value) { }
 		public IntPtr GetRawObject() { return IntPtr.Zero; }
@@ -34,7 +52,7 @@ namespace UnityEngine
 	{
 		public static IntPtr FindClass(string name) { return IntPtr.Zero; }
 		public static IntPtr CallObjectMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return IntPtr.Zero; }
-		public static string CallStringMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return null; }
+		public static string CallStringMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return Application.persistentDataPath; }
 	}
 
 	public static class AndroidJNIHelper
