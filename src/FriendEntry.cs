@@ -84,10 +84,16 @@ public class FriendEntry : MonoBehaviour
                     playSound = true;
                     invited = false;
                 }
+
+                // A friend who was offline and is now online also triggers the came-online sound.
+                if (wasOffline == true)
+                {
+                    wasOffline = false;
+                    playSound = true;
+                }
             }
             else
             {
-                // Set here but never read in this class.
                 wasOffline = true;
                 // Change challenge button if offline to change to invite later on when online.
                 if (labelChallenge != null)

@@ -556,6 +556,11 @@ public class Game : MonoBehaviour, IGameSynchronizerListener
                 global.hud.ShowSummary();
             }
         }
+        else if (!multiplayer && global.menuManager.CurrentMenu == null)
+        {
+            // Closing the replay (HUD.OnRecordClicked) leaves no menu: the summary comes back.
+            global.hud.ShowSummary();
+        }
     }
 
     /// <summary>
@@ -1403,7 +1408,7 @@ public class Game : MonoBehaviour, IGameSynchronizerListener
     /// </summary>
     public void recording()
     {
-        if (playbackModeActive || paused || start == 0 || recorder == null)
+        if (playbackModeActive || paused || global.isPaused || start == 0 || recorder == null)
         {
             return;
         }

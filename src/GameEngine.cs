@@ -44,6 +44,7 @@ public class GameEngine : GameEngineSingleton<GameEngine>
 		screenHeight = Screen.height;
 		// The engine's services come up with it.
 		GameEngineSingleton<GameEngineStorage>.Initialize();
+		GameEngineSingleton<GameEngineQuality>.Initialize();
 		GameEngineSingleton<GameEngineAppConfig>.Initialize();
 		GameEngineSingleton<GameEngineAnalytics>.Initialize();
 		GameEngineSingleton<GameEngineInAppPurchase>.Initialize();

@@ -204,7 +204,7 @@ public class GameEngineAnalytics : GameEngineSingleton<GameEngineAnalytics>
 				
 				// Bundled amounts are uint and cast to int, so each bundle entry is reported as a
 				// source.
-				GameEngineSingleton<GameEngineAnalytics>.Instance.VirtualCurrencyChanged((int)amount, currency, purchasedItem);
+				GameEngineSingleton<GameEngineAnalytics>.Instance.VirtualCurrencyChanged((int)amount, currency, purchasedItem, itemType);
 			}
 		}
 	}

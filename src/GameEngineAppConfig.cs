@@ -163,8 +163,8 @@ public class GameEngineAppConfig : GameEngineSingleton<GameEngineAppConfig>
 		
 		GameEngineSingleton<GameEngineStorage>.Instance.OnAppConfigDownloaded();
 		
-		// This throws if no handler has ever subscribed, since the event is then null.
-		_appConfigDownloadedEvent();
+		if (_appConfigDownloadedEvent != null)
+			_appConfigDownloadedEvent();
 		
 		GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("App:AppConfig:Download:Success");
 	}

@@ -94,6 +94,7 @@ public class GameEngineInAppPurchase : GameEngineSingleton<GameEngineInAppPurcha
     /// <param name="error"></param>
     public void OnInitializeFailed(InitializationFailureReason error)
     {
+        this.billingSupported = false;
     }
 
     /// <param name="e"></param>
@@ -299,7 +300,7 @@ public class GameEngineInAppPurchase : GameEngineSingleton<GameEngineInAppPurcha
             return false;
         }
 
-        return false;
+        return isProductAvailable(GameEngine.buildConfiguration.inAppProducts[index].identifier);
     }
 
     /// <param name="productID"></param>

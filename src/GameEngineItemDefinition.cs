@@ -73,7 +73,7 @@ public class GameEngineItemDefinition : ScriptableObject
 	public Color itemNodeColorOverride;
 	public AudioClip audioClipPurchased;
 	public GameEngineShopItem prefabNodeItem;
-	public Dictionary<string, object> itemCustomStoreData;
+	public Dictionary<string, object> itemCustomStoreData = new Dictionary<string, object>();
 
 	[Header("Shop Node Hints")]
 	public string consumableCountTemplate;

@@ -95,17 +95,18 @@ public class GameEngineMenu : MonoBehaviour
 
     set
     {
-      // With skip-animation the animator is bypassed, so OnMenuOpen and OnMenuOpened run here
-      // directly instead of from the animation-state callbacks; closing still goes through the
-      // "Closed" state so the close callbacks fire.
+      // With skip-animation the animator is bypassed, so the open callbacks run here directly
+      // instead of from the animation-state callbacks (the "IsOpen" bool still tells the state);
+      // closing still goes through the "Closed" state so the close callbacks fire.
       if( openImmediateAndSkipAnimation )
       {
         _animator.enabled = false;
+        _animator.SetBool( "IsOpen", value );
         if( value ) 
         {
-          OnMenuOpen();
+          _OnMenuOpen();
           _canvasGroup.alpha = 1;
-          OnMenuOpened();
+          _OnMenuOpened();
         }
         else
         {

@@ -318,8 +318,10 @@ public class GameEngineMenuManager : MonoBehaviour
                 Animator anim = CurrentMenu.GetComponent<Animator>();
                 if (anim != null)
                 {
-                    CurrentMenu.OnMenuClose();
-                    CurrentMenu.OnMenuClosed();
+                    if (!CurrentMenu.onMenuCloseCalled)
+                        CurrentMenu._OnMenuClose();
+                    if (!CurrentMenu.onMenuClosedCalled)
+                        CurrentMenu._OnMenuClosed();
 
                     // rebind as there are issues with animator
                     anim.Rebind();

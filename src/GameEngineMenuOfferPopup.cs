@@ -93,6 +93,7 @@ public class GameEngineMenuOfferPopup : Menu {
 
 		labelTime.gameObject.SetActive(true);
 
+		CancelInvoke("UpdateTime");
 		if (offerItem.Expires()) {
 			panelTime.gameObject.SetActive(true);
 			
@@ -281,7 +282,7 @@ public class GameEngineMenuOfferPopup : Menu {
 						};
 
 						if (offerItem != null && offerItem.unlockInAppItem != null) {
-							body.Add("UnlockInAppItem", offerItem.unlockInAppItem);
+							body.Add("UnlockInAppItem", offerItem.unlockInAppItem.itemID);
 						} else {
 							body.Add("UnlockInAppItem", "None");
 						}

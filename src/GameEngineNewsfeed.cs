@@ -282,6 +282,11 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 	
 	void ShowNewsfeed(GameEngineNewsfeedFeed feed)
 	{
+		isShowing = true;
+		gameEngineNewsFeedMenu = Instantiate(gameEngineNewsFeedMenuPrefab).GetComponent<GameEngineNewsfeedMenu>();
+		gameEngineNewsFeedMenu.feed = feed;
+		GameEngineMenuManager.menuManager.PushMenu(gameEngineNewsFeedMenu);
+		GameEngineAnalytics.Instance.DesignEvent("Newsfeed:Show:" + feed.name);
 	}
 	
 	public void SetNextShowDate()
@@ -320,7 +325,29 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 		return false;
 	}
 	
+	/// <summary>
+	/// Shows the first feed whose image for the screen's orientation is loaded, unless one is showing, an
+	/// image is still downloading, the next show date or the first minutes after install have not passed,
+	/// or the location (the engine's current one by default) is not in ShowLocations or is in HideLocations.
+	/// </summary>
 	public void OnShowNewsfeed(string location = null)
 	{
+		if (location == null)
+			location = GameEngineSingleton<GameEngine>.Instance.location;
+
+		if (isShowing || feeds == null || imageIsDownloadingLandscape || imageIsDownloadingPortrait || DateTime.Now < nextShowDate || ShouldPace())
+			return;
+
+		if ((!string.IsNullOrEmpty(showLocations) && !GameEngineMisc.CommaSeparatedStringMatches(showLocations, location)) || GameEngineMisc.CommaSeparatedStringMatches(hideLocations, location))
+			return;
+
+		foreach (GameEngineNewsfeedFeed feed in feeds)
+		{
+			if ((Screen.width > Screen.height ? feed.imageTextureLandscape : feed.imageTexturePortrait) != null)
+			{
+				ShowNewsfeed(feed);
+				return;
+			}
+		}
 	}
 }

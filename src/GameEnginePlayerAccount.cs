@@ -75,6 +75,7 @@ public class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where T : GameE
         notifications = new List<GameEnginePlayerAccountNotification>();
         notificationShownInSession = new List<string>();
         userProfile = new PlayerAccountProfile(true);
+        titleData = new PlayerAccountTitleData(); // empty until a login brings the title's, so the offline account reads no null
 
         GameEngineInAppPurchase.productPurchasedEvent += OnInAppProductPurchased;
         GameEngineInAppPurchase.productFailedEvent += OnInAppProductFailed;

@@ -2,14 +2,14 @@ using UnityEngine;
 
 public class GameEngineSafeArea {
 	/// <summary>
-	/// Always the full screen, expressed in a 1136 x 640 reference space, so it yields (0, 0, 1136,
-	/// 640).
+	/// The screen's safe area, expressed in a 1136 x 640 reference space (the full screen gives (0, 0,
+	/// 1136, 640)).
 	/// </summary>
 	public static Rect GetSafeArea() {
-		var x = 0.0f;
-		var y = 0.0f;
-		var w = Screen.width * 1.0f;
-		var h = Screen.height * 1.0f;
+		var x = Screen.safeArea.x;
+		var y = Screen.safeArea.y;
+		var w = Screen.safeArea.width;
+		var h = Screen.safeArea.height;
 
 		x = GameEngineMath.ScaleValueWithSource( x, 0, Screen.width * 1.0f, 0, 1136 );
 		w = GameEngineMath.ScaleValueWithSource( w, 0, Screen.width * 1.0f, 0, 1136 );

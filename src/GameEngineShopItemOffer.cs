@@ -106,6 +106,7 @@ public class GameEngineShopItemOffer : GameEngineShopItem
             buttonGrantable.gameObject.SetActive(true);
 
             UpdateRechargeGrantable();
+            CancelInvoke("UpdateRechargeTime");
             InvokeRepeating("UpdateRechargeTime", 0.5f, 0.5f);
         }
 

@@ -30,11 +30,10 @@ public class JoypadData
     public float timeSinceLastButtonPushed = 0;
 
     /// <summary>
-    /// These both start at 0 rather than -1, so the first end or cancel from finger 0 is treated as
-    /// owned by both sticks.
+    /// The finger holding each stick, -1 while none does.
     /// </summary>
-    int fingerIdLeft;
-    int fingerIdRight;
+    int fingerIdLeft = -1;
+    int fingerIdRight = -1;
 
     public void Reset()
     {

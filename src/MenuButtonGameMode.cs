@@ -99,11 +99,24 @@ public class MenuButtonGameMode : MonoBehaviour
 	}
 
 	#region disable item
-	/// <summary>
-	/// Has an empty body, so the lock checks that subclasses make through it change nothing.
-	/// </summary>
 	public void DisableItem()
 	{
+		// Buttons flagged hideIfLocked are hidden, those flagged disableIfLocked are faded and made
+		// non-interactable.
+		if (hideIfLocked)
+		{
+			gameObject.SetActive(false);
+		}
+		else if (disableIfLocked)
+		{
+			if (canvasGroup != null)
+			{
+				canvasGroup.alpha = 0.5f;
+				canvasGroup.interactable = false;
+			}
+		}
+
+		isEnabled = false;
 	}
 	#endregion
 

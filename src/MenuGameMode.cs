@@ -136,7 +136,8 @@ public class MenuGameMode : Menu
                 }
 
                 int index = Random.Range(0, menuButtonGameModes.Count);
-                menuButtonGameModes[index].OnClicked();
+                if (index < menuButtonGameModes.Count)
+                    menuButtonGameModes[index].OnClicked();
             }
             else
             {

@@ -255,6 +255,8 @@ public class MenuGameModeFreeRide : Menu
 
     public void OnPlayOnline(Dialog dialog)
     {
+        // Coins are won online: the main menu logs in.
+        menuManager.ShowMenu(menuMain);
     }
 
     public void OnError()

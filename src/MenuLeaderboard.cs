@@ -177,6 +177,7 @@ public class MenuLeaderboard : Menu
 		base.OnMenuClose();
 
         this.CancelInvoke("UpdateTime");
+        menuHeader.buttonLeaderboards.interactable = true;
     }
 
     // Update is called once per frame

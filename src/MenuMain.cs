@@ -284,6 +284,7 @@ public class MenuMain : Menu
 		// Network callbacks are only received while this menu is open; the listener is removed
 		// again when it starts closing.
 		GameEngineSingleton<NetworkManager>.Instance.AddListener(this);
+		PlayerAccount.onReLoginRequired += OnReLoginRequired;
 
 		TryLogin();
 	}
@@ -295,6 +296,7 @@ public class MenuMain : Menu
 		background.ShowBlurred(true);
 		
 		GameEngineSingleton<NetworkManager>.Instance.RemoveListener(this);
+		PlayerAccount.onReLoginRequired -= OnReLoginRequired;
 	}
 	
 	

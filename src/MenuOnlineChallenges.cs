@@ -705,7 +705,14 @@ public class MenuOnlineChallenges : Menu {
 	}
 
 	public void SaveSelection() {
-	
+		// The selected collection and event are stored as the last played ones, so the next opening returns to them.
+		if ( selectedEventCollection != null ) {
+			GameEngineSingleton<GameProfile>.Instance.SetLastPlayedEventCollection( selectedEventCollection );
+			if ( selectedEventConfiguration != null ) {
+				GameEngineSingleton<GameProfile>.Instance.SetLastPlayedEvent( selectedEventCollection, selectedEventConfiguration );
+			}
+			GameEngineSingleton<GameEngineStorage>.Instance.Save();
+		}
 	}
 
 

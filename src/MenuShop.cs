@@ -88,9 +88,7 @@ public class MenuShop : Menu
 				if(fadeNodesTime != 0)
 				{
 					node.GetComponent<CanvasGroup>().alpha = 0;
-					iTween.CanvasTo(node.gameObject, iTween.Hash("alpha", 1f, "time", fadeNodesTime, "delay", fadeNodesDelay));
-					// currentDelay is added up here but never passed to iTween, so every node
-					// starts with the same delay.
+					iTween.CanvasTo(node.gameObject, iTween.Hash("alpha", 1f, "time", fadeNodesTime, "delay", currentDelay));
 					currentDelay += fadeNodesDelay;
 				}
 
@@ -238,6 +236,8 @@ public class MenuShop : Menu
 					var coins = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("OfflineAccount_Currency_CN", 100);
 					coins += 50;
 					GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt("OfflineAccount_Currency_CN", coins);
+					GameEngineSingleton<PlayerAccount>.Instance.OnVirtualCurrencyChanged();
+					GameEngineSingleton<GameEngineStorage>.Instance.Save();
 				});
 			});
 		}

@@ -81,7 +81,8 @@ public class PanelLevelNode : MonoBehaviour {
   }
 
   public void Refresh () {
-
+    // The lock follows the player's current rank.
+    isLocked = GameEngineSingleton<PlayerAccount>.Instance.userProfile.rank < levelDefinition.lockRankFreeRide;
   }
 
   public void Awake () {

@@ -402,7 +402,7 @@ public class Skateboard : MonoBehaviour {
 				index = gp.skateboardDefinitions.Count - 1;
 			}
 
-			repeat = !gp.skateboardDefinitions[index].unlocked;
+			repeat = !gp.skateboardDefinitions[index].unlocked || gp.skateboardDefinitions[index].IsTestBoardWithUnlockedOriginal();
 		}
 		GameEngineStorage.Instance.plist.setInt("SelectedSkateboard", index);
 		SwitchToSkateboard(index);

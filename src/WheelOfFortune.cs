@@ -201,6 +201,7 @@ public class WheelOfFortune : MonoBehaviour {
 		spinConfiguration = _spinConfiguration;
 
 		if (spinConfiguration.Pies.Count == 0) {
+			buttonSpin.interactable = false;
 			return;
 		}
 

@@ -1,5 +1,5 @@
 // The start: does the engine's part of starting the game. It registers the scenes, builds the menu scene, runs frames
-// until the game quits or the frame count (first argument, default 600) is reached, and prints what it sees.
+// until the game quits or the frame count (first argument if a number, default 600) is reached, and prints what it sees.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,7 +8,9 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+        // Other arguments (e.g. "AutoPlay") are the game's: it reads them from the command line itself.
+        int frames;
+        if (args.Length == 0 || !int.TryParse(args[0], out frames)) frames = 600;
         Scenes.RegisterAll();
         SceneManager.LoadScene(Scenes.MenuScene);
         string last = null;

@@ -190,9 +190,10 @@ public static class Scenes
 
         Prefab<Dialog>(true);
         Prefab<FriendEntry>();
-        Prefab<LeaderboardEntry>();
+        Focusable(Prefab<LeaderboardEntry>());
         Prefab<HistoryEntry>();
         Prefab<NewsEntry>();
+        GameEngineNewsfeedMenu newsfeedMenu = Prefab<GameEngineNewsfeedMenu>(true);
         Prefab<PanelEventNode>().itemFreeCoinsVideo = Item("video_coins");
         Focusable(Prefab<EventCollectionButton>());
         Prefab<EventPrizeMoney>();
@@ -203,7 +204,7 @@ public static class Scenes
         // The shop's item nodes: offers (video, like, rate, link, grant) and purchasable items.
         GameEngineShopItemOffer offerNode = Prefab<GameEngineShopItemOffer>();
         offerNode.buttons = ShopButtons(offerNode, "Video", "LikeFacebook", "Twitter", "Rate", "LinkFacebook", "Grantable");
-        GameEngineShopItemPurchasable itemNode = Prefab<GameEngineShopItemPurchasable>();
+        GameEngineShopItemPurchasable itemNode = Prefab<ShopItemPurchasable>();
         itemNode.buttons = ShopButtons(itemNode, "Purchase", "Consumable", "Own");
         itemNode.panelAttributes = (RectTransform)Ui(itemNode, "PanelAttributes");
         itemNode.panelAttributePrefab = Prefab<GameEngineShopItemPanelAttribute>();
@@ -237,6 +238,10 @@ public static class Scenes
         gameMode.rewardOpenedRewardsMenu = Item("reward_opened_rewards_menu");
         MenuGameModeFreeRide freeRide = Menu<MenuGameModeFreeRide>(canvas);
         MenuOnlineChallenges online = Menu<MenuOnlineChallenges>(canvas);
+        // The collection buttons are the content of their scroll view (PanelEventCollections.Awake empties its children).
+        ScrollRect collections = Scroll(Ui(online, "ScrollViewCollections"));
+        online.panelEventCollections = collections.content.gameObject.AddComponent<PanelEventCollections>();
+        online.panelEventCollections.scrollView = collections.gameObject.AddComponent<GameEngineScrollView>();
         MenuShop shop = Menu<MenuShop>(canvas);
         MenuButtonGameModeTutorial tutorial = Ui<MenuButtonGameModeTutorial>(gameMode, "NodeTutorial");
         tutorial.levelDefinitionTutorial = profile.levelDefinitions.First(l => l.levelName == "Tutorial");
@@ -281,11 +286,12 @@ public static class Scenes
         wheelMenu.itemPurchasePremiumSpin = Item("com.zendator.ssp.spin");
         WheelOfFortune wheel = wheelMenu.wheelOfFurtune = Ui<WheelOfFortune>(wheelMenu);
         wheel.wheel = Ui(wheel, "Wheel").gameObject;
-        wheel.wheelPies = Enumerable.Range(0, 8).Select(i =>
+        // 12 pies of 30 degrees (WheelOfFortune's kPieAngle), pie i reaching the stick (top) after the wheel turns i pies clockwise.
+        wheel.wheelPies = Enumerable.Range(0, 12).Select(i =>
         {
             WheelPie pie = Ui<WheelPie>(wheel.wheel.transform, "Pie" + i);
             pie.imageKnob = Ui<Image>(pie, "Knob");
-            pie.imageKnob.transform.localPosition = new Vector3(Mathf.Sin(i * Mathf.PI / 4) * 100, Mathf.Cos(i * Mathf.PI / 4) * 100, 0);
+            pie.imageKnob.transform.localPosition = new Vector3(-Mathf.Sin(i * Mathf.PI / 6) * 100, Mathf.Cos(i * Mathf.PI / 6) * 100, 0);
             return pie;
         }).ToArray();
         wheel.stick = Ui(wheel, "Stick").gameObject;
@@ -320,10 +326,18 @@ public static class Scenes
         Menu<MenuChallengeRequest>(canvas);
         main.backToMenus = new Menu[] { gameMode, freeRide, online, canvas.GetComponentInChildren<MenuMatchResult>(true) };
 
+        online.panelFriends = (RectTransform)Ui(online, "PanelFriends");
+        online.panelHistory = (RectTransform)Ui(online, "PanelHistory");
         Wire(background, canvas, manager);
+        // The online menu's views (one shown at a time in place of the event select) and the buttons that open them.
+        online.panelViews = new[] { online.panelFriends, online.panelHistory, (RectTransform)online.panelEventInfo.transform,
+            (RectTransform)online.panelEventCollectionInfo.transform, (RectTransform)online.panelLeaderboard.transform };
+        online.buttonViews = new[] { online.buttonFriends, online.buttonHistory, online.buttonLeaderboard };
         foreach (string popup in new[] { "MenuNotificationPopup", "MenuOfferPopup", "MenuRewardPopup", "MenuChallengeRequest", "MenuPlayerProfilePopup" })
             canvas.transform.Find(popup).GetComponent<GameEngineMenu>().menuHeader = null;
         foreach (PanelProfile p in canvas.GetComponentsInChildren<PanelProfile>(true)) p.countryFlags = profile.countryFlags;
+        // The newsfeed's menu prefab, set on the [Prefab] GameEngineNewsfeed as its prefab carries it (made last: it wakes after the menus).
+        GameEngineSingleton<GameEngineNewsfeed>.Instance.gameEngineNewsFeedMenuPrefab = newsfeedMenu.gameObject;
     }
 
     #endregion
@@ -343,15 +357,25 @@ public static class Scenes
         game.tutorialTitle = "TUTORIAL";
         game.tutorialTexts = new List<string> { "Steer with the left stick.", "Push the jump button to ollie.", "Swipe the right stick in the air for tricks." };
         game.tutorialTriggerTexts = new List<string> { "Jump onto the rail to grind it." };
-        new GameObject("Joypad").AddComponent<Joypad>();
+        Joypad joypad = new GameObject("Joypad").AddComponent<Joypad>();
         new GameObject("Recorder").AddComponent<Recorder>();
         Canvas canvas = Ui<Canvas>(null, "Canvas");
+        // The joypad's on-screen sticks (bottom left, bottom right, 100 wide), the knobs inside.
+        joypad.canvas = canvas;
+        joypad.joyBack = Ui(canvas, "JoyBack").gameObject;
+        joypad.joyBack.transform.position = new Vector3(150, 150, 0);
+        joypad.joyFront = Ui(joypad.joyBack.transform, "JoyFront").gameObject;
+        joypad.joyBackR = Ui(canvas, "JoyBackR").gameObject;
+        joypad.joyBackR.transform.position = new Vector3(Screen.width - 150, 150, 0);
+        joypad.joyBackRButton3 = Ui(canvas, "JoyBackRButton3").gameObject;
+        joypad.joyFrontR = Ui(joypad.joyBackR.transform, "JoyFrontR").gameObject;
         HUD hud = global.hud = Ui<HUD>(canvas);
         hud.playerInfoLocal = hud.playerInfoLeft = Ui<PlayerInfo>(hud, "PlayerInfoLeft");
         hud.playerInfoOpponent = hud.playerInfoRight = Ui<PlayerInfo>(hud, "PlayerInfoRight");
         hud.rewardBubblePrefab = Prefab<RewardBubble>();
-        Prefab<ChatMessage>();
-        Prefab<ChatMessageHeader>();
+        // The quick-chat rows are buttons; rows and headers take part in focus navigation (HUD.OnTauntClicked).
+        Focusable(Prefab<ChatMessage>());
+        Prefab<ChatMessageHeader>().gameObject.AddComponent<GameEngineFocusable>();
         DialogTutor dialog = Prefab<DialogTutor>(true);
         dialog.contentRect = (RectTransform)Ui(dialog, "Content");
         for (int i = 0; i < 3; i++) Ui<TutorialText>(dialog.contentRect, "Line" + i);
@@ -361,6 +385,8 @@ public static class Scenes
         Menu<MenuSummaryMultiplayer>(canvas);
         Menu<MenuRecord>(canvas);
         Menu<MenuPlayerProfilePopup>(canvas);
+        // The level's menus open while the game is paused (timeScale 0), so they animate on unscaled time.
+        foreach (Animator menu in canvas.GetComponentsInChildren<Animator>(true)) menu.updateMode = AnimatorUpdateMode.UnscaledTime;
         MenuManager manager = new GameObject("MenuManager").AddComponent<MenuManager>();
         Wire(manager, global, canvas);
         foreach (PanelProfile p in canvas.GetComponentsInChildren<PanelProfile>(true)) p.countryFlags = Profile().countryFlags;

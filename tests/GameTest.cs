@@ -23,6 +23,12 @@ public abstract class GameTest : IDisposable
             for (Type b = t.BaseType; b != null; b = b.BaseType)
                 if (b.IsGenericType && !b.ContainsGenericParameters && b.GetField("quitting", BindingFlags.NonPublic | BindingFlags.Static) != null)
                     b.GetField("quitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        // The handlers on the game's static events belong to the destroyed objects of earlier tests (a new process has none).
+        foreach (Type t in typeof(GameEngine).Assembly.GetTypes())
+            for (Type b = t; b != null && b.Assembly == t.Assembly && !b.ContainsGenericParameters; b = b.BaseType)
+                foreach (EventInfo e in b.GetEvents(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                    if (b.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static) != null)
+                        b.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Directory.CreateDirectory(dataPath);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
         Application.logMessageReceived += OnLog;

@@ -93,11 +93,13 @@ namespace UnityEngine
 		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
 	}
 
+	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+
 	/// <summary>
 	/// Runs its controller once a frame: a Play/CrossFade asked for, else a state whose condition has just
 	/// come to hold (a trigger is used up on entry), else, at the start, the default state, is entered
 	/// (OnStateExit of the old state's behaviours, then OnStateEnter); on later frames the state's time
-	/// grows by deltaTime * speed and its behaviours get OnStateUpdate (normalizedTime = time / length,
+	/// grows by deltaTime (unscaled with updateMode UnscaledTime) * speed and its behaviours get OnStateUpdate (normalizedTime = time / length,
 	/// rising past 1); at normalizedTime 1 a state with Then goes on to that state.
 	/// </summary>
 	public class Animator : Behaviour
@@ -105,6 +107,7 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public Avatar avatar;
 		public float speed = 1f;
+		public AnimatorUpdateMode updateMode;
 
 		[NonSerialized] Dictionary<string, object> parameters;
 		[NonSerialized] Dictionary<AnimatorControllerState, bool> held;
@@ -226,7 +229,7 @@ namespace UnityEngine
 				return;
 			}
 
-			float dt = Time.deltaTime * speed;
+			float dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
 			time += dt;
 			fade = Mathf.Max(0f, fade - dt);
 			AnimatorControllerState state = current;

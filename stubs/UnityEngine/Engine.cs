@@ -531,6 +531,9 @@ namespace UnityEngine
                 ResumeCoroutines(Resume.EndOfFrame);
                 s_EndOfFrame = false;
                 ProcessDestroys();
+                // As Unity: objects destroyed this frame are gone before the frame is drawn, then OnGUI draws.
+                GUI.drawnTexts.Clear();
+                Each("OnGUI", false, false);
                 ProcessSceneLoads();
             }
             finally { s_InFrame = false; s_EndOfFrame = false; }

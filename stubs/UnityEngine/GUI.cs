@@ -1,4 +1,6 @@
 // Stand-in for the Unity engine (immediate-mode GUI and gizmos: GUI, GUILayout, GUIStyle, Gizmos, TextAnchor): nothing is drawn; controls hand back the value they were given.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -17,8 +19,11 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static bool Toggle(Rect position, bool value, string text) { return value; }
+		/// <summary>The texts of the labels and toggles this frame's OnGUI calls drew (for the host to read).</summary>
+		public static readonly List<string> drawnTexts = new List<string>();
+
+		public static void Label(Rect position, string text, GUIStyle style) { drawnTexts.Add(text); }
+		public static bool Toggle(Rect position, bool value, string text) { drawnTexts.Add(text); return value; }
 	}
 
 	public static class GUILayout

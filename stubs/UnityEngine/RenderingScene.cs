@@ -35,8 +35,10 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		public static readonly string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-		static int level = 3;
+		// The game's project has three levels (GameEngineQuality.QualityLevel); High by default, again after EngineHost.Reset.
+		public static readonly string[] names = { "Low", "Medium", "High" };
+		static int level = 2;
+		static QualitySettings() { EngineHost.Resetting += () => level = 2; }
 		public static ShadowQuality shadows = ShadowQuality.All;
 		public static ShadowResolution shadowResolution = ShadowResolution.Medium;
 		public static ShadowProjection shadowProjection = ShadowProjection.StableFit;
@@ -58,6 +60,10 @@ namespace UnityEngine
 	{
 		public static int width = 1136;
 		public static int height = 640;
+		// The area not covered by notches or rounded corners, in pixels; the full screen unless the host sets one (until EngineHost.Reset).
+		static Rect? s_SafeArea;
+		static Screen() { EngineHost.Resetting += () => s_SafeArea = null; }
+		public static Rect safeArea { get { return s_SafeArea ?? new Rect(0, 0, width, height); } set { s_SafeArea = value; } }
 	}
 
 	public class Font : Object { }
