@@ -203,7 +203,7 @@ public class GameEngineMenuOfferPopup : Menu {
 			
 			GameEngineMenuManager.AddMenuLocationData(body);
 			
-			GameEngineSingleton<GameEnginePlayerAccountPlayFab>.Instance.WritePlayerEvent(playfabEvent, body);
+			GameEngineSingleton<PlayerAccount>.Instance.WritePlayerEvent(playfabEvent, body);
 		}
 	}
 

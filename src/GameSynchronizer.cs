@@ -1261,7 +1261,7 @@ public class GameSynchronizer : PunBehaviour, INetworkManagerListener, IGameEngi
 			data.Add ("FinishedOpponent", networkManager.opponentPlayer.hasFinished);
 		}
 
-		GameEnginePlayerAccountPlayFab.Instance.WritePlayerEvent("player_disconnected", data);
+		GameEngineSingleton<PlayerAccount>.Instance.WritePlayerEvent("player_disconnected", data);
 	}
 	
 	/// <summary>

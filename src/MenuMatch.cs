@@ -662,7 +662,7 @@ public class MenuMatch : Menu
             {"MatchRating", ratingRank },
             { "Event", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.eventID},
         };
-        GameEngineSingleton<GameEnginePlayerAccountPlayFab>.Instance.WritePlayerEvent("player_cancelled_matchmaking", playerEvent);
+        GameEngineSingleton<PlayerAccount>.Instance.WritePlayerEvent("player_cancelled_matchmaking", playerEvent);
     }
 
     public void OnBackClicked()

@@ -17,21 +17,27 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        Restart();
+        Directory.CreateDirectory(dataPath);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+        Application.logMessageReceived += OnLog;
+    }
+
+    /// <summary>The engine and stand-ins as a new process of the app finds them (the storage folder stays): reset,
+    /// no quitting flags (a quit sets them), no handlers on the game's static events (they belong to destroyed
+    /// objects), the start's scenes registered.</summary>
+    protected static void Restart()
+    {
         EngineHost.Reset();
-        // A quit in an earlier test leaves the singletons' quitting flags set.
         foreach (Type t in typeof(GameEngine).Assembly.GetTypes())
             for (Type b = t.BaseType; b != null; b = b.BaseType)
                 if (b.IsGenericType && !b.ContainsGenericParameters && b.GetField("quitting", BindingFlags.NonPublic | BindingFlags.Static) != null)
                     b.GetField("quitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        // The handlers on the game's static events belong to the destroyed objects of earlier tests (a new process has none).
         foreach (Type t in typeof(GameEngine).Assembly.GetTypes())
             for (Type b = t; b != null && b.Assembly == t.Assembly && !b.ContainsGenericParameters; b = b.BaseType)
                 foreach (EventInfo e in b.GetEvents(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
                     if (b.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static) != null)
                         b.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Directory.CreateDirectory(dataPath);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
-        Application.logMessageReceived += OnLog;
         Scenes.RegisterAll();
     }
 

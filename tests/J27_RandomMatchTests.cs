@@ -14,17 +14,6 @@ public abstract class MatchTest : GameTest
     protected PhotonPlayer rival;
     protected static NetworkManager Net { get { return NetworkManager.Instance; } }
 
-    // The app is started again (after a quit: the singletons' quitting flags are cleared, as the fixture does).
-    protected static void Restart()
-    {
-        EngineHost.Reset();
-        foreach (Type t in typeof(GameEngine).Assembly.GetTypes())
-            for (Type b = t.BaseType; b != null; b = b.BaseType)
-                if (b.IsGenericType && !b.ContainsGenericParameters && b.GetField("quitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static) != null)
-                    b.GetField("quitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-        Scenes.RegisterAll();
-    }
-
     // The server's StartEvent takes the fee (as PrepareStartEvent checks it) and reports the new balance.
     protected static void ServerChargesFees()
     {

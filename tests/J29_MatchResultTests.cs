@@ -109,4 +109,37 @@ public class J29_MatchResultTests : MatchTest
         }
         finally { Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", null); }
     }
+
+    // A player within the title's board-testing ranks is offered a test board that he doesn't own; the server confirms
+    // the offer, and a video later the board is granted for a test.
+    [Fact]
+    public void J29_TestBoardOffer_AVideoGrantsTheBoardTheServerConfirmed()
+    {
+        Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "1");
+        try
+        {
+            PlayFabServerStandIn.SetCloudScriptAnswer("FinishedEventEvaluate", a => new Dictionary<string, object> { { "TestBoard", ((Dictionary<string, object>)a)["TestBoard"] } });
+            StartGame();
+            PlayFabServerStandIn.currentPlayer.Statistics["XP"] = 300;
+            Account.UpdateAccountData(null, null);
+            RunUntil(() => Account.userProfile.xp == 300);
+            SkateboardDefinition pro = Profile.skateboardDefinitions.Find(b => b.itemID == "board_pro");
+            SkateboardDefinition test = UnityEngine.Object.Instantiate(pro);
+            test.itemID = "board_pro_test";
+            test.testOriginal = pro;
+            Profile.skateboardDefinitions.Add(test);
+
+            WinByGiveUp();
+            RunUntil(() => Manager.CurrentMenu is Dialog && Manager.CurrentMenu.IsOpen, 900);
+            Dialog offer = (Dialog)Manager.CurrentMenu;
+            Assert.Equal("FREE SKATEBOARD TEST", offer.labelHeader.text);
+            offer.OnRightButtonClicked();
+            UnityEngine.Object.FindObjectOfType<GameEngineRewardedCanvas>().OnClickComplete();
+            RunUntilOpen<MenuRewardPopup>();
+            Assert.Equal("CONGRATULATIONS!", Manager.menuRewardPopup.labelTitle.text);
+            Assert.Equal("board_pro_test", ((Dictionary<string, object>)PlayFabServerStandIn.cloudScriptCalls.Last(c => c.FunctionName == "GrantTestBoard").Args)["BoardID"]);
+            Assert.Empty(errors);
+        }
+        finally { Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", null); }
+    }
 }

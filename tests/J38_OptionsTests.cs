@@ -41,7 +41,7 @@ public class J38_OptionsTests : GameTest
         RunUntilOpen<MenuGameMode>();
 
         // A restart of the engine with the same save: the choices come back, the music stays off.
-        EngineHost.Reset();
+        Restart();
         options = OpenOptions();
         Assert.Equal(0, QualitySettings.GetQualityLevel());
         Assert.True(GameEngineAudio.Instance.muteAllAudio);

@@ -9,9 +9,9 @@ public class J39_StorageTests : GameTest
     static GameEngineStorage Storage { get { return GameEngineStorage.Instance; } }
 
     // The engine stops and starts again on the same device folder.
-    void Restart()
+    void RestartGame()
     {
-        EngineHost.Reset();
+        Restart();
         StartGame();
     }
 
@@ -34,7 +34,7 @@ public class J39_StorageTests : GameTest
         EngineHost.Pause(false);
 
         // Same version again: no upgrade, the rate prompt is not asked twice, the play time is read back.
-        Restart();
+        RestartGame();
         DateTime installDate = Storage.installDate, versionDate = Storage.installVersionDate;
         Assert.InRange(Storage.lastPlayedSeconds, 3600, 3660);
         GameEngine.Instance.AskToRateApp(false);
@@ -44,7 +44,7 @@ public class J39_StorageTests : GameTest
         Storage.plist.setString("LastPlayedVersion", "0.9");
         Storage.plist.setDate("InstallVersionDate", versionDate.AddDays(-30));
         Storage.Save();
-        Restart();
+        RestartGame();
         Assert.Equal("1.0.0", Storage.plist.getString("LastPlayedVersion"));
         Assert.Equal(installDate, Storage.installDate);
         Assert.InRange((DateTime.Now - Storage.installVersionDate).TotalSeconds, 0, 60);
