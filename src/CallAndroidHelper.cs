@@ -7,7 +7,7 @@ using UnityEngine;
 /// the activity's "CallAndroid" method; the activity answers, when it does, by
 /// UnitySendMessage("CallAndroidHelper", "OnAndroidMessage", reply), the reply starting with the
 /// code it answers ("200", or "200,..."), which runs the callback given with that code. Off a
-/// device the Java bridge does nothing, so no answer ever comes and no callback runs.
+/// device the engine's Android bridge stands in for the activity and answers each code with itself.
 /// </summary>
 public class CallAndroidHelper : MonoSingleton<CallAndroidHelper>
 {

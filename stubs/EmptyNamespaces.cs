@@ -15,3 +15,5 @@ namespace Immersive.OrientationHelper { internal class Placeholder { } }        
 namespace UnityStandardAssets.ImageEffects { internal class Placeholder { } }      // Standard Assets image effects
 namespace UnityStandardAssets.CrossPlatformInput { internal class Placeholder { } } // Standard Assets cross-platform input (MenuGameMode)
 namespace VacuumShaders { internal class Placeholder { } }                         // VacuumShaders (Stick)
+namespace UnityEngine.Profiling { internal class Placeholder { } }                 // the engine's profiler (FPSLimiter)
+namespace UnityEngine.Assertions { internal class Placeholder { } }                // the engine's assertions (MenuWheelFortune)

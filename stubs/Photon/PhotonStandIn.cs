@@ -47,8 +47,6 @@ public static class PhotonStandIn
 		}
 	}
 
-	public static void SetReachable() { PhotonServer.unreachable = null; }
-
 	/// <summary>A room another player made in a lobby; every property is listed in the lobby. Returns its creator (the master client).</summary>
 	public static PhotonPlayer AddRoom(string roomName, TypedLobby lobby, Hashtable properties, string creatorName, Hashtable creatorProperties = null, byte maxPlayers = 2)
 	{

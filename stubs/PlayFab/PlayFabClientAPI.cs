@@ -7,7 +7,6 @@ namespace PlayFab
 {
     public static class PlayFabClientAPI
     {
-        public static bool IsClientLoggedIn() { return PlayFabServerStandIn.currentPlayFabId != null; }
         public static void ForgetAllCredentials() { PlayFabServerStandIn.currentPlayFabId = null; }
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)

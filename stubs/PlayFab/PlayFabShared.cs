@@ -48,21 +48,5 @@ namespace PlayFab
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails;
 
-        public string GenerateErrorReport()
-        {
-            StringBuilder report = new StringBuilder();
-            report.Append(ApiEndpoint).Append(": ").Append(ErrorMessage);
-            if (ErrorDetails != null)
-            {
-                foreach (KeyValuePair<string, List<string>> detail in ErrorDetails)
-                {
-                    foreach (string message in detail.Value)
-                    {
-                        report.Append("\n").Append(detail.Key).Append(": ").Append(message);
-                    }
-                }
-            }
-            return report.ToString();
-        }
     }
 }

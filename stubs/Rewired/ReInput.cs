@@ -67,7 +67,6 @@ namespace Rewired
 
         public bool GetButton(string actionName) { return ReInput.Now(id, actionName); }
         public bool GetButtonDown(string actionName) { return ReInput.Now(id, actionName) && !ReInput.Before(id, actionName); }
-        public bool GetButtonUp(string actionName) { return !ReInput.Now(id, actionName) && ReInput.Before(id, actionName); }
         public float GetAxis(string actionName) { return ReInput.Axis(id, actionName); }
     }
 }

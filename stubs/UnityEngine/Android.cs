@@ -39,7 +39,6 @@ namespace UnityEngine
 		public void Set<T>(string fieldName, T value) { }
 		public void SetStatic<T>(string fieldName, T value) { }
 		public IntPtr GetRawObject() { return IntPtr.Zero; }
-		public IntPtr GetRawClass() { return IntPtr.Zero; }
 		public void Dispose() { }
 	}
 

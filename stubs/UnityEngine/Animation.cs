@@ -47,7 +47,6 @@ namespace UnityEngine
 
 		public AnimatorControllerState When(string parameter, bool value) { this.parameter = parameter; this.value = value; return this; }
 		public AnimatorControllerState When(string parameter, int value) { this.parameter = parameter; this.value = value; return this; }
-		public AnimatorControllerState WhenTrigger(string trigger) { parameter = trigger; value = null; return this; }
 		public AnimatorControllerState Then(string nextState) { next = nextState; return this; }
 
 		public AnimatorControllerState AddBehaviour<T>(Action<T> setup = null) where T : StateMachineBehaviour
@@ -146,7 +145,6 @@ namespace UnityEngine
 
 		public bool GetBool(string name) { return Get<bool>(name); }
 		public void SetBool(string name, bool value) { P[name] = value; }
-		public int GetInteger(string name) { return Get<int>(name); }
 		public void SetInteger(string name, int value) { P[name] = value; }
 		public void SetTrigger(string name) { P[name] = true; }
 		public void ResetTrigger(string name) { P[name] = false; }

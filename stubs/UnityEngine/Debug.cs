@@ -52,6 +52,5 @@ namespace UnityEngine
 
         // Nothing is drawn: there is no scene view.
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
     }
 }

@@ -73,7 +73,6 @@ namespace UnityEngine
 		// ---- what the scripts read ----
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static int touchCount { get { return current.Length; } }
-		public static Touch GetTouch(int index) { return current[index]; }
 
 		public static bool GetMouseButton(int button) { return now[button]; }
 		public static bool GetMouseButtonDown(int button) { return now[button] && !before[button]; }

@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Values[key] = value; }
         public static void SetFloat(string key, float value) { Values[key] = value; }
-        public static void SetString(string key, string value) { Values[key] = value; }
         public static int GetInt(string key, int defaultValue = 0)
         {
             object v;
@@ -51,8 +50,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
         }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save()
         {
             Dictionary<string, object> v = Values;
