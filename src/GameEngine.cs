@@ -83,14 +83,10 @@ public class GameEngine : GameEngineSingleton<GameEngine>
 	}
 
 	/// <summary>
-	/// Adds the affiliate token of the build configuration to an App Store link; other links (and
-	/// all links when no token is set) are returned as they are.
+	/// The link to open for a store or web link (this build adds no affiliate parameter).
 	/// </summary>
 	public string MakeAffiliateLink(string link)
 	{
-		string token = buildConfiguration.affiliateToken;
-		if (string.IsNullOrEmpty(link) || string.IsNullOrEmpty(token) || !link.Contains("apple.com"))
-			return link;
-		return link + (link.Contains("?") ? "&" : "?") + "at=" + token;
+		return link;
 	}
 }

@@ -12,7 +12,6 @@ public class GameEngineBuildConfiguration
 	public string appConfigBucket;
 	public string appConfigVersion;
 	public string android_googleLicenseKey;
-	public string affiliateToken;
 	public GameEngineInAppProductDefinition[] inAppProducts;
 	public string[] leaderboards;
 	public string[] achievements;

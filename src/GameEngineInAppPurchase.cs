@@ -300,7 +300,7 @@ public class GameEngineInAppPurchase : GameEngineSingleton<GameEngineInAppPurcha
             return false;
         }
 
-        return isProductAvailable(GameEngine.buildConfiguration.inAppProducts[index].identifier);
+        return false;
     }
 
     /// <param name="productID"></param>

@@ -226,12 +226,11 @@ public class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where T : GameE
     }
 
     /// <summary>
-    /// Goes back to the given menu (the main menu) and logs in again.
+    /// Goes back to the given menu (the main menu), which logs in again as it opens.
     /// </summary>
     public void Relogin(MenuManager menuManager, Menu menu)
     {
         menuManager.ShowMenu(menu);
-        Login();
     }
 
     string GetGuestID()

@@ -82,11 +82,14 @@ public class J04_LoginTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Fact]
-    public void J04_SessionRunsOutOnTheMainMenu_LogsInAgain()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void J04_SessionRunsOutOnTheMainMenuOrTheShop_LogsInAgainOnce(bool inShop)
     {
         PlayFabServerStandIn.titleData["Network"] = PlayFabServerStandIn.titleData["Network"].Replace("\"ReLoginTimeout\":0", "\"ReLoginTimeout\":2");
         MenuMain main = StartGame();
+        if (inShop) main.menuHeader.OnAddCoinsClicked();
         int logins = Logins();
         EngineHost.RunFor(3f);
         Assert.Equal(logins + 1, Logins());

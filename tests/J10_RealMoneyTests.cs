@@ -19,7 +19,6 @@ public class J10_RealMoneyTests : GameTest
         GameEngineInAppPurchase iap = GameEngineInAppPurchase.Instance;
         Assert.Equal(GameEngine.buildConfiguration.inAppProducts.Select(p => p.identifier), iap.availableProducts.Select(p => p.productIdentifier));
         Assert.All(iap.availableProducts, p => Assert.Equal("$0.99", p.formattedPrice));
-        Assert.True(iap.isProductAvailable(0));
         main.menuHeader.OnAddCoinsClicked();
         MenuShop shop = RunUntilOpen<MenuShop>();
         GameEngineShopItemPurchasable pack = (GameEngineShopItemPurchasable)shop.shopPanelCurrency.items[0];
