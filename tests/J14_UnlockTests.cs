@@ -48,10 +48,13 @@ public class J14_UnlockTests : GameTest
     public void J14_Tutorial_UnlocksItsRewardButIsNoGamePlayed()
     {
         GameEngineItemDefinition games = AddGamesReward();
+        J11_OfferNodeTests.AnswerGrantItem();
         StartLevel(GameMode.Tutorial);
         Assert.Equal(0, games.rewardCondition.valueCurrent);
-        Assert.True(Items.Instance.GetItemDefinitionByID("reward_played_tutorial").unlockedOrOfflineCacheUnlocked);
         Assert.Equal(1, Grants("reward_played_tutorial"));
+        // The server granted it: the inventory fetched after the grant owns it.
+        GameEngineItemDefinition tutorial = Items.Instance.GetItemDefinitionByID("reward_played_tutorial");
+        RunUntil(() => tutorial.unlocked);
         // A reward without the bubble flag shows none.
         EngineHost.RunFrame();
         Assert.Null(Global.global.hud.activeRewardBubble);

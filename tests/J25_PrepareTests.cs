@@ -6,24 +6,21 @@ using Xunit;
 // Uses the online match helpers of J27 (MatchTest.EnterMatch: the level of an online match, a rival in the room).
 public class J25_PrepareTests : MatchTest
 {
-    // The player owns the pro board (bought on the server, inventory fetched again).
-    SkateboardDefinition OwnProBoard()
+    // The player owns the board (granted on the server, inventory fetched again).
+    SkateboardDefinition OwnBoard(string itemID)
     {
-        SkateboardDefinition pro = Profile.skateboardDefinitions.Find(b => b.itemID == "board_pro");
-        PlayFabServerStandIn.GrantItem(PlayFabServerStandIn.currentPlayFabId, "board_pro");
+        SkateboardDefinition board = Profile.skateboardDefinitions.Find(b => b.itemID == itemID);
+        PlayFabServerStandIn.GrantItem(PlayFabServerStandIn.currentPlayFabId, itemID);
         Account.UpdateUserInventory();
-        RunUntil(() => pro.unlocked);
-        return pro;
+        RunUntil(() => board.unlocked);
+        return board;
     }
 
     [Fact]
     public void J25_Prepare_SwitchesRiderAndBoardSavesAndTellsTheOpponent()
     {
         Game game = EnterMatch();
-        CharacterDefinition rider2 = Object.Instantiate(Profile.characterDefinitions[0]);
-        rider2.itemName = "Rider 2";
-        Profile.characterDefinitions.Add(rider2);
-        OwnProBoard();
+        OwnBoard("board_pro");
         PhotonStandIn.InstantiateFromRemote(rival, "PlayerSkater", new Vector3(0, 0.3f, 10), Quaternion.identity, new object[] { 0, 0 });
         RunUntil(() => game.opponentPlayerSkater != null && Manager.CurrentMenu is MenuPrepare && Manager.CurrentMenu.IsOpen);
         MenuPrepare prepare = (MenuPrepare)Manager.CurrentMenu;
@@ -52,11 +49,7 @@ public class J25_PrepareTests : MatchTest
     public void J25_Boards_TestBoardOnlyWhileItsOriginalIsNotOwned_AttributesApplied()
     {
         Game game = StartLevel();
-        SkateboardDefinition pro = Profile.skateboardDefinitions.Find(b => b.itemID == "board_pro");
-        SkateboardDefinition test = Object.Instantiate(pro);
-        test.testOriginal = pro;
-        test.itemType = GameEngineItemDefinition.ItemType.AlwaysUnlocked;
-        Profile.skateboardDefinitions.Add(test);
+        OwnBoard("board_pro_test");
         MenuPrepare prepare = Global.global.hud.menuPrepare;
 
         // The pro board not owned: Next passes it and takes its test board (with the sticker).
@@ -65,7 +58,7 @@ public class J25_PrepareTests : MatchTest
         Assert.True(prepare.panelConfigure.stickerTest.gameObject.activeSelf);
 
         // Owned: the test board is skipped both ways.
-        OwnProBoard();
+        SkateboardDefinition pro = OwnBoard("board_pro");
         prepare.OnBoardPrevClicked();
         Assert.Equal(1, game.skateboard.skateboardIndex);
         prepare.OnBoardNextClicked();

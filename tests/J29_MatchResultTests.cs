@@ -123,11 +123,6 @@ public class J29_MatchResultTests : MatchTest
             PlayFabServerStandIn.currentPlayer.Statistics["XP"] = 300;
             Account.UpdateAccountData(null, null);
             RunUntil(() => Account.userProfile.xp == 300);
-            SkateboardDefinition pro = Profile.skateboardDefinitions.Find(b => b.itemID == "board_pro");
-            SkateboardDefinition test = UnityEngine.Object.Instantiate(pro);
-            test.itemID = "board_pro_test";
-            test.testOriginal = pro;
-            Profile.skateboardDefinitions.Add(test);
 
             WinByGiveUp();
             RunUntil(() => Manager.CurrentMenu is Dialog && Manager.CurrentMenu.IsOpen, 900);
