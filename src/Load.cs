@@ -1,10 +1,13 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Loads an asset of the Android layer from an asset bundle and hands it to OnLoadFinlish. This
-/// build ships no asset bundles, so every load fails as one of a missing bundle does: a warning,
-/// and OnLoadFinlish is not raised.
+/// Loads an asset of the Android layer from an asset bundle and hands it to OnLoadFinlish. The
+/// bundles ship in the game's resources: asset A of bundle B is the Resources prefab "B/A"
+/// (Resources/B/A.json), raised to every OnLoadFinlish handler on the next frame, as a bundle load
+/// finishes after its caller has subscribed. A missing asset gives a warning, and OnLoadFinlish is
+/// not raised.
 /// </summary>
 public class Load : MonoSingleton<Load>
 {
@@ -12,6 +15,19 @@ public class Load : MonoSingleton<Load>
 
 	public void LoadAssets(string bundleName, string assetName)
 	{
-		Debug.LogWarning("Load: no asset bundle \"" + bundleName + "\", \"" + assetName + "\" not loaded");
+		UnityEngine.Object asset = Resources.Load(bundleName + "/" + assetName);
+		if (asset == null)
+		{
+			Debug.LogWarning("Load: no asset bundle \"" + bundleName + "\", \"" + assetName + "\" not loaded");
+			return;
+		}
+		StartCoroutine(Finish(asset));
+	}
+
+	IEnumerator Finish(UnityEngine.Object asset)
+	{
+		yield return null;
+		if (OnLoadFinlish != null)
+			OnLoadFinlish(asset);
 	}
 }

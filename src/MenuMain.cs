@@ -68,10 +68,11 @@ public class MenuMain : Menu
         if (PlayerPrefs.GetInt("haveRead") == 0)
         {
             MonoSingleton<Load>.instance.LoadAssets("ins", "CanvasINS");
-            // The handler is added on every Awake with this flag at 0 and is never removed, so
-            // repeated loads stack handlers that each instantiate the object.
+            // The handler is added on every Awake with this flag at 0 and is never removed, and every
+            // load reaches it: it makes the notice only from "CanvasINS" and only while none shows.
             Load.OnLoadFinlish += (o) =>
             {
+                if (o.name != "CanvasINS" || FindObjectOfType<ButtonFunc>() != null) return;
                 var obj = (GameObject)GameObject.Instantiate(o);
                 obj.AddComponent<ButtonFunc>();
             };

@@ -222,7 +222,7 @@ public class MenuShop : Menu
 		{
 			var adgame = GameObject.Instantiate(prefab, adParent);
 			adgame.transform.localScale = Vector3.one;
-			adgame.GetComponentInChildren<Text>().text = "FREE GET COIN";
+			adgame.GetComponentInChildren<Text>(true).text = "FREE GET COIN";
 			adgame.GetComponent<Button>().onClick.AddListener(() =>
 			{
 				MonoSingleton<CallAndroidHelper>.instance.CallAndroid("200", (msg) =>

@@ -1,5 +1,6 @@
 using PlayFab;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class J01_StartTests : GameTest
@@ -21,6 +22,16 @@ public class J01_StartTests : GameTest
         Assert.Equal(Account.GetOfflineCurrency("CN").ToString("N0"), main.menuHeader.labelCoins.text);
         Assert.Equal("100", main.menuHeader.labelCoins.text);
         Assert.Equal(Profile.rankDefinition.GetRankInfo(Account.userProfile.xp).rank.ToString(), main.menuHeader.rankStatus.labelRank.text);
+
+        // A first launch shows the notice once; its button closes it, and the next launch shows none.
+        ButtonFunc notice = Assert.Single(Object.FindObjectsOfType<ButtonFunc>());
+        Assert.Equal("CanvasINS(Clone)", notice.name);
+        Click(notice.GetComponentInChildren<Button>());
+        EngineHost.RunFrame();
+        Assert.Equal(1, PlayerPrefs.GetInt("haveRead"));
+        Restart();
+        StartGame();
+        Assert.Empty(Object.FindObjectsOfType<ButtonFunc>());
         Assert.Empty(errors);
     }
 

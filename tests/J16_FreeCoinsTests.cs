@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using PlayFab;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -78,14 +76,6 @@ public class J16_FreeCoinsTests : GameTest
     public void J16_ShopFreeCoinButton_AddsFiftyOfflineCoinsAndSavesThem()
     {
         MenuMain main = StartGame();
-        // The Android layer's asset bundle delivers the button prefab (this build has no bundles).
-        GameObject prefab = EngineHost.CreatePrefab("Image");
-        prefab.AddComponent<RectTransform>();
-        prefab.AddComponent<Button>();
-        GameObject label = new GameObject("Text", typeof(RectTransform));
-        label.transform.SetParent(prefab.transform, false);
-        label.AddComponent<Text>();
-        ((Action<UnityEngine.Object>)typeof(Load).GetField("OnLoadFinlish", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))(prefab);
         main.menuHeader.OnAddCoinsClicked();
         MenuShop shop = RunUntilOpen<MenuShop>();
         Button free = shop.shopPanelCurrency.scrollRect.content.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text == "FREE GET COIN");
