@@ -105,6 +105,28 @@ public class J26_OnlineEventsTests : MatchTest
     }
 
     [Fact]
+    public void J26_TwoEvents_NextThenPrevSelectsTheFirstAgain()
+    {
+        // A second event after the first (its JSON follows the first's members).
+        SetEvents(Permanent, " }, { \"EventID\": \"event_park\", \"UniqueEventID\": \"event_park_2\", \"Fee\": 70, \"Prize\": 120, "
+            + "\"Leaderboard\": \"Event_Park2\", \"Prizes\": [700], \"Tees\": []");
+        PlayFabServerStandIn.AddPlayer("Rival").Statistics["Event_Park"] = 900;
+        MenuOnlineChallenges online = OpenOnlineEvents();
+        online.selectedEventConfigurationNode.OnNextEventClicked();
+        EngineHost.RunFor(1f);
+        Assert.Equal("event_park_2", online.selectedEventConfiguration.UniqueEventID);
+
+        online.selectedEventConfigurationNode.OnPrevEventClicked();
+        EngineHost.RunFor(1f);
+        RunUntil(() => online.buttonNext.interactable);
+        Assert.Equal("event_park_1", PhotonNetwork.lobby.Name);
+        online.selectedEventConfigurationNode.OnEventStatsClicked();
+        Assert.Equal(new[] { "1 Rival", "2 WAITING...", "3 WAITING..." },
+            online.panelEventInfo.scrollRectTable.content.Cast<Transform>().Select(t => t.GetComponent<EventPrizeMoney>()).Select(e => e.labelRank.text + " " + e.labelName.text));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void J26_Selection_IsKeptForTheNextStart()
     {
         MenuOnlineChallenges online = OpenOnlineEvents();

@@ -164,8 +164,11 @@ public class J47_EffectsTests : GameTest
         Assert.Equal(new[] { Color.white, Color.white }, new[] { background.background.color, inlay.color });
         Assert.True(inlay.gameObject.activeSelf);
 
-        // A sliding text passes once every 5 s, then starts over.
+        // A sliding text (a text wider than its view) passes once every 5 s, then starts over.
         ScrollRect ticker = Prop<ScrollRect>("Ticker");
+        ticker.content = Prop<Text>("Text").rectTransform;
+        ticker.content.SetParent(ticker.transform, false);
+        ticker.content.sizeDelta = new Vector2(500f, 100f);
         ticker.horizontalNormalizedPosition = 0f;
         ticker.gameObject.AddComponent<SlidingText>();
         EngineHost.RunFor(1f);
