@@ -55,10 +55,10 @@ public static class Scenes
         foreach (string name in names) Ui<Text>(parent, name);
     }
 
-    // A menu: RectTransform, CanvasGroup, and an Animator running the menu controller.
-    static T Menu<T>(Component parent, string name = null) where T : Component
+    // A menu: RectTransform, CanvasGroup, an Animator running the menu controller, and the other components it is given.
+    static T Menu<T>(Component parent, string name = null, params Type[] types) where T : Component
     {
-        GameObject go = Ui(parent, name ?? typeof(T).Name, typeof(CanvasGroup), typeof(Animator)).gameObject;
+        GameObject go = Ui(parent, name ?? typeof(T).Name, new[] { typeof(CanvasGroup), typeof(Animator) }.Concat(types).ToArray()).gameObject;
         go.GetComponent<Animator>().runtimeAnimatorController = menuController;
         return go.AddComponent<T>();
     }
@@ -249,14 +249,24 @@ public static class Scenes
             Ui<MenuButtonGameModeOnline>(gameMode, "NodeMultiplayer"), Ui<MenuButtonGameModeFreeCoins>(gameMode, "NodeFreeCoins"),
             Ui<MenuButtonGameModeReward>(gameMode, "NodeShop") };
         Menu[] opens = { null, freeRide, online, null, shop };
+        // A locked tile fades (free ride hides); the three game modes take a promotion badge (the server's GameMode key).
+        string[] badges = { "Tutorial", "FreeRide", "Online" };
         for (int i = 0; i < opens.Length; i++)
         {
             MenuButtonGameMode node = gameMode.menuButtonGameModes[i];
             node.gameObject.AddComponent<Button>();
+            node.gameObject.AddComponent<CanvasGroup>();
             node.menuToOpen = opens[i];
+            node.hideIfLocked = i == 1;
+            node.disableIfLocked = i != 1;
             Texts(node, "LabelTitle");
+            if (i >= badges.Length) continue;
+            node.promotionBadge = Ui<GameModeBadge>(node);
+            node.promotionBadge.id = badges[i];
+            node.promotionBadge.labelText = Ui<Text>(node.promotionBadge, "Label");
         }
         Texts(gameMode.menuButtonGameModes[3], "LabelFreeCoins", "FreeCoins");
+        ((MenuButtonGameModeQuickGame)gameMode.menuButtonGameModes[1]).labelHeader = gameMode.menuButtonGameModes[1].transform.Find("LabelTitle").GetComponent<Text>();
 
         ScrollRect levels = Scroll(Ui(freeRide, "ScrollViewLevels"));
         freeRide.scrollViewLevels = levels.gameObject.AddComponent<GameEngineSnapScrollView>();
@@ -272,15 +282,17 @@ public static class Scenes
             node.storeID = c[0];
             node.categories = c[1];
             node.headerText = c[2];
+            // Coins and Cash share the currency panel (the one MenuShop wires).
+            if (c[0] == "Cash") { node.shopPanel = shop.shopPanelCurrency; return node; }
             Transform panel = Ui(shop, c[0] == "Coins" ? "ShopPanelCurrency" : "ShopPanel" + c[0]);
             node.shopPanel = Scroll(Ui(Ui(panel, "Panel"), "Scroll View", typeof(VerticalLayoutGroup))).gameObject.AddComponent<GameEngineShopPanel>();
             node.shopPanel.scrollView = node.shopPanel.gameObject.AddComponent<GameEngineScrollView>();
             node.shopPanel.scrollRect = node.shopPanel.GetComponent<ScrollRect>();
             node.shopPanel.scrollRect.content.gameObject.AddComponent<VerticalLayoutGroup>();
+            if (c[0] == "Coins") shop.shopPanelCurrency = node.shopPanel;
             return node;
         }).ToArray();
         shop.showPanelItems = shop.shopCategoryOverview.shopCategoryNodes[0].shopPanel;
-        shop.shopPanelCurrency = shop.shopCategoryOverview.shopCategoryNodes[1].shopPanel;
 
         MenuWheelFortune wheelMenu = Menu<MenuWheelFortune>(canvas);
         wheelMenu.itemPurchasePremiumSpin = Item("com.zendator.ssp.spin");
@@ -299,12 +311,14 @@ public static class Scenes
 
         MenuOptions options = Menu<MenuOptions>(canvas);
         Texts(options, "LabelGameSettings", "LabelSelectTeams", "ButtonBack", "GraphicsQuality", "Sound");
+        options.colorActiveSettingsButton = Color.white;
+        options.colorInactiveSettingsButton = Color.grey;
 
         GameEngineMenuOfferPopup offer = Menu<MenuOfferPopup>(canvas);
         offer.panelTime = (RectTransform)Ui(offer, "PanelTime", typeof(Image));
         offer.panelButton = (RectTransform)Ui(offer, "PanelButton", typeof(Image));
 
-        GameEngineMoreGamesMenu moreGames = main.menuMoreGames = Menu<GameEngineMoreGamesMenu>(canvas);
+        GameEngineMoreGamesMenu moreGames = main.menuMoreGames = Menu<GameEngineMoreGamesMenu>(canvas, null, typeof(AudioSource));
         moreGames.scrollRect = Scroll(Ui(moreGames, "ScrollView"));
         moreGames.scrollRect.gameObject.AddComponent<GameEngineSnapScrollView>();
         moreGames.entriesList = moreGames.scrollRect.content;
@@ -314,7 +328,8 @@ public static class Scenes
         MenuMatch match = Menu<MenuMatch>(canvas);
         match.rankDefinition = profile.rankDefinition;
         match.searchPics = new[] { new Sprite(), new Sprite(), new Sprite() };
-        Menu<MenuMatchResult>(canvas).itemCoinDoubler = Item("coin_doubler");
+        MenuMatchResult matchResult = Menu<MenuMatchResult>(canvas);
+        matchResult.itemCoinDoubler = Item("coin_doubler");
         Menu<MenuFriends>(canvas);
         Menu<MenuLeaderboard>(canvas);
         Menu<MenuPlayerProfile>(canvas);
@@ -333,8 +348,21 @@ public static class Scenes
         online.panelViews = new[] { online.panelFriends, online.panelHistory, (RectTransform)online.panelEventInfo.transform,
             (RectTransform)online.panelEventCollectionInfo.transform, (RectTransform)online.panelLeaderboard.transform };
         online.buttonViews = new[] { online.buttonFriends, online.buttonHistory, online.buttonLeaderboard };
+        // Each menu's location is its name; the popups keep the location of the menu they show over.
+        foreach (GameEngineMenu menu in canvas.GetComponentsInChildren<GameEngineMenu>(true)) menu.location = menu.name;
         foreach (string popup in new[] { "MenuNotificationPopup", "MenuOfferPopup", "MenuRewardPopup", "MenuChallengeRequest", "MenuPlayerProfilePopup" })
+        {
             canvas.transform.Find(popup).GetComponent<GameEngineMenu>().menuHeader = null;
+            canvas.transform.Find(popup).GetComponent<GameEngineMenu>().location = null;
+        }
+        // The popups that show by themselves on the menus that turn notifications on: every kind, but the wheel (it replaces
+        // the menu) not over the online events, the search or the result, and no challenge over the search (accepting it
+        // leaves the search in its room).
+        GameEnginePlayerAccountNotification.NotificationType all = (GameEnginePlayerAccountNotification.NotificationType)63,
+            noWheel = all & ~GameEnginePlayerAccountNotification.NotificationType.Wheel;
+        main.notificationsAllowed = gameMode.notificationsAllowed = freeRide.notificationsAllowed = all;
+        online.notificationsAllowed = matchResult.notificationsAllowed = noWheel;
+        match.notificationsAllowed = noWheel & ~GameEnginePlayerAccountNotification.NotificationType.Challenge;
         foreach (PanelProfile p in canvas.GetComponentsInChildren<PanelProfile>(true)) p.countryFlags = profile.countryFlags;
         // The newsfeed's menu prefab, set on the [Prefab] GameEngineNewsfeed as its prefab carries it (made last: it wakes after the menus).
         GameEngineSingleton<GameEngineNewsfeed>.Instance.gameEngineNewsFeedMenuPrefab = newsfeedMenu.gameObject;

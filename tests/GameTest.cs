@@ -54,13 +54,19 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>Starts the game as the start does: builds the menu scene and runs frames until the main menu is open
-    /// and the guest is logged in. The engine log (turned off by the menu manager) is turned back on to see errors.</summary>
-    protected MenuMain StartGame()
+    /// and the guest is logged in; then the notification that pops up by itself (the server's welcome) is closed, as a
+    /// player closes it, unless asked to stay. The engine log (turned off by the menu manager) is turned back on to see errors.</summary>
+    protected MenuMain StartGame(bool closeNotification = true)
     {
         SceneManager.LoadScene(Scenes.MenuScene);
         Debug.unityLogger.logEnabled = true;
         RunUntil(() => Manager.CurrentMenu is MenuMain && Manager.CurrentMenu.IsOpen && Account.IsUserLoggedIn() && !Manager.CurrentMenu.IsSpinnerActive());
-        return (MenuMain)Manager.CurrentMenu;
+        if (closeNotification && EngineHost.RunUntil(() => Manager.menuNotificationPopup.IsOpen, 30))
+        {
+            RunUntilOpen<MenuNotificationPopup>().OnBackClicked();
+            RunUntilOpen<MenuMain>();
+        }
+        return (MenuMain)Manager.menuMain;
     }
 
     /// <summary>Starts the game, then the level of the mode (Tutorial: the tutorial level, else the free-ride level) as

@@ -17,13 +17,12 @@ public class J02_MenusTests : GameTest
     {
         MenuMain main = StartGame();
         GameEngineMenu options = Manager.menuOptions;
-        options.location = "Options";
         List<string> log = Show(options);
         Assert.Same(options, Manager.CurrentMenu);
         RunUntilOpen<MenuOptions>();
         Assert.Equal(new[] { "open", "opened" }, log);
         Assert.Same(main, options.previousMenu);
-        Assert.Equal("Options", GameEngine.Instance.location);
+        Assert.Equal("MenuOptions", GameEngine.Instance.location);
         RunUntil(() => !main.gameObject.activeSelf);
 
         Manager.BackMenu();

@@ -4,19 +4,19 @@ using Xunit;
 
 public class J03_NotificationTests : GameTest
 {
-    const GameEnginePlayerAccountNotification.NotificationType All = (GameEnginePlayerAccountNotification.NotificationType)63;
-
     [Fact]
     public void J03_NotificationQueue_ShowsThePopupsByPriority()
     {
-        PlayFabServerStandIn.SetCloudScriptAnswer("UpdateSpins", a => new Dictionary<string, object> { { "Spins", "{\"Free\":{\"CanSpin\":true}}" } });
-        MenuMain main = StartGame();
+        // A premium spin (asked at login) comes before the notifications: the wheel pops up first.
+        PlayFabServerStandIn.SetCloudScriptAnswer("UpdateSpins", a => new Dictionary<string, object> { { "Spins", "{\"Premium\":{\"CanSpin\":true}}" } });
+        StartGame(false);
+        MenuWheelFortune wheel = RunUntilOpen<MenuWheelFortune>();
         PlayFabServerStandIn.GrantItem(PlayFabServerStandIn.currentPlayFabId, "offer_starter");
         Account.UpdateUserInventory();
         RunUntil(() => Account.GetPopupableOffer() != null && Account.notifications.Count > 0);
 
-        main.notificationsAllowed = All;
-        main.notificationsEnabled = true;
+        // Back on the main menu the waiting ones show by priority: the notification, the offer, the wheel again.
+        wheel.OnBackClicked();
         MenuNotificationPopup popup = RunUntilOpen<MenuNotificationPopup>();
         Assert.Equal("welcome", popup.notification.Id);
         popup.OnBackClicked();
@@ -26,15 +26,10 @@ public class J03_NotificationTests : GameTest
     }
 
     [Fact]
-    public void J03_Notifications_OnlyAllowedTypesOnTheOpenCurrentMenu()
+    public void J03_Notifications_OnlyOnTheOpenCurrentMenu()
     {
-        MenuMain main = StartGame();
-        RunUntil(() => Account.notifications.Count > 0);
+        MenuMain main = StartGame(false);
         Assert.True(main.notificationsEnabled);
-        Assert.False(main.NotificationShow());
-
-        main.notificationsAllowed = All;
-        Assert.True(main.NotificationShow());
         MenuNotificationPopup popup = RunUntilOpen<MenuNotificationPopup>();
         Assert.False(main.NotificationShow());
         Assert.Same(popup, Manager.CurrentMenu);

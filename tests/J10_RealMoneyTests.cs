@@ -20,30 +20,30 @@ public class J10_RealMoneyTests : GameTest
         Assert.Equal(GameEngine.buildConfiguration.inAppProducts.Select(p => p.identifier), iap.availableProducts.Select(p => p.productIdentifier));
         Assert.All(iap.availableProducts, p => Assert.Equal("$0.99", p.formattedPrice));
         Assert.True(iap.isProductAvailable(0));
-        main.menuHeader.OnAddCoinsClicked();
+        main.menuHeader.OnAddCashClicked();
         MenuShop shop = RunUntilOpen<MenuShop>();
         GameEngineShopItemPurchasable pack = (GameEngineShopItemPurchasable)shop.shopPanelCurrency.items[0];
-        Assert.Equal("coins_pack_1", pack.storeItem.itemDefinition.itemID);
+        Assert.Equal("cash_pack_1", pack.storeItem.itemDefinition.itemID);
 
         // The billing stand-in declines: the spinner goes, nothing is granted, the failure is written and reported.
         pack.OnPurchaseClicked();
         Assert.True(shop.IsSpinnerActive());
         RunUntil(() => PlayFabServerStandIn.playerEvents.Any(e => e.EventName == "player_purchase_failed" && (string)e.Body["Note"] == "IAP, PaymentDeclined"));
         Assert.False(shop.IsSpinnerActive());
-        Assert.Equal(500, PlayFabServerStandIn.currentPlayer.Currency["CN"]);
-        Assert.True(Recorded("Purchase:Failed:PaymentDeclined:coins_pack_1"));
+        Assert.Equal(10, PlayFabServerStandIn.currentPlayer.Currency["CA"]);
+        Assert.True(Recorded("Purchase:Failed:PaymentDeclined:cash_pack_1"));
         Assert.Same(shop, Manager.CurrentMenu);
 
         BillingStandIn.SetPays(true);
         pack.OnPurchaseClicked();
         GameEngineRewardPopup popup = RunUntilOpen<MenuRewardPopup>();
-        Assert.Equal(2500, PlayFabServerStandIn.currentPlayer.Currency["CN"]);
-        Assert.Equal(2500, Account.GetVirtualCurrencyBalance("CN"));
+        Assert.Equal(20, PlayFabServerStandIn.currentPlayer.Currency["CA"]);
+        Assert.Equal(20, Account.GetVirtualCurrencyBalance("CA"));
         Assert.Equal("BALANCE PIMPED!", popup.labelTitle.text);
-        Assert.Equal(2000u, popup.listContent.GetComponentInChildren<GameEngineRewardPopupNodeCurrency>().amount);
+        Assert.Equal(10u, popup.listContent.GetComponentInChildren<GameEngineRewardPopupNodeCurrency>().amount);
         Assert.Empty(iap.pendingPurchases);
         RunUntil(() => PlayFabServerStandIn.playerEvents.Any(e => e.EventName == "player_purchase_succeeded"));
-        Assert.True(Recorded("Purchase:Success:coins_pack_1"));
+        Assert.True(Recorded("Purchase:Success:cash_pack_1"));
         Assert.Empty(errors);
     }
 

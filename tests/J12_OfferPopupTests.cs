@@ -9,13 +9,11 @@ using Xunit;
 
 public class J12_OfferPopupTests : GameTest
 {
-    // The server puts the offers into the player's inventory; the header's offer button shows the active one.
-    MenuOfferPopup ShowOffer(MenuMain main, params string[] offers)
+    // The server puts the offers into the player's inventory; the main menu pops the first up by itself.
+    MenuOfferPopup ShowOffer(params string[] offers)
     {
         foreach (string offer in offers) PlayFabServerStandIn.GrantItem(PlayFabServerStandIn.currentPlayFabId, offer);
         Account.UpdateUserInventory();
-        RunUntil(() => Account.activeOffer != null);
-        main.menuHeader.OnOfferClicked();
         return RunUntilOpen<MenuOfferPopup>();
     }
 
@@ -25,7 +23,7 @@ public class J12_OfferPopupTests : GameTest
     public void J12_OfferPopup_ShowsPriceAndCountdown_BuyingDeclinedThenPaid()
     {
         MenuMain main = StartGame();
-        MenuOfferPopup popup = ShowOffer(main, "offer_starter");
+        MenuOfferPopup popup = ShowOffer("offer_starter");
         Assert.Equal("offer_starter", popup.offerItem.itemID);
         Assert.Equal("$0.99", popup.labelButton.text);
         Assert.True(popup.panelTime.gameObject.activeSelf);
@@ -64,8 +62,8 @@ public class J12_OfferPopupTests : GameTest
             if (script == "PurchaseOffer") throw new InvalidOperationException("offer not eligible");
             return new Dictionary<string, object> { { "Result", false } };
         });
-        MenuMain main = StartGame();
-        ShowOffer(main, "offer_starter").OnActionClicked();
+        StartGame();
+        ShowOffer("offer_starter").OnActionClicked();
 
         RunUntil(() => Event(expectedEvent));
         RunUntilOpen<MenuMain>();
@@ -87,7 +85,7 @@ public class J12_OfferPopupTests : GameTest
         Resources.Load<GameProfile>("GameProfile").rewardDefinitions.Add(link);
         PlayFabServerStandIn.catalog.Add(new CatalogItem { ItemId = "offer_partner", ItemClass = "Offer", VirtualCurrencyPrices = new Dictionary<string, uint>(), Container = new CatalogItemContainerInfo() });
         MenuMain main = StartGame();
-        MenuOfferPopup popup = ShowOffer(main, "offer_starter", "offer_partner");
+        MenuOfferPopup popup = ShowOffer("offer_starter", "offer_partner");
         Assert.True(popup.buttonNext.gameObject.activeSelf && popup.buttonPrev.gameObject.activeSelf);
 
         popup.OnNextOfferClicked();

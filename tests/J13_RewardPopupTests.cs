@@ -17,8 +17,7 @@ public class J13_RewardPopupTests : GameTest
         reward.itemType = GameEngineItemDefinition.ItemType.Reward;
         Resources.Load<GameProfile>("GameProfile").rewardDefinitions.Add(reward);
         PlayFabServerStandIn.catalog.Add(new CatalogItem { ItemId = "reward_login", ItemClass = "Reward", VirtualCurrencyPrices = new Dictionary<string, uint>() });
-        MenuMain main = StartGame();
-        main.notificationsAllowed = GameEnginePlayerAccountNotification.NotificationType.Reward;
+        StartGame();
         ItemInstance instance = PlayFabServerStandIn.GrantItem(PlayFabServerStandIn.currentPlayFabId, "reward_login")[0];
         instance.CustomData = new Dictionary<string, string> { { "Title", "DAILY BONUS" }, { "Currency", "{\"CN\":100,\"SP\":2}" }, { "Items", "[\"board_pro\",\"board_pro\"]" } };
         Account.UpdateUserInventory();

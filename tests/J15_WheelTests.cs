@@ -17,10 +17,12 @@ public class J15_WheelTests : GameTest
         return new { Spins = new { Free = conf(false, free), Premium = conf(true, premium) } };
     }
 
-    // Starts the game with that UpdateSpins answer, waits for it, and opens the wheel from the header.
+    // Starts the game with that UpdateSpins answer (and no notification to pop up after the wheel), waits for it, and
+    // opens the wheel from the header.
     MenuWheelFortune OpenWheel(Func<object, object> updateSpins)
     {
         PlayFabServerStandIn.SetCloudScriptAnswer("UpdateSpins", updateSpins);
+        PlayFabServerStandIn.titleData.Remove("Notifications");
         MenuMain main = StartGame();
         if (updateSpins != null) RunUntil(() => Account.spinConfigurations.Free.Pies.Count > 0);
         main.menuHeader.OnWheelClicked();

@@ -12,10 +12,7 @@ public class J17_GameModeTests : GameTest
         MenuMain main = StartGame();
         MenuGameMode modes = Find<MenuGameMode>();
         MenuButtonGameMode tutorial = modes.menuButtonGameModes[0], freeRide = modes.menuButtonGameModes[1], online = modes.menuButtonGameModes[2];
-        // The tiles' lock flags, as a scene sets them: free ride hides, online fades.
-        freeRide.hideIfLocked = true;
-        online.disableIfLocked = true;
-        CanvasGroup onlineGroup = online.gameObject.AddComponent<CanvasGroup>();
+        CanvasGroup onlineGroup = online.GetComponent<CanvasGroup>();
         main.OnPlayClicked();
         RunUntilOpen<MenuGameMode>();
 
@@ -34,6 +31,7 @@ public class J17_GameModeTests : GameTest
         RunUntilOpen<MenuGameMode>();
         Assert.All(modes.menuButtonGameModes, b => Assert.True(b.isEnabled));
         Assert.True(freeRide.gameObject.activeSelf);
+        Assert.Equal("训练", freeRide.transform.Find("LabelTitle").GetComponent<Text>().text);
         Assert.True(onlineGroup.interactable);
         Assert.Equal(1f, onlineGroup.alpha);
 
@@ -48,20 +46,8 @@ public class J17_GameModeTests : GameTest
         string Utc(double seconds) { return DateTime.UtcNow.AddSeconds(seconds).ToString("s"); }
         PlayFabServerStandIn.titleData["GameMode"] = "{\"FreeRide\":{\"promotionText\":\"SALE #TIME#\",\"promotionTime\":\"" + Utc(7200)
             + "\"},\"Online\":{\"promotionText\":\"LAST CALL\",\"promotionTime\":\"" + Utc(-60) + "\"}}";
-        MenuMain main = StartGame();
-        MenuGameMode modes = Find<MenuGameMode>();
-        string[] ids = { "Tutorial", "FreeRide", "Online" };
-        GameModeBadge[] badges = new GameModeBadge[3];
-        for (int i = 0; i < 3; i++)
-        {
-            badges[i] = new GameObject("Badge", typeof(RectTransform)).AddComponent<GameModeBadge>();
-            badges[i].transform.SetParent(modes.menuButtonGameModes[i].transform, false);
-            badges[i].id = ids[i];
-            badges[i].labelText = new GameObject("Label", typeof(RectTransform)).AddComponent<Text>();
-            modes.menuButtonGameModes[i].promotionBadge = badges[i];
-        }
-        main.OnPlayClicked();
-        RunUntilOpen<MenuGameMode>();
+        StartGame().OnPlayClicked();
+        GameModeBadge[] badges = Array.ConvertAll(RunUntilOpen<MenuGameMode>().menuButtonGameModes, b => b.promotionBadge);
 
         Assert.False(badges[0].gameObject.activeSelf);
         Assert.True(badges[1].gameObject.activeSelf);

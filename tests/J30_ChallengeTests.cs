@@ -84,7 +84,6 @@ public class J30_ChallengeTests : MatchTest
     MenuOnlineChallenges ReceiveChallenge()
     {
         MenuOnlineChallenges online = OpenWithFriend();
-        online.notificationsAllowed = GameEnginePlayerAccountNotification.NotificationType.Challenge;
         Dictionary<string, object> data = new Dictionary<string, object> { { "UniqueEventID", "event_park_1" }, { "UniqueRoomID", "room42" },
             { "Fee", 50 }, { "SenderRank", 2 }, { "SenderCountry", "DE" } };
         PhotonStandIn.SendPrivateMessageFromRemote(rivalId, new object[] { "ChallengeRequest",

@@ -44,30 +44,30 @@ public class J36_NewsTests : GameTest
         PlayFabServerStandIn.titleData["Notifications"] = "[{\"Id\":\"n1\",\"Title\":\"Big sale\",\"Message\":\"Coins cheaper\",\"TopHeader\":\"NEWS\"," +
             "\"ActionLabel\":\"GO\",\"Action\":\"StoreCoin\",\"Image\":\"sale\",\"Sound\":\"ding\",\"MessageCenter\":true}]";
         PlayFabServerStandIn.news.Add(new PlayFab.ClientModels.TitleNewsItem { NewsId = "t1", Title = "Hello", Body = "Welcome", Timestamp = DateTime.UtcNow });
-        StartGame();
+        StartGame(false);
         MenuNotificationPopup popup = Manager.menuNotificationPopup;
         popup.images = new List<MenuTitleNewsImages> { new MenuTitleNewsImages { name = "sale", sprite = new Sprite { name = "Sale" } } };
         popup.sounds = new List<MenuTitleNewsSounds> { new MenuTitleNewsSounds { name = "ding", audioClip = AudioClip.Create("Ding", 44100, 1, 44100, false) } };
 
-        NewsEntry[] rows = OpenMessageCenter().content.GetComponentsInChildren<NewsEntry>();
-        Assert.Equal(new[] { "Hello: Welcome", "NEWS - Big sale: Coins cheaper" }, rows.Select(r => r.labelTitle.text + ": " + r.labelMessage.text));
-        Assert.Equal("Sale", rows[1].image.sprite.name);
-        Assert.True(rows[1].imageNew.gameObject.activeSelf);
-
-        rows[1].OnClicked();
+        // The main menu pops up the title news by itself, then the notification.
+        Assert.Equal("Hello", RunUntilOpen<MenuNotificationPopup>().labelHeader.text);
+        popup.OnBackClicked();
+        RunUntil(() => popup.notification.Id == "n1");
         RunUntilOpen<MenuNotificationPopup>();
         Assert.Equal("NEWS|Big sale|Coins cheaper|GO", popup.labelTopHeader.text + "|" + popup.labelHeader.text + "|" + popup.labelDescription.text + "|" + popup.labelAction.text);
         Assert.Equal("Sale", popup.image.sprite.name);
         Assert.True(GameEngineAudio.Instance.audioSourceExclusive.isPlaying);
         Assert.True(popup.notification.IsRead());
-        Assert.False(rows[1].imageNew.gameObject.activeSelf);
-
         popup.OnActionClicked();
         RunUntilOpen<MenuShop>();
         Assert.Equal(true, Completed("n1")["Completed"]);
 
-        // Title news is read but never reported complete.
-        OpenMessageCenter().content.GetComponentsInChildren<NewsEntry>()[0].OnClicked();
+        // The message center lists both, read; title news is read but never reported complete.
+        NewsEntry[] rows = OpenMessageCenter().content.GetComponentsInChildren<NewsEntry>();
+        Assert.Equal(new[] { "Hello: Welcome", "NEWS - Big sale: Coins cheaper" }, rows.Select(r => r.labelTitle.text + ": " + r.labelMessage.text));
+        Assert.Equal("Sale", rows[1].image.sprite.name);
+        Assert.False(rows[1].imageNew.gameObject.activeSelf);
+        rows[0].OnClicked();
         RunUntilOpen<MenuNotificationPopup>().OnBackClicked();
         RunUntilOpen<MenuMessageCenter>();
         Assert.Null(Completed("t1"));
@@ -75,21 +75,18 @@ public class J36_NewsTests : GameTest
     }
 
     [Theory]
-    [InlineData("OpenURL", typeof(MenuMessageCenter), true)]
+    [InlineData("OpenURL", typeof(MenuMain), true)]
     [InlineData("LoginUser", typeof(MenuLoginZendator), true)]
     [InlineData("LinkToFacebook", typeof(MenuLoginZendator), true)]
-    [InlineData("WatchVideo", typeof(MenuMessageCenter), false)]
-    [InlineData("Back", typeof(MenuMessageCenter), false)]
+    [InlineData("WatchVideo", typeof(MenuMain), false)]
+    [InlineData("Back", typeof(MenuMain), false)]
     public void J36_NotificationPopup_ActionsAndBack(string action, Type menu, bool completed)
     {
-        // A picture downloaded from this machine; the notification waits for it.
+        // A picture downloaded from this machine; the notification pops up once it is in.
         PlayFabServerStandIn.titleData["Notifications"] = "[{\"Id\":\"n2\",\"Title\":\"Pic\",\"ActionLabel\":\"OPEN\",\"Action\":\"" + action + "\"," +
             "\"ActionParam\":\"https://example.com/page\",\"ImageURL\":\"https://news.example.com/pic.png\",\"MessageCenter\":true}]";
-        StartGame();
-        MenuNotificationPopup popup = Manager.menuNotificationPopup;
-        RunUntil(() => Account.notifications.Count == 1 && Account.notifications[0].texture != null);
-        OpenMessageCenter().content.GetComponentInChildren<NewsEntry>().OnClicked();
-        RunUntilOpen<MenuNotificationPopup>();
+        StartGame(false);
+        MenuNotificationPopup popup = RunUntilOpen<MenuNotificationPopup>();
         Assert.Equal(8, popup.image.sprite.texture.width);
 
         if (action == "Back") popup.OnBackClicked();

@@ -25,7 +25,9 @@ public class J37_MoreGamesTests : GameTest
         tiles[0].OnClick();
         tiles[0].OnPlayVideoClicked();
         menu.OnFacebookClicked();
-        Assert.Equal(new[] { "market://details?id=com.example.bike", "https://video.example.com/bike", "https://www.facebook.com/ExampleGameStudio" },
+        menu.OnGetItClicked("market://details?id=com.example.surf");
+        Assert.Equal(new[] { "market://details?id=com.example.bike", "https://video.example.com/bike", "https://www.facebook.com/ExampleGameStudio",
+            "market://details?id=com.example.surf" },
             EngineHost.openedURLs);
         Assert.True(Recorded("Moregames:Click:Bike Game"));
 

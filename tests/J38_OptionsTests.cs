@@ -7,11 +7,7 @@ public class J38_OptionsTests : GameTest
     MenuOptions OpenOptions()
     {
         StartGame().OnSettingsClicked();
-        MenuOptions options = RunUntilOpen<MenuOptions>();
-        options.colorActiveSettingsButton = Color.white;
-        options.colorInactiveSettingsButton = Color.grey;
-        options.UpdateOptions();
-        return options;
+        return RunUntilOpen<MenuOptions>();
     }
 
     [Fact]
