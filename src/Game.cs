@@ -1408,7 +1408,7 @@ public class Game : MonoBehaviour, IGameSynchronizerListener
     /// </summary>
     public void recording()
     {
-        if (playbackModeActive || paused || global.isPaused || start == 0 || recorder == null)
+        if (playbackModeActive || paused || global.isPaused || start == 0 || endRun >= 3 || recorder == null)
         {
             return;
         }

@@ -196,6 +196,7 @@ public class MenuGameMode : Menu
     public void OnStartTutorial(string sceneName)
     {
         RemoveCallbacks();
+        GameEngineSingleton<NetworkManager>.Instance.Reset();
         GameEngineSingleton<NetworkManager>.Instance.SetChatOnlineStatus(3, "Playing");
         menuManager.StartGame(menuManager.CurrentMenu, sceneName);
     }

@@ -8,6 +8,7 @@ public class MenuRecord : Menu
 {
     Recorder recorder;
     float timeToNextFrame;
+    bool normalized; // the round is over and its recording put in order: later openings play it as it is
 
     /// <summary>
     /// true: pause the game, keep the live state, and start playing from the oldest frame;
@@ -22,7 +23,9 @@ public class MenuRecord : Menu
             Game.SetPause(true);
             Game.playbackModeActive = true;
             recorder.SaveObjects();
-            recorder.PlaybackNormalize();
+            if (!normalized)
+                recorder.PlaybackNormalize();
+            normalized = Global.global.game.endRun >= 3;
             recorder.PlaybackRewind();
             timeToNextFrame = 0f;
         }

@@ -372,7 +372,12 @@ public static class Scenes
         HUD hud = global.hud = Ui<HUD>(canvas);
         hud.playerInfoLocal = hud.playerInfoLeft = Ui<PlayerInfo>(hud, "PlayerInfoLeft");
         hud.playerInfoOpponent = hud.playerInfoRight = Ui<PlayerInfo>(hud, "PlayerInfoRight");
+        // The reward bubble's sound and show animation: fully visible after half a second (its sound plays), gone after three.
         hud.rewardBubblePrefab = Prefab<RewardBubble>();
+        hud.rewardBubblePrefab.gameObject.AddComponent<AudioSource>().clip = AudioClip.Create("RewardBubble", 44100, 1, 44100, false);
+        RuntimeAnimatorController bubble = new RuntimeAnimatorController("RewardBubble");
+        bubble.AddState("Show", 3f).Event(0.5f, "OnFullyVisible").Event(3f, "OnAnimationDone");
+        hud.rewardBubblePrefab.gameObject.AddComponent<Animator>().runtimeAnimatorController = bubble;
         // The quick-chat rows are buttons; rows and headers take part in focus navigation (HUD.OnTauntClicked).
         Focusable(Prefab<ChatMessage>());
         Prefab<ChatMessageHeader>().gameObject.AddComponent<GameEngineFocusable>();

@@ -52,9 +52,6 @@ public class J14_UnlockTests : GameTest
         Assert.Equal(0, games.rewardCondition.valueCurrent);
         Assert.True(Items.Instance.GetItemDefinitionByID("reward_played_tutorial").unlockedOrOfflineCacheUnlocked);
         Assert.Equal(1, Grants("reward_played_tutorial"));
-        // A reward without the bubble flag shows none.
-        EngineHost.RunFrame();
-        Assert.Null(Global.global.hud.activeRewardBubble);
         Assert.Empty(errors);
     }
 

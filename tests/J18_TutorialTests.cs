@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class J18_TutorialTests : GameTest
+public class J18_TutorialTests : MatchTest
 {
     // The main menu's play, then the tutorial tile: runs until the tutorial level shows its first dialog.
     DialogTutor StartTutorial()
@@ -63,6 +63,23 @@ public class J18_TutorialTests : GameTest
         intro = (DialogTutor)Manager.CurrentMenu;
         EngineHost.RunFrame();
         Assert.True(intro.panelButtonLeft.activeSelf && intro.panelButtonRight.activeSelf);
+        Assert.Empty(errors);
+    }
+
+    // A match ended by a dropped connection keeps its players (no room is left): the tutorial started after its result is no match.
+    [Fact]
+    public void J18_Tutorial_StartsAfterAnOnlineMatchAndItsResult()
+    {
+        PlayMatch();
+        PhotonStandIn.SetUnreachable(DisconnectCause.DisconnectByServerTimeout);
+        MenuMatchResult result = RunUntilOpen<MenuMatchResult>(900);
+        RunUntil(() => result.buttonBack.IsActive());
+        result.OnBackClicked();
+        RunUntilOpen<MenuMain>().OnPlayClicked();
+        RunUntilOpen<MenuGameMode>().menuButtonGameModes[0].OnClicked();
+        RunUntil(() => SceneManager.GetActiveScene().name == "Tutorial" && Manager.CurrentMenu is DialogTutor);
+        Assert.False(NetworkManager.Instance.IsMultiPlayer(false));
+        Assert.NotNull(Global.global.game.localPlayerSkater);
         Assert.Empty(errors);
     }
 

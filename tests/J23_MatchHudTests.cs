@@ -76,19 +76,28 @@ public class J23_MatchHudTests : SkateTest
         Assert.Empty(errors);
     }
 
+    // The bubble's animation sounds it once fully visible and removes it at its end; then the next queued bubble shows.
     [Fact]
     public void J23_RewardBubble_ShowsTheRewardTheTutorialUnlocks()
     {
         GameEngineItemDefinition reward = Profile.rewardDefinitions.Find(r => r.itemID == "reward_played_tutorial");
-        reward.rewardShowMessageOnUnlock = true;
         Assert.False(reward.unlocked);
         StartLevel(GameMode.Tutorial);
         HUD hud = Global.global.hud;
-        Assert.NotNull(hud.activeRewardBubble);
-        Assert.Same(reward, hud.activeRewardBubble.rewardItem);
-        Assert.True(hud.activeRewardBubble.gameObject.activeSelf);
-        Assert.Equal("Tutorial", hud.activeRewardBubble.rewardText.text);
+        RewardBubble bubble = hud.activeRewardBubble;
+        Assert.NotNull(bubble);
+        Assert.Same(reward, bubble.rewardItem);
+        Assert.True(bubble.gameObject.activeSelf);
+        Assert.Equal("Tutorial", bubble.rewardText.text);
         Assert.Empty(hud.rewardBubbles);
+
+        hud.ShowRewardBubble(Profile.rewardDefinitions.Find(r => r.itemID == "reward_opened_rewards_menu"));
+        EngineHost.RunFor(1f);
+        Assert.True(bubble.GetComponent<AudioSource>().isPlaying);
+        Assert.Same(bubble, hud.activeRewardBubble);
+        EngineHost.RunFor(2.5f);
+        Assert.True(bubble == null);
+        Assert.Equal("Rewards", hud.activeRewardBubble.rewardText.text);
         Assert.Empty(errors);
     }
 }

@@ -9,13 +9,16 @@ public class J24_ReplayTests : SkateTest
     {
         Play();
         game.roundTime = 6f;
-        // The board's place at each frame of the run, to its summary (the Recorder records at the end of each frame).
+        // The board's place at each frame of the round (the Recorder records at the end of each frame while the round runs).
         List<Vector3> ridden = new List<Vector3>();
-        MenuSummary summary = Global.global.hud.menuSummary;
         Steer(1, 0);
-        while (!summary.IsOpen) { EngineHost.RunFrame(); ridden.Add(Board.transform.position); }
+        for (EngineHost.RunFrame(); game.endRun < 3; EngineHost.RunFrame()) ridden.Add(Board.transform.position);
         Assert.True(game.recorder.wrapped);
+        // Seconds on the summary: the board rolls on, unrecorded.
+        MenuSummary summary = RunUntilOpen<MenuSummary>();
+        EngineHost.RunFor(2f);
         Vector3 live = Board.transform.position;
+        Assert.True(live.x > ridden[ridden.Count - 1].x + 1f);
 
         // The replay starts at the oldest of the 300 frames kept, the game and the rider's animation stopped.
         Global.global.hud.OnRecordClicked();
@@ -40,6 +43,11 @@ public class J24_ReplayTests : SkateTest
         Assert.True(Rider.GetComponent<Animator>().enabled);
         Assert.Equal(live, Board.transform.position);
         Assert.Same(summary, RunUntilOpen<MenuSummary>());
+
+        // Opened again, it starts at the same oldest frame.
+        Global.global.hud.OnRecordClicked();
+        Assert.Equal(ridden[oldest], Board.transform.position);
+        Global.global.hud.OnRecordClicked();
         Assert.Empty(errors);
     }
 }

@@ -10,7 +10,8 @@ namespace UnityEngine
 	/// <summary>
 	/// A controller the host builds: named states, the first being the default one. A state may have a
 	/// parameter condition by which it is entered (a Bool or Integer value, or a Trigger), a state it
-	/// goes on to when its time has run once (Then), and StateMachineBehaviours (one instance per Animator).
+	/// goes on to when its time has run once (Then), StateMachineBehaviours (one instance per Animator) and the
+	/// animation events of its clip (Event).
 	/// </summary>
 	public class RuntimeAnimatorController : Object
 	{
@@ -42,12 +43,15 @@ namespace UnityEngine
 		internal string parameter, next;
 		internal object value; // bool or int; null: the parameter is a trigger
 		internal readonly List<Func<StateMachineBehaviour>> behaviours = new List<Func<StateMachineBehaviour>>();
+		internal readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
 
 		internal AnimatorControllerState(string name, float length) { this.name = name; this.length = length; }
 
 		public AnimatorControllerState When(string parameter, bool value) { this.parameter = parameter; this.value = value; return this; }
 		public AnimatorControllerState When(string parameter, int value) { this.parameter = parameter; this.value = value; return this; }
 		public AnimatorControllerState Then(string nextState) { next = nextState; return this; }
+		/// <summary>An animation event: the method sent to the animator's GameObject when the state's time passes time (&gt; 0).</summary>
+		public AnimatorControllerState Event(float time, string function) { events.Add(new KeyValuePair<float, string>(time, function)); return this; }
 
 		public AnimatorControllerState AddBehaviour<T>(Action<T> setup = null) where T : StateMachineBehaviour
 		{
@@ -98,7 +102,8 @@ namespace UnityEngine
 	/// Runs its controller once a frame: a Play/CrossFade asked for, else a state whose condition has just
 	/// come to hold (a trigger is used up on entry), else, at the start, the default state, is entered
 	/// (OnStateExit of the old state's behaviours, then OnStateEnter); on later frames the state's time
-	/// grows by deltaTime (unscaled with updateMode UnscaledTime) * speed and its behaviours get OnStateUpdate (normalizedTime = time / length,
+	/// grows by deltaTime (unscaled with updateMode UnscaledTime) * speed, the animation events that time passed are sent
+	/// (SendMessage, as the engine sends them to the animator's GameObject), and its behaviours get OnStateUpdate (normalizedTime = time / length,
 	/// rising past 1); at normalizedTime 1 a state with Then goes on to that state.
 	/// </summary>
 	public class Animator : Behaviour
@@ -228,9 +233,17 @@ namespace UnityEngine
 			}
 
 			float dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+			float before = time;
 			time += dt;
 			fade = Mathf.Max(0f, fade - dt);
 			AnimatorControllerState state = current;
+			foreach (KeyValuePair<float, string> e in state.events)
+				if (e.Key > before && e.Key <= time)
+				{
+					gameObject.SendMessage(e.Value);
+					if (current != state)
+						return;
+				}
 			foreach (StateMachineBehaviour b in Behaviours(state))
 			{
 				b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(0), 0);
