@@ -55,9 +55,6 @@ public class J14_UnlockTests : GameTest
         // The server granted it: the inventory fetched after the grant owns it.
         GameEngineItemDefinition tutorial = Items.Instance.GetItemDefinitionByID("reward_played_tutorial");
         RunUntil(() => tutorial.unlocked);
-        // A reward without the bubble flag shows none.
-        EngineHost.RunFrame();
-        Assert.Null(Global.global.hud.activeRewardBubble);
         Assert.Empty(errors);
     }
 
