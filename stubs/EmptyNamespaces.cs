@@ -17,3 +17,4 @@ namespace UnityStandardAssets.CrossPlatformInput { internal class Placeholder { 
 namespace VacuumShaders { internal class Placeholder { } }                         // VacuumShaders (Stick)
 namespace UnityEngine.Profiling { internal class Placeholder { } }                 // the engine's profiler (FPSLimiter)
 namespace UnityEngine.Assertions { internal class Placeholder { } }                // the engine's assertions (MenuWheelFortune)
+namespace UnityEngine.Serialization { internal class Placeholder { } }             // the engine's serialization attributes (MenuWheelFortune)

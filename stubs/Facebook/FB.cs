@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): initializes, but never signs in; login, Graph API, share and app requests answer with an error on a later frame.
+// Stand-in for the Facebook SDK (Facebook.Unity): initializes, but never signs in; login and app requests answer with an error on a later frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,33 +9,22 @@ namespace Facebook.Unity
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET = 0, POST = 1, DELETE = 2 }
-
     public interface IResult
     {
         string Error { get; }
         bool Cancelled { get; }
-        string RawResult { get; }
-        IDictionary<string, object> ResultDictionary { get; }
     }
     public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
-    public interface IGraphResult : IResult { Texture2D Texture { get; } }
-    public interface IShareResult : IResult { string PostId { get; } }
-    public interface IAppRequestResult : IResult { string RequestID { get; } }
+    public interface IAppRequestResult : IResult { }
 
     public class AccessToken
     {
-        // Nobody is signed in.
-        public static AccessToken CurrentAccessToken { get { return null; } }
-
         public string TokenString { get; private set; }
-        public string UserId { get; private set; }
     }
 
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
-        public static bool IsLoggedIn { get { return false; } }
 
         static FB() { EngineHost.Resetting += () => IsInitialized = false; }
 
@@ -48,11 +37,7 @@ namespace Facebook.Unity
             });
         }
 
-        public static void LogOut() { }
-
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null) { Fail(callback); }
-
-        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null) { Fail(callback); }
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
@@ -69,17 +54,12 @@ namespace Facebook.Unity
             SdkAnswers.Later(() => callback((T)(object)result));
         }
 
-        class Result : ILoginResult, IGraphResult, IShareResult, IAppRequestResult
+        class Result : ILoginResult, IAppRequestResult
         {
-            public Result(string error, bool cancelled) { Error = error; Cancelled = cancelled; RawResult = "{\"error\":\"" + error + "\"}"; }
+            public Result(string error, bool cancelled) { Error = error; Cancelled = cancelled; }
             public string Error { get; private set; }
             public bool Cancelled { get; private set; }
-            public string RawResult { get; private set; }
-            public IDictionary<string, object> ResultDictionary { get { return new Dictionary<string, object> { { "error", Error } }; } }
             public AccessToken AccessToken { get { return null; } }
-            public Texture2D Texture { get { return null; } }
-            public string PostId { get { return null; } }
-            public string RequestID { get { return null; } }
         }
     }
 }

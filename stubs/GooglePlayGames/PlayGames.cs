@@ -7,7 +7,7 @@ namespace GooglePlayGames.BasicApi
     public enum CommonStatusCodes { SignInRequired = 4, Success = 0 }
     public enum LeaderboardStart { TopScores = 1, PlayerCentered = 2 }
     public enum LeaderboardCollection { Public = 1, Social = 2 }
-    public enum LeaderboardTimeSpan { Daily = 1, Weekly = 2, AllTime = 3 }
+    public enum LeaderboardTimeSpan { AllTime = 3 }
 
     public class PlayGamesClientConfiguration
     {

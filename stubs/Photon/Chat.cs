@@ -25,7 +25,6 @@ namespace ExitGames.Client.Photon.Chat
 	{
 		public string UserId { get; set; }
 
-		public AuthenticationValues() { }
 		public AuthenticationValues(string userId) { UserId = userId; }
 	}
 
@@ -110,7 +109,7 @@ namespace ExitGames.Client.Photon.Chat
 		public bool SendPrivateMessage(string target, object message)
 		{
 			if (!CanChat) return false;
-			PhotonServer.sentPrivateMessages.Add(new PhotonStandIn.SentPrivateMessage { sender = UserId, target = target, message = message });
+			PhotonServer.sentPrivateMessages.Add(new PhotonStandIn.SentPrivateMessage { target = target, message = message });
 			return true;
 		}
 

@@ -13,7 +13,7 @@ namespace ExitGames.Client.Photon
 		}
 	}
 
-	public enum ConnectionProtocol { Udp, Tcp, WebSocket, WebSocketSecure }
+	public enum ConnectionProtocol { Udp }
 
-	public enum DebugLevel { OFF, ERROR, WARNING, INFO, ALL }
+	public enum DebugLevel { ERROR, WARNING }
 }

@@ -49,7 +49,6 @@ public class Room
 	internal TypedLobby lobby;
 	internal string[] propertiesListedInLobby;
 	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
-	internal readonly List<PhotonStandIn.SentRpc> bufferedRpcs = new List<PhotonStandIn.SentRpc>();
 	internal int nextActor = 1;
 
 	internal PhotonPlayer Master
@@ -87,18 +86,17 @@ public class TypedLobby
 public class TypedLobbyInfo : TypedLobby
 {
 	public int PlayerCount;
-	public int RoomCount;
 }
 
-public enum LobbyType { Default, SqlLobby, AsyncRandomLobby }
+public enum LobbyType { Default, SqlLobby }
 
-public enum MatchmakingMode { FillRoom, SerialMatching, RandomMatching }
+public enum MatchmakingMode { FillRoom, RandomMatching }
 
 public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
 
-public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
+public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting }
 
-public enum DisconnectCause { ExceptionOnConnect, Exception, DisconnectByServerTimeout, DisconnectByClientTimeout, DisconnectByServerLogic, InvalidRegion, MaxCcuReached, InvalidAuthentication }
+public enum DisconnectCause { ExceptionOnConnect, DisconnectByServerTimeout }
 
 public enum CloudRegionCode { eu = 0, us = 1, asia = 2, jp = 3, none = 4, au = 5, usw = 6, sa = 7, cae = 8, kr = 9, @in = 10 }
 
@@ -108,22 +106,17 @@ public class PunRPC : Attribute { }
 public struct PhotonMessageInfo
 {
 	public readonly PhotonPlayer sender;
-	public readonly PhotonView photonView;
-	public readonly double timestamp;
 
-	public PhotonMessageInfo(PhotonPlayer player, double timestamp, PhotonView view)
+	public PhotonMessageInfo(PhotonPlayer player)
 	{
 		sender = player;
-		this.timestamp = timestamp;
-		photonView = view;
 	}
 }
 
-/// <summary>The peer behind PhotonNetwork: the region and protocol of the connection.</summary>
+/// <summary>The peer behind PhotonNetwork: the region of the connection.</summary>
 public class NetworkingPeer
 {
 	public CloudRegionCode CloudRegion { get; internal set; }
-	public ConnectionProtocol UsedProtocol { get; internal set; }
 
 	internal NetworkingPeer() { CloudRegion = CloudRegionCode.none; }
 }
@@ -131,7 +124,6 @@ public class NetworkingPeer
 /// <summary>The app settings asset (PhotonServerSettings); this server takes any app ID.</summary>
 public class ServerSettings
 {
-	public string AppID = string.Empty;
 	public string ChatAppID = string.Empty;
 }
 

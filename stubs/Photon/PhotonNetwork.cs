@@ -12,7 +12,6 @@ public static class PhotonNetwork
 	public static Room room { get { return PhotonServer.room; } }
 	/// <summary>The lobby last asked for; rooms are made and looked for in it when no other is named.</summary>
 	public static TypedLobby lobby { get { return PhotonServer.lobby; } set { PhotonServer.lobby = value ?? TypedLobby.Default; } }
-	public static bool insideLobby { get { return PhotonServer.insideLobby; } }
 	public static bool inRoom { get { return PhotonServer.phase == PhotonServer.Phase.InRoom; } }
 	public static bool connected { get { return PhotonServer.phase >= PhotonServer.Phase.OnMaster; } }
 	/// <summary>Connected and not between servers (joining or leaving a room), so operations can be sent.</summary>
@@ -50,11 +49,11 @@ public static class PhotonNetwork
 	public static bool EnableLobbyStatistics { get; set; }
 	public static List<TypedLobbyInfo> LobbyStatistics { get { return PhotonServer.lobbyStatistics; } }
 
-	public static void SwitchToProtocol(ConnectionProtocol cp) { networkingPeer.UsedProtocol = cp; }
+	public static void SwitchToProtocol(ConnectionProtocol cp) { }
 
 	public static bool ConnectToRegion(CloudRegionCode region, string gameVersion) { return PhotonServer.Connect(region); }
 
-	public static bool ConnectToBestCloudServer(string gameVersion) { return PhotonServer.Connect(PhotonStandIn.BestRegion); }
+	public static bool ConnectToBestCloudServer(string gameVersion) { return PhotonServer.Connect(PhotonServer.bestRegion); }
 
 	public static void Disconnect() { PhotonServer.Disconnect(); }
 
@@ -63,11 +62,6 @@ public static class PhotonNetwork
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
 	{
 		return PhotonServer.RoomOperation("CreateRoom", () => PhotonServer.CreateRoom(roomName, roomOptions, typedLobby));
-	}
-
-	public static bool JoinRoom(string roomName)
-	{
-		return PhotonServer.RoomOperation("JoinRoom", () => PhotonServer.JoinRoom(roomName, null, null, false));
 	}
 
 	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
@@ -82,11 +76,8 @@ public static class PhotonNetwork
 
 	public static bool LeaveRoom() { return PhotonServer.LeaveRoom(); }
 
-	/// <summary>Drops the RPCs this player buffered in the room.</summary>
-	public static void RemoveRPCs(PhotonPlayer targetPlayer)
-	{
-		if (room != null) room.bufferedRpcs.RemoveAll(rpc => rpc.sender == targetPlayer);
-	}
+	/// <summary>No RPC is kept for players who join later: there is nothing to drop.</summary>
+	public static void RemoveRPCs(PhotonPlayer targetPlayer) { }
 
 	/// <summary>Makes a networked copy of the Resources prefab, owned by the local player (OnPhotonInstantiate on its root).</summary>
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)

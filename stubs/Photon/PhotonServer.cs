@@ -221,17 +221,17 @@ internal static class PhotonServer
 	{
 		if (!PhotonNetwork.EnableLobbyStatistics || phase != Phase.OnMaster) return;
 		List<TypedLobbyInfo> infos = new List<TypedLobbyInfo>();
-		foreach (Room r in rooms) Count(infos, r.lobby, r.PlayerCount, 1);
-		if (insideLobby) Count(infos, lobby, 1, 0);
+		foreach (Room r in rooms) Count(infos, r.lobby, r.PlayerCount);
+		if (insideLobby) Count(infos, lobby, 1);
 		string key = string.Empty;
-		foreach (TypedLobbyInfo info in infos) key += info.Name + "/" + info.Type + "/" + info.PlayerCount + "/" + info.RoomCount + ";";
+		foreach (TypedLobbyInfo info in infos) key += info.Name + "/" + info.Type + "/" + info.PlayerCount + ";";
 		if (key == lobbyStatisticsKey) return;
 		lobbyStatisticsKey = key;
 		lobbyStatistics = infos;
 		Send("OnLobbyStatisticsUpdate");
 	}
 
-	static void Count(List<TypedLobbyInfo> infos, TypedLobby typedLobby, int players, int rooms)
+	static void Count(List<TypedLobbyInfo> infos, TypedLobby typedLobby, int players)
 	{
 		TypedLobbyInfo info = infos.Find(i => i.SameAs(typedLobby));
 		if (info == null)
@@ -240,7 +240,6 @@ internal static class PhotonServer
 			infos.Add(info);
 		}
 		info.PlayerCount += players;
-		info.RoomCount += rooms;
 	}
 
 	// ---- rooms ----
@@ -410,12 +409,8 @@ internal static class PhotonServer
 			Debug.LogWarning("PhotonView: RPC " + method + " not sent: RPCs can only be sent in rooms.");
 			return;
 		}
-		PhotonStandIn.SentRpc rpc = new PhotonStandIn.SentRpc { sender = local, viewID = view.viewID, method = method, target = target, args = args };
+		PhotonStandIn.SentRpc rpc = new PhotonStandIn.SentRpc { method = method, target = target, args = args };
 		sentRpcs.Add(rpc);
-		if (target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered || target == PhotonTargets.AllBufferedViaServer)
-		{
-			room.bufferedRpcs.Add(rpc);
-		}
 		Room sentIn = room;
 		if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered || (target == PhotonTargets.MasterClient && local.IsMasterClient))
 		{
@@ -445,7 +440,7 @@ internal static class PhotonServer
 					{
 						call = new object[args.Length + 1];
 						args.CopyTo(call, 0);
-						call[args.Length] = new PhotonMessageInfo(sender, Time.realtimeSinceStartup, view);
+						call[args.Length] = new PhotonMessageInfo(sender);
 					}
 					else if (parameters.Length != args.Length) continue;
 					found = true;
@@ -489,7 +484,7 @@ internal static class PhotonServer
 			view.viewID = 0;
 			view.instantiationData = null;
 		}
-		PhotonMessageInfo info = new PhotonMessageInfo(owner, Time.realtimeSinceStartup, made.GetComponent<PhotonView>());
+		PhotonMessageInfo info = new PhotonMessageInfo(owner);
 		SendTo(made.GetComponents<UnityEngine.MonoBehaviour>(), "OnPhotonInstantiate", new object[] { info });
 		return made;
 	}

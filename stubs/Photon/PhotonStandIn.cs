@@ -11,8 +11,6 @@ public static class PhotonStandIn
 {
 	public class SentRpc
 	{
-		public PhotonPlayer sender;
-		public int viewID;
 		public string method;
 		public PhotonTargets target;
 		public object[] args;
@@ -20,21 +18,13 @@ public static class PhotonStandIn
 
 	public class SentPrivateMessage
 	{
-		public string sender;
 		public string target;
 		public object message;
 	}
 
 	/// <summary>Every RPC this client sent, whatever the target.</summary>
 	public static List<SentRpc> SentRpcs { get { return PhotonServer.sentRpcs; } }
-	/// <summary>The RPCs buffered in the current room (RemoveRPCs drops a player's).</summary>
-	public static List<SentRpc> BufferedRpcs { get { return PhotonNetwork.room != null ? PhotonNetwork.room.bufferedRpcs : new List<SentRpc>(); } }
 	public static List<SentPrivateMessage> SentPrivateMessages { get { return PhotonServer.sentPrivateMessages; } }
-	/// <summary>Chat users' online status by user ID, the local user's as it set it (SetOnlineStatus).</summary>
-	public static Dictionary<string, int> ChatStatuses { get { return PhotonServer.chatStatuses; } }
-	public static List<Room> Rooms { get { return PhotonServer.rooms; } }
-	/// <summary>The region ConnectToBestCloudServer picks.</summary>
-	public static CloudRegionCode BestRegion { get { return PhotonServer.bestRegion; } set { PhotonServer.bestRegion = value; } }
 
 	/// <summary>From now on connecting fails with the cause; an open match or chat connection fails too (on a later frame).</summary>
 	public static void SetUnreachable(DisconnectCause cause)

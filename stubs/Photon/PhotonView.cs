@@ -29,24 +29,8 @@ namespace Photon
 		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
 	}
 
-	/// <summary>Has each callback that PhotonNetwork sends by name to all live behaviours.</summary>
+	/// <summary>The callbacks that PhotonNetwork sends by name to all live behaviours go to the methods its subclasses declare.</summary>
 	public class PunBehaviour : MonoBehaviour
 	{
-		public virtual void OnConnectedToPhoton() { }
-		public virtual void OnConnectedToMaster() { }
-		public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
-		public virtual void OnConnectionFail(DisconnectCause cause) { }
-		public virtual void OnDisconnectedFromPhoton() { }
-		public virtual void OnJoinedLobby() { }
-		public virtual void OnLobbyStatisticsUpdate() { }
-		public virtual void OnCreatedRoom() { }
-		public virtual void OnJoinedRoom() { }
-		public virtual void OnLeftRoom() { }
-		public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
-		public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
-		public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
-		public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
-		public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
-		public virtual void OnPhotonInstantiate(PhotonMessageInfo info) { }
 	}
 }

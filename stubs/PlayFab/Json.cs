@@ -12,6 +12,5 @@ namespace PlayFab.Json
     public static class JsonWrapper
     {
         public static T DeserializeObject<T>(string json) { return JsonConvert.DeserializeObject<T>(json); }
-        public static string SerializeObject(object obj) { return JsonConvert.SerializeObject(obj); }
     }
 }

@@ -16,8 +16,6 @@ namespace PlayFab
         {
             public string PlayFabId, CustomId, Username, Password, Email, DisplayName, AvatarUrl, CountryCode, FacebookId, GoogleId;
             public bool Banned;
-            public DateTime Created = DateTime.UtcNow;
-            public DateTime? LastLogin;
             public Dictionary<string, int> Currency = new Dictionary<string, int>();
             public Dictionary<string, DateTime> RechargeFrom = new Dictionary<string, DateTime>();
             public List<ItemInstance> Inventory = new List<ItemInstance>();
@@ -26,8 +24,8 @@ namespace PlayFab
             public Dictionary<string, string> ReadOnlyData = new Dictionary<string, string>();
             public List<string> Friends = new List<string>();
         }
-        public class CloudScriptCall { public string PlayFabId; public string FunctionName; public object Args; }
-        public class PlayerEvent { public string PlayFabId; public string EventName; public Dictionary<string, object> Body; }
+        public class CloudScriptCall { public string FunctionName; public object Args; }
+        public class PlayerEvent { public string EventName; public Dictionary<string, object> Body; }
         public class VirtualCurrency { public int InitialDeposit; public int RechargeRate; public int RechargeMax; }
 
         class Refused : Exception { public PlayFabError error; }
@@ -125,7 +123,7 @@ namespace PlayFab
         /// <summary>Grants a catalog item as the server does (bundles unpacked, stackable uses added); gives the new or changed instances.</summary>
         public static List<ItemInstance> GrantItem(string playFabId, string itemId)
         {
-            return Grant(FindPlayer(playFabId), itemId, null, 0);
+            return Grant(FindPlayer(playFabId), itemId);
         }
 
         internal static void Queue<T>(string api, bool needsLogin, Func<T> work, Action<T> resultCallback, Action<PlayFabError> errorCallback)
@@ -137,11 +135,11 @@ namespace PlayFab
                 PlayFabError error = null;
                 if (unreachable)
                 {
-                    error = new PlayFabError { Error = PlayFabErrorCode.ConnectionError, ErrorMessage = "Could not connect to the server", HttpStatus = "ConnectionError" };
+                    error = new PlayFabError { Error = PlayFabErrorCode.ConnectionError, ErrorMessage = "Could not connect to the server" };
                 }
                 else if (needsLogin && FindPlayer(currentPlayFabId) == null)
                 {
-                    error = new PlayFabError { Error = PlayFabErrorCode.NotAuthenticated, ErrorMessage = "This API method requires a logged-in player", HttpCode = 401, HttpStatus = "Unauthorized" };
+                    error = new PlayFabError { Error = PlayFabErrorCode.NotAuthenticated, ErrorMessage = "This API method requires a logged-in player" };
                 }
                 else
                 {
@@ -157,7 +155,6 @@ namespace PlayFab
                 }
                 if (error != null)
                 {
-                    error.ApiEndpoint = "/Client/" + api;
                     if (errorCallback != null) errorCallback(error);
                 }
                 else if (resultCallback != null)
@@ -179,7 +176,7 @@ namespace PlayFab
 
         static Refused Fail(PlayFabErrorCode code, string message, Dictionary<string, List<string>> details = null)
         {
-            return new Refused { error = new PlayFabError { Error = code, ErrorMessage = message, ErrorDetails = details, HttpCode = 400, HttpStatus = "BadRequest" } };
+            return new Refused { error = new PlayFabError { Error = code, ErrorMessage = message, ErrorDetails = details } };
         }
 
         static string NewId()
@@ -275,7 +272,7 @@ namespace PlayFab
             return catalog.Find(c => c.ItemId == itemId);
         }
 
-        static List<ItemInstance> Grant(Player player, string itemId, string unitCurrency, uint unitPrice)
+        static List<ItemInstance> Grant(Player player, string itemId)
         {
             CatalogItem item = CatalogEntry(itemId);
             if (item == null) throw Fail(PlayFabErrorCode.ItemNotFound, "Item " + itemId + " not found in the catalog");
@@ -289,8 +286,7 @@ namespace PlayFab
             {
                 instance = new ItemInstance
                 {
-                    ItemId = itemId, ItemInstanceId = NewId(), ItemClass = item.ItemClass, DisplayName = item.DisplayName,
-                    PurchaseDate = DateTime.UtcNow, RemainingUses = (int?)uses, UnitCurrency = unitCurrency, UnitPrice = unitPrice,
+                    ItemId = itemId, ItemInstanceId = NewId(), RemainingUses = (int?)uses,
                     Expiration = item.Consumable != null && item.Consumable.UsagePeriod != null ? DateTime.UtcNow.AddSeconds((double)item.Consumable.UsagePeriod) : (DateTime?)null
                 };
                 player.Inventory.Add(instance);
@@ -300,7 +296,7 @@ namespace PlayFab
             {
                 foreach (string bundled in item.Bundle.BundledItems ?? new List<string>())
                 {
-                    granted.AddRange(Grant(player, bundled, null, 0));
+                    granted.AddRange(Grant(player, bundled));
                 }
                 foreach (KeyValuePair<string, uint> currency in item.Bundle.BundledVirtualCurrencies ?? new Dictionary<string, uint>())
                 {
@@ -336,14 +332,13 @@ namespace PlayFab
 
         static Dictionary<string, UserDataRecord> Records(Dictionary<string, string> data, List<string> keys)
         {
-            return data.Where(d => keys == null || keys.Contains(d.Key)).ToDictionary(d => d.Key, d => new UserDataRecord { Value = d.Value, LastUpdated = DateTime.UtcNow });
+            return data.Where(d => keys == null || keys.Contains(d.Key)).ToDictionary(d => d.Key, d => new UserDataRecord { Value = d.Value });
         }
 
         static LoginResult Login(Player player, bool created)
         {
             if (player.Banned) throw Fail(PlayFabErrorCode.AccountBanned, "The account making this request is currently banned");
-            LoginResult result = new LoginResult { PlayFabId = player.PlayFabId, SessionTicket = player.PlayFabId + "-" + NewId(), NewlyCreated = created, LastLoginTime = player.LastLogin };
-            player.LastLogin = DateTime.UtcNow;
+            LoginResult result = new LoginResult { NewlyCreated = created };
             currentPlayFabId = player.PlayFabId;
             return result;
         }
@@ -407,7 +402,7 @@ namespace PlayFab
             currentPlayer.Username = request.Username;
             currentPlayer.Password = request.Password;
             currentPlayer.Email = request.Email;
-            return new AddUsernamePasswordResult { Username = request.Username };
+            return new AddUsernamePasswordResult();
         }
 
         internal static SendAccountRecoveryEmailResult SendAccountRecoveryEmail(SendAccountRecoveryEmailRequest request)
@@ -423,7 +418,7 @@ namespace PlayFab
             if (request.DisplayName == null || request.DisplayName.Length < 3 || request.DisplayName.Length > 25)
                 throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters", new Dictionary<string, List<string>> { { "DisplayName", new List<string> { "The DisplayName must be between 3 and 25 characters." } } });
             currentPlayer.DisplayName = request.DisplayName;
-            return new UpdateUserTitleDisplayNameResult { DisplayName = request.DisplayName };
+            return new UpdateUserTitleDisplayNameResult();
         }
 
         internal static GetAccountInfoResult GetAccountInfo(GetAccountInfoRequest request)
@@ -433,8 +428,8 @@ namespace PlayFab
             {
                 AccountInfo = new UserAccountInfo
                 {
-                    PlayFabId = player.PlayFabId, Username = player.Username, Created = player.Created,
-                    TitleInfo = new UserTitleInfo { DisplayName = player.DisplayName, AvatarUrl = player.AvatarUrl, Created = player.Created, LastLogin = player.LastLogin },
+                    PlayFabId = player.PlayFabId, Username = player.Username,
+                    TitleInfo = new UserTitleInfo { DisplayName = player.DisplayName, AvatarUrl = player.AvatarUrl },
                     PrivateInfo = player == currentPlayer ? new UserPrivateAccountInfo { Email = player.Email } : null,
                     FacebookInfo = player.FacebookId == null ? null : new UserFacebookInfo { FacebookId = player.FacebookId },
                     GoogleInfo = player.GoogleId == null ? null : new UserGoogleInfo { GoogleId = player.GoogleId }
@@ -486,7 +481,7 @@ namespace PlayFab
                 DateTime rechargeTime = Balance(me, currency.Key) >= currency.Value.RechargeMax ? now : me.RechargeFrom[currency.Key].AddSeconds(86400.0 / currency.Value.RechargeRate);
                 result.VirtualCurrencyRechargeTimes[currency.Key] = new VirtualCurrencyRechargeTime
                 {
-                    RechargeTime = rechargeTime, SecondsToRecharge = Math.Max(0, (int)(rechargeTime - now).TotalSeconds), RechargeMax = currency.Value.RechargeMax
+                    RechargeTime = rechargeTime
                 };
             }
             return result;
@@ -507,7 +502,7 @@ namespace PlayFab
                 CatalogItem entry = CatalogEntry(item.ItemId);
                 if (item.VirtualCurrencyPrices == null && entry != null) item.VirtualCurrencyPrices = entry.VirtualCurrencyPrices;
             }
-            return new GetStoreItemsResult { StoreId = request.StoreId, Store = store };
+            return new GetStoreItemsResult { Store = store };
         }
 
         internal static PurchaseItemResult PurchaseItem(PurchaseItemRequest request)
@@ -528,7 +523,8 @@ namespace PlayFab
             int balance = Balance(currentPlayer, request.VirtualCurrency);
             if (balance < price) throw Fail(PlayFabErrorCode.InsufficientFunds, "Insufficient funds");
             currentPlayer.Currency[request.VirtualCurrency] = balance - (int)price;
-            return new PurchaseItemResult { Items = Clone(Grant(currentPlayer, item.ItemId, request.VirtualCurrency, price)) };
+            Grant(currentPlayer, item.ItemId);
+            return new PurchaseItemResult();
         }
 
         internal static ValidateGooglePlayPurchaseResult ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request)
@@ -543,14 +539,14 @@ namespace PlayFab
             }
             if (productId == null || CatalogEntry(productId) == null) throw Fail(PlayFabErrorCode.InvalidReceipt, "The receipt is not valid");
             if (!usedReceipts.Add(request.ReceiptJson)) throw Fail(PlayFabErrorCode.ReceiptAlreadyUsed, "The receipt has already been used");
-            Grant(currentPlayer, productId, request.CurrencyCode, request.PurchasePrice ?? 0);
+            Grant(currentPlayer, productId);
             return new ValidateGooglePlayPurchaseResult();
         }
 
         internal static ExecuteCloudScriptResult ExecuteCloudScript(ExecuteCloudScriptRequest request)
         {
-            cloudScriptCalls.Add(new CloudScriptCall { PlayFabId = currentPlayFabId, FunctionName = request.FunctionName, Args = request.FunctionParameter });
-            ExecuteCloudScriptResult result = new ExecuteCloudScriptResult { FunctionName = request.FunctionName, Logs = new List<LogStatement>() };
+            cloudScriptCalls.Add(new CloudScriptCall { FunctionName = request.FunctionName, Args = request.FunctionParameter });
+            ExecuteCloudScriptResult result = new ExecuteCloudScriptResult();
             Func<object, object> answer;
             if (request.FunctionName != null && answers.TryGetValue(request.FunctionName, out answer))
             {
@@ -561,7 +557,7 @@ namespace PlayFab
                 }
                 catch (Exception e)
                 {
-                    result.Error = new ScriptExecutionError { Error = "JavascriptException", Message = e.Message, StackTrace = e.StackTrace };
+                    result.Error = new ScriptExecutionError { Error = "JavascriptException", Message = e.Message };
                 }
             }
             return result;
@@ -586,8 +582,7 @@ namespace PlayFab
             int start = Math.Max(0, Math.Min(index - count / 2, ranked.Count - count));
             return new GetLeaderboardAroundPlayerResult
             {
-                Leaderboard = index < 0 ? new List<PlayerLeaderboardEntry>() : Entries(ranked, request.StatisticName, start, count, request.ProfileConstraints),
-                NextReset = NextReset(request.StatisticName)
+                Leaderboard = index < 0 ? new List<PlayerLeaderboardEntry>() : Entries(ranked, request.StatisticName, start, count, request.ProfileConstraints)
             };
         }
 
@@ -610,7 +605,7 @@ namespace PlayFab
             if (friend == null || friend == currentPlayer) throw Fail(PlayFabErrorCode.AccountNotFound, "User not found");
             if (currentPlayer.Friends.Contains(friend.PlayFabId)) throw Fail(PlayFabErrorCode.UsersAlreadyFriends, "Users are already friends");
             currentPlayer.Friends.Add(friend.PlayFabId);
-            return new AddFriendResult { Created = true };
+            return new AddFriendResult();
         }
 
         internal static RemoveFriendResult RemoveFriend(RemoveFriendRequest request)
@@ -623,8 +618,8 @@ namespace PlayFab
         {
             if (string.IsNullOrEmpty(request.EventName))
                 throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters", new Dictionary<string, List<string>> { { "EventName", new List<string> { "The EventName field is required." } } });
-            playerEvents.Add(new PlayerEvent { PlayFabId = currentPlayFabId, EventName = request.EventName, Body = request.Body });
-            return new WriteEventResponse { EventId = NewId() };
+            playerEvents.Add(new PlayerEvent { EventName = request.EventName, Body = request.Body });
+            return new WriteEventResponse();
         }
 
         internal static GetTitleDataResult GetTitleData(GetTitleDataRequest request)

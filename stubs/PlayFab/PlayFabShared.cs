@@ -11,8 +11,6 @@ namespace PlayFab
 
     public enum PlayFabErrorCode
     {
-        Success,
-        Unknown,
         ConnectionError,
         NotAuthenticated,
         InvalidParams,
@@ -33,17 +31,12 @@ namespace PlayFab
         WrongVirtualCurrency,
         WrongPrice,
         UsersAlreadyFriends,
-        AccountNotLinked,
         InvalidReceipt,
-        ReceiptAlreadyUsed,
-        CloudScriptNotFound
+        ReceiptAlreadyUsed
     }
 
     public class PlayFabError
     {
-        public string ApiEndpoint;
-        public int HttpCode;
-        public string HttpStatus;
         public PlayFabErrorCode Error;
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails;

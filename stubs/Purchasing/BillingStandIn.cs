@@ -58,7 +58,6 @@ namespace UnityEngine.Purchasing
                 string id = product.definition.id, transaction = unconfirmed[id];
                 string json = JsonConvert.SerializeObject(new Dictionary<string, object> {
                     { "orderId", transaction }, { "productId", id }, { "purchaseState", 0 }, { "purchaseToken", transaction } });
-                product.transactionID = transaction;
                 product.receipt = JsonConvert.SerializeObject(new Dictionary<string, string> {
                     { "Store", "GooglePlay" }, { "TransactionID", transaction },
                     { "Payload", JsonConvert.SerializeObject(new Dictionary<string, string> { { "json", json }, { "signature", "" } }) } });

@@ -11,13 +11,12 @@ namespace UnityEngine.Purchasing.Extension
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable = 0, NonConsumable = 1, Subscription = 2 }
+    public enum ProductType { Consumable = 0, NonConsumable = 1 }
     public enum PurchaseProcessingResult { Complete = 0, Pending = 1 }
-    public enum InitializationFailureReason { PurchasingUnavailable = 0, NoProductsAvailable = 1, AppNotKnown = 2 }
+    public enum InitializationFailureReason { NoProductsAvailable = 1 }
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable = 0, ExistingPurchasePending = 1, ProductUnavailable = 2, SignatureInvalid = 3,
-        UserCancelled = 4, PaymentDeclined = 5, DuplicateTransaction = 6, Unknown = 7
+        ExistingPurchasePending = 1, PaymentDeclined = 5
     }
 
     public interface IStoreListener
@@ -31,7 +30,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
@@ -47,15 +45,13 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
 
-        public ProductDefinition(string id, ProductType type) { this.id = storeSpecificId = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = storeSpecificId = id; }
     }
 
     public class ProductMetadata
     {
         public string localizedTitle { get; internal set; }
-        public string localizedDescription { get; internal set; }
         public string localizedPriceString { get; internal set; }
         public decimal localizedPrice { get; internal set; }
         public string isoCurrencyCode { get; internal set; }
@@ -65,10 +61,7 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
-        public bool availableToPurchase { get { return true; } }
-        public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 
         // The store's listing: the title is the product id, each at 0.99 USD.
         internal Product(ProductDefinition definition)
@@ -76,7 +69,7 @@ namespace UnityEngine.Purchasing
             this.definition = definition;
             metadata = new ProductMetadata
             {
-                localizedTitle = definition.id, localizedDescription = "",
+                localizedTitle = definition.id,
                 localizedPriceString = "$0.99", localizedPrice = 0.99m, isoCurrencyCode = "USD"
             };
         }
@@ -113,17 +106,16 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             products.RemoveAll(p => p.id == id);
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
 
         public T Configure<T>() where T : IStoreConfiguration { return (T)(object)googlePlay; }
 
-        // The app's licence key is kept as given; nothing here reads it.
+        // The app's licence key is not kept: nothing here reads it.
         internal class GooglePlayConfiguration : IGooglePlayConfiguration
         {
-            internal string publicKey;
-            public void SetPublicKey(string key) { publicKey = key; }
+            public void SetPublicKey(string key) { }
         }
     }
 

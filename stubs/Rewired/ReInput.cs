@@ -1,4 +1,4 @@
-// Stand-in for Rewired (the input-device manager): players' buttons and axes, and the joystick count, are values the host or a test sets (ReInput.SetButton/SetAxis/SetJoystickCount); none by default; EngineHost.Reset clears them.
+// Stand-in for Rewired (the input-device manager): players' buttons and axes are values the host or a test sets (ReInput.SetButton/SetAxis); none by default, and no joystick; EngineHost.Reset clears them.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,22 +12,19 @@ namespace Rewired
         static readonly Dictionary<string, bool> set = new Dictionary<string, bool>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Dictionary<string, bool> now = new Dictionary<string, bool>(), before = new Dictionary<string, bool>();
-        static int joysticks;
 
         static ReInput()
         {
             EngineHost.BeforeUpdate += () => { before = now; now = new Dictionary<string, bool>(set); };
-            EngineHost.Resetting += () => { set.Clear(); axes.Clear(); now.Clear(); before.Clear(); joysticks = 0; };
+            EngineHost.Resetting += () => { set.Clear(); axes.Clear(); now.Clear(); before.Clear(); };
         }
 
-        public static bool isReady { get { return true; } }
         public static PlayerHelper players { get { return new PlayerHelper(); } }
         public static ControllerHelper controllers { get { return new ControllerHelper(); } }
 
         // ---- for the host and tests ----
         public static void SetButton(int playerId, string actionName, bool held) { set[playerId + "/" + actionName] = held; }
         public static void SetAxis(int playerId, string actionName, float value) { axes[playerId + "/" + actionName] = value; }
-        public static void SetJoystickCount(int count) { joysticks = count; }
 
         internal static bool Held(Dictionary<string, bool> state, int playerId, string actionName)
         {
@@ -55,7 +52,7 @@ namespace Rewired
 
         public sealed class ControllerHelper
         {
-            public int joystickCount { get { return joysticks; } }
+            public int joystickCount { get { return 0; } }
         }
     }
 

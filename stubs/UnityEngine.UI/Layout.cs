@@ -33,7 +33,7 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
+        public enum Constraint { FixedColumnCount = 1, FixedRowCount = 2 }
 
         public Vector2 cellSize = new Vector2(100f, 100f);
         public Vector2 spacing = Vector2.zero;

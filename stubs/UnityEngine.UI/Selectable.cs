@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 {
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0, Automatic = 3, Explicit = 4 }
 
         public Mode mode;
         public Selectable selectOnUp;

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public struct jvalue
 	{
-		public bool z; public int i; public long j; public float f; public double d; public IntPtr l;
 	}
 
 	public class AndroidJavaObject : IDisposable
@@ -28,16 +27,11 @@ namespace UnityEngine
 			EngineHost.BeforeUpdate += answer;
 		}
 		public T Call<T>(string methodName, params object[] args) { return default(T); }
-		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public T Get<T>(string fieldName) { return default(T); }
 		public T GetStatic<T>(string fieldName)
 		{
 			if (className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity") return (T)(object)new AndroidJavaObject(fieldName);
 			return default(T);
 		}
-		public void Set<T>(string fieldName, T value) { }
-		public void SetStatic<T>(string fieldName, T value) { }
 		public IntPtr GetRawObject() { return IntPtr.Zero; }
 		public void Dispose() { }
 	}

@@ -7,12 +7,11 @@ namespace UnityEngine
 	{
 		public int samples;
 		public int frequency = 44100;
-		public int channels = 1;
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 		}
 	}
 

@@ -3,14 +3,11 @@ using System;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public interface ILogger
     {
         bool logEnabled { get; set; }
-        void Log(LogType logType, object message);
-        void Log(object message);
-        void LogException(Exception exception);
     }
 
     public class Logger : ILogger
@@ -18,7 +15,6 @@ namespace UnityEngine
         public bool logEnabled { get; set; }
         internal Logger() { logEnabled = true; }
 
-        public void Log(object message) { Log(LogType.Log, message); }
         public void Log(LogType logType, object message)
         {
             if (!logEnabled) return;
@@ -46,11 +42,6 @@ namespace UnityEngine
         public static void LogWarning(object message) { s_Logger.Log(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { s_Logger.Log(LogType.Warning, message); }
         public static void LogError(object message) { s_Logger.Log(LogType.Error, message); }
-        public static void LogError(object message, Object context) { s_Logger.Log(LogType.Error, message); }
         public static void LogException(Exception exception) { s_Logger.LogException(exception); }
-        public static void LogException(Exception exception, Object context) { s_Logger.LogException(exception); }
-
-        // Nothing is drawn: there is no scene view.
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
     }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -64,7 +62,6 @@ namespace UnityEngine
 					continue;
 				Touch s = t;
 				s.phase = TouchPhase.Stationary;
-				s.deltaPosition = Vector2.zero;
 				next.Add(s);
 			}
 			current = next.ToArray();

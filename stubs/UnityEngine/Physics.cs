@@ -1,42 +1,26 @@
-// Stand-in for the Unity engine (physics queries and contacts: Physics, RaycastHit, Collision, ContactPoint): works on the colliders' world axis-aligned boxes.
+// Stand-in for the Unity engine (physics queries and contacts: Physics, RaycastHit, Collision): works on the colliders' world axis-aligned boxes.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
+	public enum CollisionDetectionMode { ContinuousDynamic = 2 }
 	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-	}
-
-	public struct ContactPoint
-	{
-		public Vector3 point;
-		public Vector3 normal;
-		public Collider thisCollider;
-		public Collider otherCollider;
-		public float separation;
 	}
 
 	/// <summary>What the receiving side is told about the other side of a contact.</summary>
 	public class Collision
 	{
 		public Collider collider;
-		public Rigidbody rigidbody;
-		public Vector3 relativeVelocity;
 		public Vector3 impulse;
-		public ContactPoint[] contacts;
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
@@ -86,7 +70,6 @@ namespace UnityEngine
 				found = true;
 				hitInfo.distance = t;
 				hitInfo.point = origin + d * t;
-				hitInfo.normal = Axis(axis, Get(d, axis) > 0f ? -1f : 1f);
 				hitInfo.collider = c;
 			}
 			return found;
@@ -209,9 +192,8 @@ namespace UnityEngine
 						if (da) ra.velocity += n * (push / ra.mass);
 						if (db) rb.velocity -= n * (push / rb.mass);
 					}
-					Vector3 point = (Vector3.Max(mins[i], mins[j]) + Vector3.Min(maxs[i], maxs[j])) * 0.5f;
-					Send(messages, a, "OnCollision" + phase, MakeCollision(a, b, rb, va - vb, n * push, point, n, overlap));
-					Send(messages, b, "OnCollision" + phase, MakeCollision(b, a, ra, vb - va, -n * push, point, -n, overlap));
+					Send(messages, a, "OnCollision" + phase, MakeCollision(b, n * push));
+					Send(messages, b, "OnCollision" + phase, MakeCollision(a, -n * push));
 				}
 			}
 			foreach (var old in contacts)
@@ -226,8 +208,8 @@ namespace UnityEngine
 				}
 				else
 				{
-					Send(messages, a, "OnCollisionExit", MakeCollision(a, b, b != null ? b.attachedRigidbody : null, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, 0f));
-					Send(messages, b, "OnCollisionExit", MakeCollision(b, a, a != null ? a.attachedRigidbody : null, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, 0f));
+					Send(messages, a, "OnCollisionExit", MakeCollision(b, Vector3.zero));
+					Send(messages, b, "OnCollisionExit", MakeCollision(a, Vector3.zero));
 				}
 			}
 			contacts = now;
@@ -238,12 +220,11 @@ namespace UnityEngine
 
 		static bool Dynamic(Rigidbody r) { return r != null && !r.isKinematic; }
 
-		static Collision MakeCollision(Collider self, Collider other, Rigidbody otherBody, Vector3 relative, Vector3 impulse, Vector3 point, Vector3 normal, float overlap)
+		static Collision MakeCollision(Collider other, Vector3 impulse)
 		{
 			return new Collision
 			{
-				collider = other, rigidbody = otherBody, relativeVelocity = relative, impulse = impulse,
-				contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = self, otherCollider = other, separation = -overlap } }
+				collider = other, impulse = impulse
 			};
 		}
 

@@ -23,7 +23,6 @@ namespace UnityEngine
 		public Rigidbody() { Physics.Hook(); }
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { addVelocity += Change(force, mode); }
 		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
@@ -146,33 +145,9 @@ namespace UnityEngine
 		internal override bool GetLocalBox(out Vector3 c, out Vector3 half) { c = center; half = size * 0.5f; return true; }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal override bool GetLocalBox(out Vector3 c, out Vector3 half) { c = center; half = Vector3.one * radius; return true; }
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		public float height = 2f;
-		/// <summary>0, 1, 2: the capsule runs along x, y, z.</summary>
-		public int direction = 1;
-		internal override bool GetLocalBox(out Vector3 c, out Vector3 half)
-		{
-			c = center;
-			float along = Mathf.Max(height * 0.5f, radius);
-			half = new Vector3(direction == 0 ? along : radius, direction == 1 ? along : radius, direction == 2 ? along : radius);
-			return true;
-		}
-	}
-
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 		/// <summary>The mesh's bounds; without a mesh (or vertices) it touches nothing.</summary>
 		internal override bool GetLocalBox(out Vector3 c, out Vector3 half)
 		{

@@ -33,21 +33,10 @@ namespace UnityEngine
         internal static void DropCache() { s_Values = null; }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static int GetInt(string key, int defaultValue = 0)
         {
             object v;
             return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-        public static string GetString(string key, string defaultValue = "")
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
         }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void Save()

@@ -4,21 +4,19 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	/// <summary>Named properties: colors, floats, vectors, textures with offset and scale ("_MainTex", "_Color" for the main ones).</summary>
+	/// <summary>Named properties: floats, vectors, textures with offset and scale ("_MainTex" for the main one).</summary>
 	public class Material : Object
 	{
-		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 		readonly Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 
-		public Material() { colors["_Color"] = Color.white; }
+		public Material() { }
 		public Material(Material source)
 		{
 			name = source.name;
-			colors = new Dictionary<string, Color>(source.colors);
 			floats = new Dictionary<string, float>(source.floats);
 			vectors = new Dictionary<string, Vector4>(source.vectors);
 			textures = new Dictionary<string, Texture>(source.textures);
@@ -28,13 +26,10 @@ namespace UnityEngine
 
 		static T Get<T>(Dictionary<string, T> d, string name, T fallback) { T v; return d.TryGetValue(name, out v) ? v : fallback; }
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
-		public Color GetColor(string name) { return Get(colors, name, new Color(0f, 0f, 0f, 0f)); }
-		public void SetColor(string name, Color value) { colors[name] = value; }
 		public float GetFloat(string name) { return Get(floats, name, 0f); }
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public Vector4 GetVector(string name) { return Get(vectors, name, Vector4.zero); }
@@ -143,7 +138,6 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite;
 		public Color color = Color.white;
 	}
 

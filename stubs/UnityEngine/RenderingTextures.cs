@@ -5,7 +5,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
+	public enum TextureFormat { RGBA32 = 4 }
 
 	public class Texture : Object
 	{
@@ -15,9 +15,8 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		public int depth;
 		public RenderTexture() : this(256, 256, 24) { }
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 	}
 
 	public class Texture2D : Texture
@@ -154,8 +153,6 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Rect textureRect { get { return rect; } }
-		/// <summary>In pixels from the rect's corner, as in Unity.</summary>
-		public Vector2 pivot { get; private set; }
 
 		/// <summary>A blank sprite on a blank 4x4 texture (what a missing sprite is given).</summary>
 		public Sprite() : this(new Texture2D(4, 4), new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f), 100f) { }
@@ -164,7 +161,6 @@ namespace UnityEngine
 		{
 			this.texture = texture;
 			this.rect = rect;
-			this.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
 		}
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)

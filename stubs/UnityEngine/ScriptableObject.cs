@@ -13,11 +13,6 @@ namespace UnityEngine
             Engine.AwakeAsset(so);
             return so;
         }
-        public static ScriptableObject CreateInstance(string className)
-        {
-            Type t = Engine.FindType(className);
-            return t == null ? null : CreateInstance(t);
-        }
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
     }
 }

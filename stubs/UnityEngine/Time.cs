@@ -21,13 +21,10 @@ namespace UnityEngine
 
         public static float time { get { return s_InFixedStep ? (float)s_FixedTime : (float)s_Time; } }
         public static float deltaTime { get { return s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime; } }
-        public static float unscaledTime { get { return (float)s_UnscaledTime; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
         public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
         public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
-        public static float fixedTime { get { return (float)s_FixedTime; } }
         public static int frameCount { get { return s_FrameCount; } }
-        public static bool inFixedTimeStep { get { return s_InFixedStep; } }
         public static float timeScale
         {
             get { return s_TimeScale; }

@@ -6,7 +6,7 @@ using System.Text;
 namespace UnityEngine
 {
 	/// <summary>A download that is done on the frame after the one it started in; yield it in a coroutine to wait.</summary>
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		public const string OfflineError = "Cannot resolve destination host";
 
@@ -24,7 +24,6 @@ namespace UnityEngine
 
 
 		public bool isDone { get { Finish(); return finished; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { Finish(); return failure; } }
 		public byte[] bytes { get { Finish(); return data ?? new byte[0]; } }
 
@@ -77,7 +76,6 @@ namespace UnityEngine
 			return parts.Length == 0 ? null : Path.Combine(root, Path.Combine(parts));
 		}
 
-		public void Dispose() { }
 		public override bool keepWaiting { get { return !isDone; } }
 	}
 }
