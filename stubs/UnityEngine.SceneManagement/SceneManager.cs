@@ -8,7 +8,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         readonly string m_Name;
-        internal Scene(string name, int buildIndex) { m_Name = name; }
+        internal Scene(string name) { m_Name = name; }
         public string name { get { return m_Name; } }
     }
 

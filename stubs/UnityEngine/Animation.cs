@@ -9,7 +9,7 @@ namespace UnityEngine
 
 	/// <summary>
 	/// A controller the host builds: named states, the first being the default one. A state may have a
-	/// parameter condition by which it is entered (a Bool or Integer value, or a Trigger), a state it
+	/// parameter condition by which it is entered (a Bool value, or a Trigger), a state it
 	/// goes on to when its time has run once (Then), StateMachineBehaviours (one instance per Animator) and the
 	/// animation events of its clip (Event).
 	/// </summary>
@@ -41,14 +41,13 @@ namespace UnityEngine
 		public readonly string name;
 		public readonly float length;
 		internal string parameter, next;
-		internal object value; // bool or int; null: the parameter is a trigger
+		internal object value; // a bool; null: the parameter is a trigger
 		internal readonly List<Func<StateMachineBehaviour>> behaviours = new List<Func<StateMachineBehaviour>>();
 		internal readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
 
 		internal AnimatorControllerState(string name, float length) { this.name = name; this.length = length; }
 
 		public AnimatorControllerState When(string parameter, bool value) { this.parameter = parameter; this.value = value; return this; }
-		public AnimatorControllerState When(string parameter, int value) { this.parameter = parameter; this.value = value; return this; }
 		public AnimatorControllerState Then(string nextState) { next = nextState; return this; }
 		/// <summary>An animation event: the method sent to the animator's GameObject when the state's time passes time (&gt; 0).</summary>
 		public AnimatorControllerState Event(float time, string function) { events.Add(new KeyValuePair<float, string>(time, function)); return this; }
@@ -65,7 +64,7 @@ namespace UnityEngine
 			return this;
 		}
 
-		/// <summary>Whether the condition holds; a parameter never set counts at its default (false, 0).</summary>
+		/// <summary>Whether the condition holds; a parameter never set counts at its default (false).</summary>
 		internal bool Holds(Dictionary<string, object> p)
 		{
 			object v = null;
@@ -73,7 +72,7 @@ namespace UnityEngine
 				return false;
 			if (value == null)
 				return v is bool && (bool)v;
-			return value.Equals(v ?? (value is bool ? (object)false : 0));
+			return value.Equals(v ?? false);
 		}
 	}
 
@@ -84,7 +83,6 @@ namespace UnityEngine
 		public float length { get; internal set; }
 		public float normalizedTime { get { return length > 0f ? time / length : (time > 0f ? 1f : 0f); } }
 		public int shortNameHash { get { return name == null ? 0 : Animator.StringToHash(name); } }
-		public int fullPathHash { get { return name == null ? 0 : Animator.StringToHash("Base Layer." + name); } }
 		public bool IsName(string name) { return this.name != null && (name == this.name || name == "Base Layer." + this.name); }
 	}
 
@@ -96,7 +94,7 @@ namespace UnityEngine
 		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
 	}
 
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	/// <summary>
 	/// Runs its controller once a frame: a Play/CrossFade asked for, else a state whose condition has just

@@ -36,8 +36,6 @@ namespace UnityEngine
             return string.IsNullOrEmpty(v) ? fallback : v;
         }
 
-        internal static void Reset() { }
-
         // Nothing is opened: the URL is recorded in EngineHost.openedURLs.
         public static void OpenURL(string url) { EngineHost.openedURLs.Add(url); }
         public static void Quit() { EngineHost.quitRequested = true; }

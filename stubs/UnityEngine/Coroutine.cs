@@ -10,19 +10,11 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         [NonSerialized] internal MonoBehaviour m_Owner;
-        [NonSerialized] internal IEnumerator m_Routine;
-        [NonSerialized] internal string m_MethodName;
         [NonSerialized] internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         [NonSerialized] internal bool m_Done;
         [NonSerialized] internal object m_Wait;       // what the coroutine waits on
         [NonSerialized] internal int m_Frame;         // the frame (or fixed step) after which it may resume
-        [NonSerialized] internal double m_Until;      // WaitForSeconds: the time it resumes at
         internal Coroutine() { }
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float m_Seconds;
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }

@@ -36,16 +36,6 @@ namespace UnityEngine
             if (i >= 0) list.RemoveAt(i);
         }
         internal static List<GameObject> LiveObjects() { return s_Objects.FindAll(g => g.Live); }
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (GameObject g in s_Objects)
-            {
-                if (g.m_Transform == t) return i;
-                if (g.m_Transform.m_Parent == null && g.m_IsPrefab == t.m_GameObject.m_IsPrefab) i++;
-            }
-            return -1;
-        }
 
         internal static void Attach(GameObject go, Component c)
         {
@@ -68,8 +58,7 @@ namespace UnityEngine
                 return go.m_Transform;
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
+                if (go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0);
             Component c = Create(type);
             Attach(go, c);
             Refresh(c);
@@ -244,7 +233,7 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             IEnumerator routine = result as IEnumerator;
             MonoBehaviour mb = target as MonoBehaviour;
-            if (routine != null && mb != null && method.ReturnType == typeof(IEnumerator) && mb.m_GameObject != null) StartCoroutine(mb, routine, name);
+            if (routine != null && mb != null && method.ReturnType == typeof(IEnumerator) && mb.m_GameObject != null) StartCoroutine(mb, routine);
             return true;
         }
         internal static void Call(Object target, string name) { object r; Call(target, name, null, false, out r); }
@@ -272,7 +261,7 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
             if (!mb.m_GameObject.activeInHierarchy)
@@ -280,7 +269,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { m_Owner = mb, m_Routine = routine, m_MethodName = methodName };
+            Coroutine co = new Coroutine { m_Owner = mb };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Step(co);
@@ -303,9 +292,7 @@ namespace UnityEngine
                 if (nested != null) { co.m_Stack.Push(nested); continue; }
                 co.m_Wait = y;
                 co.m_Frame = Time.s_FrameCount;
-                WaitForSeconds wfs = y as WaitForSeconds;
-                if (wfs != null) co.m_Until = Time.s_Time + wfs.m_Seconds;
-                else if (y is WaitForEndOfFrame && s_InFrame && !s_EndOfFrame) co.m_Frame--;
+                if (y is WaitForEndOfFrame && s_InFrame && !s_EndOfFrame) co.m_Frame--;
                 else if (y is WaitForFixedUpdate) co.m_Frame = s_FixedSteps;
                 return;
             }
@@ -334,7 +321,6 @@ namespace UnityEngine
                 if (w is WaitForEndOfFrame) ready = when == Resume.EndOfFrame && Time.s_FrameCount > co.m_Frame;
                 else if (w is WaitForFixedUpdate) ready = when == Resume.Fixed && s_FixedSteps > co.m_Frame;
                 else if (when != Resume.Update || Time.s_FrameCount <= co.m_Frame) ready = false;
-                else if (w is WaitForSeconds) ready = Time.s_Time >= co.m_Until;
                 else if (w is Coroutine) ready = ((Coroutine)w).m_Done;
                 else if (w is AsyncOperation) ready = ((AsyncOperation)w).isDone;
                 else ready = true;
@@ -355,10 +341,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour mb, string method)
         {
             s_Invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return s_Invokes.Exists(i => i.target == (object)mb && (method == null || i.method == method));
         }
         static void RunInvokes()
         {

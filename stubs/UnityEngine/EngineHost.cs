@@ -78,7 +78,6 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.DropCache();
             Debug.Reset();
-            Application.Reset();
             frameDeltaTime = 1f / 60f;
             quitRequested = false;
             openedURLs.Clear();

@@ -10,20 +10,14 @@ namespace UnityEngine
         class PendingLoad { public string name; public LoadSceneMode mode; public AsyncOperation op; }
 
         static readonly Dictionary<string, Action<string>> s_Builders = new Dictionary<string, Action<string>>();
-        static readonly List<string> s_SceneOrder = new List<string>();
         static readonly List<PendingLoad> s_PendingLoads = new List<PendingLoad>();
         internal static Scene s_ActiveScene;
 
         internal static void RegisterScene(string name, Action<string> builder)
         {
-            if (!s_Builders.ContainsKey(name)) s_SceneOrder.Add(name);
             s_Builders[name] = builder;
         }
 
-        internal static string SceneName(int buildIndex)
-        {
-            return buildIndex >= 0 && buildIndex < s_SceneOrder.Count ? s_SceneOrder[buildIndex] : null;
-        }
 
         static void ResetScenes()
         {
@@ -75,7 +69,7 @@ namespace UnityEngine
             if (mode == LoadSceneMode.Single)
                 foreach (GameObject go in s_Objects.ToArray())
                     if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_IsPrefab && !go.m_KeepOnLoad) DestroyNow(go);
-            Scene scene = new Scene(name, s_SceneOrder.IndexOf(name));
+            Scene scene = new Scene(name);
             if (mode == LoadSceneMode.Single) { s_ActiveScene = scene; Time.s_LevelLoadTime = Time.s_Time; }
             HashSet<GameObject> before = new HashSet<GameObject>(s_Objects);
             List<GameObject> fresh;

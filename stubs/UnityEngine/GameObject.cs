@@ -92,19 +92,12 @@ namespace UnityEngine
             results.Clear();
             foreach (Component c in m_Components) if (c is T) results.Add((T)(object)c);
         }
-        public Component[] GetComponents(Type type) { return m_Components.FindAll(c => type.IsInstanceOfType(c)).ToArray(); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
-        }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            Component[] all = GetComponentsInChildren(type, includeInactive);
-            return all.Length > 0 ? all[0] : null;
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -113,30 +106,15 @@ namespace UnityEngine
             GetComponentsInChildren(includeInactive, r);
             return r.ToArray();
         }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
             foreach (Component c in Engine.ComponentsInChildren(this, includeInactive)) if (c is T) results.Add((T)(object)c);
         }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return Engine.ComponentsInChildren(this, includeInactive).FindAll(c => type.IsInstanceOfType(c)).ToArray();
-        }
         public T GetComponentInParent<T>()
         {
             T[] all = GetComponentsInParent<T>(false);
             return all.Length > 0 ? all[0] : default(T);
-        }
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.m_GameObject.ActiveChain) continue;
-                Component c = t.m_GameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
         }
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
@@ -156,20 +134,6 @@ namespace UnityEngine
         {
             Engine.SendMessage(new List<GameObject> { this }, methodName, value, options);
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            List<GameObject> targets = new List<GameObject>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent) targets.Add(t.m_GameObject);
-            Engine.SendMessage(targets, methodName, value, options);
-        }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            List<GameObject> targets = new List<GameObject>();
-            foreach (Component c in Engine.ComponentsInChildren(this, false)) if (c is Transform) targets.Add(c.m_GameObject);
-            Engine.SendMessage(targets, methodName, parameter, options);
-        }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
         public static GameObject Find(string name) { return Engine.FindGameObject(name); }
         public static GameObject FindGameObjectWithTag(string tag)
