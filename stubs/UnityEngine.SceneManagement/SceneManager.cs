@@ -21,7 +21,7 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetActiveScene() { return Engine.s_ActiveScene; }
-        public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+        public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName); }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.LoadSceneAsync(sceneName); }
     }
 }

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     internal static partial class Engine
     {
-        class PendingLoad { public string name; public LoadSceneMode mode; public AsyncOperation op; }
+        class PendingLoad { public string name; public AsyncOperation op; }
 
         static readonly Dictionary<string, Action<string>> s_Builders = new Dictionary<string, Action<string>>();
         static readonly List<PendingLoad> s_PendingLoads = new List<PendingLoad>();
@@ -26,17 +26,17 @@ namespace UnityEngine
         }
 
         // During a frame the load happens at the frame's end; from the host it happens at once.
-        internal static void LoadScene(string name, LoadSceneMode mode)
+        internal static void LoadScene(string name)
         {
-            if (s_InFrame) s_PendingLoads.Add(new PendingLoad { name = name, mode = mode });
-            else DoLoad(name, mode);
+            if (s_InFrame) s_PendingLoads.Add(new PendingLoad { name = name });
+            else DoLoad(name);
         }
 
-        internal static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
+        internal static AsyncOperation LoadSceneAsync(string name)
         {
             if (name == null || !s_Builders.ContainsKey(name)) { NoScene(name); return null; }
             AsyncOperation op = new AsyncOperation();
-            s_PendingLoads.Add(new PendingLoad { name = name, mode = mode, op = op });
+            s_PendingLoads.Add(new PendingLoad { name = name, op = op });
             return op;
         }
 
@@ -52,7 +52,7 @@ namespace UnityEngine
                     if (!p.op.allowSceneActivation) continue;
                 }
                 s_PendingLoads.Remove(p);
-                DoLoad(p.name, p.mode);
+                DoLoad(p.name);
                 if (p.op != null) p.op.Complete();
             }
         }
@@ -62,15 +62,15 @@ namespace UnityEngine
             Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
         }
 
-        static void DoLoad(string name, LoadSceneMode mode)
+        static void DoLoad(string name)
         {
             Action<string> builder;
             if (name == null || !s_Builders.TryGetValue(name, out builder)) { NoScene(name); return; }
-            if (mode == LoadSceneMode.Single)
-                foreach (GameObject go in s_Objects.ToArray())
-                    if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_IsPrefab && !go.m_KeepOnLoad) DestroyNow(go);
+            foreach (GameObject go in s_Objects.ToArray())
+                if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_IsPrefab && !go.m_KeepOnLoad) DestroyNow(go);
             Scene scene = new Scene(name);
-            if (mode == LoadSceneMode.Single) { s_ActiveScene = scene; Time.s_LevelLoadTime = Time.s_Time; }
+            s_ActiveScene = scene;
+            Time.s_LevelLoadTime = Time.s_Time;
             HashSet<GameObject> before = new HashSet<GameObject>(s_Objects);
             List<GameObject> fresh;
             s_Suspend++;
@@ -89,7 +89,7 @@ namespace UnityEngine
                 Transform p = go.m_Transform.m_Parent;
                 if (!go.m_Destroyed && (p == null || !freshSet.Contains(p.m_GameObject))) RefreshTree(go);
             }
-            SceneManager.RaiseSceneLoaded(scene, mode);
+            SceneManager.RaiseSceneLoaded(scene, LoadSceneMode.Single);
         }
     }
 }
