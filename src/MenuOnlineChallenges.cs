@@ -364,10 +364,11 @@ public class MenuOnlineChallenges : Menu {
 	
 	/// <summary>
 	/// Scroll-page callback. It returns early when the same node is shown again, so a repeated page
-	/// event does not leave and re-join the lobby.
+	/// event does not leave and re-join the lobby. A page reported while no collection is selected
+	/// (a scroll left unfinished when the menu closed) is not a selection.
 	/// </summary>
 	public void OnEventSelected( int index, Transform selectedPage ) {
-	    if ( IsOpen && selectedPage != null ) {
+	    if ( IsOpen && selectedPage != null && selectedEventCollection != null ) {
             if ( selectedEventConfigurationNode == selectedPage.GetComponent<PanelEventNode>() ) {
                 return;
             }

@@ -7,15 +7,19 @@ using Xunit;
 
 public class J26_OnlineEventsTests : MatchTest
 {
-    const string Permanent = ", \"Reset\": \"Never\", \"ResetNext\": \"2099-01-01T00:00:00Z\"";
+    internal const string Permanent = ", \"Reset\": \"Never\", \"ResetNext\": \"2099-01-01T00:00:00Z\"";
 
     // The title's one collection and event, with extra JSON members (reset times, locks) of each.
-    static void SetEvents(string collection, string configuration)
+    internal static void SetEvents(string collection, string configuration)
     {
         PlayFabServerStandIn.titleData["EventCollections"] = "[{ \"Name\": \"Skate Park\", \"Info\": \"One on one in the park.\"" + collection
             + ", \"EventConfigurations\": [{ \"EventID\": \"event_park\", \"UniqueEventID\": \"event_park_1\", \"Fee\": 50, \"Prize\": 90, "
             + "\"Leaderboard\": \"Event_Park\", \"Prizes\": [500, 250, 100], \"Tees\": []" + configuration + " }] }]";
     }
+
+    // A second event after the first (its JSON follows the first's members).
+    internal const string SecondEvent = " }, { \"EventID\": \"event_park\", \"UniqueEventID\": \"event_park_2\", \"Fee\": 70, \"Prize\": 120, "
+        + "\"Leaderboard\": \"Event_Park2\", \"Prizes\": [700], \"Tees\": []";
 
     EventCollectionButton CollectionButton(MenuOnlineChallenges online)
     {
@@ -107,9 +111,7 @@ public class J26_OnlineEventsTests : MatchTest
     [Fact]
     public void J26_TwoEvents_NextThenPrevSelectsTheFirstAgain()
     {
-        // A second event after the first (its JSON follows the first's members).
-        SetEvents(Permanent, " }, { \"EventID\": \"event_park\", \"UniqueEventID\": \"event_park_2\", \"Fee\": 70, \"Prize\": 120, "
-            + "\"Leaderboard\": \"Event_Park2\", \"Prizes\": [700], \"Tees\": []");
+        SetEvents(Permanent, SecondEvent);
         PlayFabServerStandIn.AddPlayer("Rival").Statistics["Event_Park"] = 900;
         MenuOnlineChallenges online = OpenOnlineEvents();
         online.selectedEventConfigurationNode.OnNextEventClicked();

@@ -81,9 +81,15 @@ public class J30_ChallengeTests : MatchTest
     }
 
     // The rival challenges the player in the event (its fee 50): the request pops up where challenges may show.
-    MenuOnlineChallenges ReceiveChallenge()
+    MenuOnlineChallenges ReceiveChallenge(bool onSecondEvent = false)
     {
+        if (onSecondEvent) J26_OnlineEventsTests.SetEvents(J26_OnlineEventsTests.Permanent, J26_OnlineEventsTests.SecondEvent);
         MenuOnlineChallenges online = OpenWithFriend();
+        if (onSecondEvent)
+        {
+            online.selectedEventConfigurationNode.OnNextEventClicked();
+            RunUntil(() => online.selectedEventConfiguration.UniqueEventID == "event_park_2");
+        }
         Dictionary<string, object> data = new Dictionary<string, object> { { "UniqueEventID", "event_park_1" }, { "UniqueRoomID", "room42" },
             { "Fee", 50 }, { "SenderRank", 2 }, { "SenderCountry", "DE" } };
         PhotonStandIn.SendPrivateMessageFromRemote(rivalId, new object[] { "ChallengeRequest",
@@ -135,5 +141,21 @@ public class J30_ChallengeTests : MatchTest
         Assert.Equal(reason, Rejection());
         Assert.False(PhotonNetwork.inRoom);
         if (why == "coins") Assert.Equal("INSUFFICIENT COINS", RunUntilOpen<MenuShop>().labelHeaderSmall.text);
+    }
+
+    // The challenge's event is not the one shown: the scroller is still on its way back to it when the shop opens.
+    [Fact]
+    public void J30_TooFewCoinsWhileAnotherEventIsShown_TheEventsOpenAgainAfterTheShop()
+    {
+        PlayFabServerStandIn.SetCloudScriptAnswer("PrepareStartEvent", a => new Dictionary<string, object> { { "InsufficientFunds", true } });
+        MenuOnlineChallenges online = ReceiveChallenge(true);
+        RunUntilOpen<MenuChallengeRequest>().OnAcceptClicked();
+        RunUntilOpen<MenuShop>().OnBackClicked();
+        RunUntilOpen<MenuGameMode>().menuButtonGameModes[2].OnClicked();
+        RunUntilOpen<MenuOnlineChallenges>();
+        RunUntil(() => online.buttonNext.interactable && online.buttonLabelNext.text == "PLAY");
+        Assert.Equal(2, online.scrollViewEvents.content.childCount);
+        Assert.Same(online.scrollViewEvents.content, online.selectedEventConfigurationNode.transform.parent);
+        Assert.Empty(errors);
     }
 }
