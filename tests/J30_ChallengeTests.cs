@@ -81,15 +81,9 @@ public class J30_ChallengeTests : MatchTest
     }
 
     // The rival challenges the player in the event (its fee 50): the request pops up where challenges may show.
-    MenuOnlineChallenges ReceiveChallenge(bool onSecondEvent = false)
+    MenuOnlineChallenges ReceiveChallenge(MenuOnlineChallenges online = null)
     {
-        if (onSecondEvent) J26_OnlineEventsTests.SetEvents(J26_OnlineEventsTests.Permanent, J26_OnlineEventsTests.SecondEvent);
-        MenuOnlineChallenges online = OpenWithFriend();
-        if (onSecondEvent)
-        {
-            online.selectedEventConfigurationNode.OnNextEventClicked();
-            RunUntil(() => online.selectedEventConfiguration.UniqueEventID == "event_park_2");
-        }
+        online = online ?? OpenWithFriend();
         Dictionary<string, object> data = new Dictionary<string, object> { { "UniqueEventID", "event_park_1" }, { "UniqueRoomID", "room42" },
             { "Fee", 50 }, { "SenderRank", 2 }, { "SenderCountry", "DE" } };
         PhotonStandIn.SendPrivateMessageFromRemote(rivalId, new object[] { "ChallengeRequest",
@@ -148,7 +142,11 @@ public class J30_ChallengeTests : MatchTest
     public void J30_TooFewCoinsWhileAnotherEventIsShown_TheEventsOpenAgainAfterTheShop()
     {
         PlayFabServerStandIn.SetCloudScriptAnswer("PrepareStartEvent", a => new Dictionary<string, object> { { "InsufficientFunds", true } });
-        MenuOnlineChallenges online = ReceiveChallenge(true);
+        J26_OnlineEventsTests.SetEvents(J26_OnlineEventsTests.Permanent, J26_OnlineEventsTests.SecondEvent);
+        MenuOnlineChallenges online = OpenWithFriend();
+        online.selectedEventConfigurationNode.OnNextEventClicked();
+        RunUntil(() => online.selectedEventConfiguration.UniqueEventID == "event_park_2");
+        ReceiveChallenge(online);
         RunUntilOpen<MenuChallengeRequest>().OnAcceptClicked();
         RunUntilOpen<MenuShop>().OnBackClicked();
         RunUntilOpen<MenuGameMode>().menuButtonGameModes[2].OnClicked();
