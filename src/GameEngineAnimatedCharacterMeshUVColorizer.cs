@@ -36,6 +36,11 @@ public class GameEngineAnimatedCharacterMeshUVColorizer : MonoBehaviour
 			originalMesh.GetUVs(0, originalUvs);
 		}
 		
+		// The copy made by the last reset is released before it is replaced.
+		if (newMesh != null)
+		{
+			Destroy(newMesh);
+		}
 		newMesh = Instantiate(originalMesh) as Mesh;
 		meshRenderer.sharedMesh = newMesh;
 	}

@@ -192,9 +192,10 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter>
     {
         Debug.Log("### LoadLeaderboardScores : " + leaderboardID);
 
-        // The list is replaced on each call, so results from an earlier call that arrive late are
-        // merged into this new list.
-        leaderboardScores = new List<GameEngineLeaderboardScore>();
+        // The list is replaced on each call; results from an earlier call that arrive late are
+        // dropped, so they never mix into this new list.
+        List<GameEngineLeaderboardScore> scores = leaderboardScores = new List<GameEngineLeaderboardScore>();
+        Action<LeaderboardScoreData> onScoresLoaded = scoreData => { if (scores == leaderboardScores) OnLeaderboardScoresLoaded(scoreData); };
         _leaderboardID = leaderboardID;
         _amountTopScores = amountTopScores;
         _amountFriends = amountFriends;
@@ -212,7 +213,7 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter>
                 amountPlayerCentered,
                 GooglePlayGames.BasicApi.LeaderboardCollection.Public,
                 GooglePlayGames.BasicApi.LeaderboardTimeSpan.AllTime,
-                OnLeaderboardScoresLoaded);
+                onScoresLoaded);
         }
         
         if (amountTopScores > 0)
@@ -223,7 +224,7 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter>
                 amountTopScores,
                 GooglePlayGames.BasicApi.LeaderboardCollection.Public,
                 GooglePlayGames.BasicApi.LeaderboardTimeSpan.AllTime,
-                OnLeaderboardScoresLoaded);
+                onScoresLoaded);
         }
 
         // Friends scores
@@ -237,7 +238,7 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter>
                 amountFriends,
                 GooglePlayGames.BasicApi.LeaderboardCollection.Social,
                 GooglePlayGames.BasicApi.LeaderboardTimeSpan.AllTime,
-                OnLeaderboardScoresLoaded);
+                onScoresLoaded);
         }
 
     }

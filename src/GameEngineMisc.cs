@@ -169,16 +169,21 @@ public class GameEngineMisc : MonoBehaviour {
         }
         Debug.Log("TextureToString: image to big ( " + result.Length + "), allowed is " + maxLength + ", scale down...");
         num4++;
-        if (num4 == 1) {
-          // On the first shrink a copy is made so the scaling never alters the caller's texture.
+        if (num4 == 1 && texture2D == texture) {
+          // On the first shrink a copy is made so the scaling never alters the caller's texture
+          // (a format conversion already made one).
           texture2D = UnityEngine.Object.Instantiate(texture2D);
         }
         if (num4 == num) {
+          UnityEngine.Object.Destroy(texture2D);
           return null;
         }
       }
       if (num4 != 0) {
         Debug.Log("TextureToString: image was too big, scaled down by " + (float)(num - num4) / (float)num + ", final size: " + result.Length);
+      }
+      if (texture2D != texture) {
+        UnityEngine.Object.Destroy(texture2D);
       }
       return result;
     }

@@ -19,6 +19,9 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 	public int pacingFirstInterstitialAfterMinutes = 0;
 	public bool imageIsDownloadingPortrait = false;
 	public bool imageIsDownloadingLandscape = false;
+	// Downloads still running for each orientation; a flag is cleared only when its last one finishes.
+	int downloadsPortrait = 0;
+	int downloadsLandscape = 0;
 
 	private void Awake()
 	{
@@ -88,7 +91,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 
 			// The flag is cleared on success and on failure alike, so a failed fetch does not
 			// leave it set.
-			imageIsDownloadingLandscape = false;
+			imageIsDownloadingLandscape = --downloadsLandscape > 0;
 
 			if (feed.imageTextureLandscape != null)
 			{
@@ -102,7 +105,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 		}
 		else
 		{
-			imageIsDownloadingLandscape = false;
+			imageIsDownloadingLandscape = --downloadsLandscape > 0;
 
 			GameEngineAnalytics.Instance.DesignEvent("Newsfeed:Error:ImageFetchFailed:" + www.error);
 
@@ -121,7 +124,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 		{
 			feed.imageTexturePortrait = DownloadNewsfeedImage(www, feed.imageLocalFileNamePortrait, feed.imageLocalFilePathPortrait);
 			
-			imageIsDownloadingPortrait = false;
+			imageIsDownloadingPortrait = --downloadsPortrait > 0;
 
 			if (feed.imageTexturePortrait != null)
 			{
@@ -135,7 +138,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 		}
 		else
 		{
-			imageIsDownloadingPortrait = false;
+			imageIsDownloadingPortrait = --downloadsPortrait > 0;
 			
 			GameEngineAnalytics.Instance.DesignEvent("Newsfeed:Error:ImageFetchFailed:" + www.error);
 
@@ -175,7 +178,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 				}
 				
 				ArrayList feedList = newsFeedConfig.GetValueForPath("Feeds") as ArrayList;
-				foreach (GameEnginePropertyList feedProperties in feedList)
+				foreach (GameEnginePropertyList feedProperties in feedList ?? new ArrayList())
 				{
 					// Disabled feeds and feeds without a Link are dropped and never reach feeds.
 					if (feedProperties.getBool("Enabled", false) == false)
@@ -247,6 +250,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 							// The coroutine is started by name, so the string must match the
 							// method name exactly.
 							imageIsDownloadingLandscape = true;
+							downloadsLandscape++;
 							
 							// Needs to be downloaded
 							StartCoroutine("DownloadLandscapeNewsfeedImage", feed);
@@ -267,6 +271,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed>
 						else
 						{
 							imageIsDownloadingPortrait = true;
+							downloadsPortrait++;
 							
 							// Needs to be downloaded
 							StartCoroutine("DownloadPortraitNewsfeedImage", feed);

@@ -80,7 +80,7 @@ public class GameEnginePlayerAccountProfile
         {
             // Remote profiles can only report an ID that the player stored under the "FacebookID"
             // user data key.
-            if(userData != null && userData.ContainsKey("FacebookID") == true)
+            if(userData != null && userData.ContainsKey("FacebookID") == true && !string.IsNullOrEmpty(userData["FacebookID"]) && userData["FacebookID"] != "0")
             {
                 return userData["FacebookID"];
             }

@@ -23,9 +23,10 @@ public class GameEngineSerializablePatchableBool {
 
 	public void OnPatchDownloaded()
 	{
-		// Without a patch, _value stays false or its last value rather than defaultValue.
+		// Without a patch, _value is defaultValue.
 		if (GameEngineSingleton<GameEnginePatch>.Instance.plist == null)
 		{
+			_value = defaultValue;
 			return;
 		}
 		_value = defaultValue;

@@ -21,10 +21,10 @@ public class GameEngineSerializablePatchableInt {
 
 	public void OnPatchDownloaded()
     {		
-		// Without a patch, _value keeps its last value, which before any patch is the int default
-		// 0, not defaultValue.
+		// Without a patch, _value is defaultValue.
 		if (GameEngineSingleton<GameEnginePatch>.Instance.plist == null)
 		{
+			_value = defaultValue;
 			return;
 		}
 		_value = defaultValue;

@@ -138,7 +138,7 @@ public abstract class GameEngineSingleton<T> : MonoBehaviour where T : GameEngin
 	                    if(definedPrefabClassAttribute) {
 	                    	string prefabName = GetPrefabAttributeName(type);
 	                    	// Resources.Load returns null for a missing prefab, and Instantiate
-	                    	// then throws. The exception is swallowed, and the empty GameObject
+	                    	// then throws. The exception is logged, and the empty GameObject
 	                    	// fallback below takes over.
 	                    	try {
                                 if (prefabName != string.Empty) {
@@ -147,7 +147,8 @@ public abstract class GameEngineSingleton<T> : MonoBehaviour where T : GameEngin
 		                    		obj = (GameObject)Instantiate(Resources.Load(name, typeof(GameObject)),Vector3.zero,Quaternion.identity);
 		                    	}
 		                    }
-		                    catch(Exception){
+		                    catch(Exception e){
+		                    	Debug.LogWarning("GameEngineSingleton: can't load the prefab of "+type+", "+e.Message);
 		                    }
 	                    }
                         
@@ -304,7 +305,7 @@ public abstract class GameEngineSingletonPhoton<T> : Photon.MonoBehaviour where 
 	                    if(definedPrefabClassAttribute) {
 	                    	string prefabName = GetPrefabAttributeName(type);
 	                    	// A missing prefab makes Instantiate throw. The exception is
-	                    	// swallowed, and an empty object is created instead.
+	                    	// logged, and an empty object is created instead.
 	                    	try {
                                 if (prefabName != string.Empty) {
 		                    		obj = (GameObject)Instantiate(Resources.Load(prefabName, typeof(GameObject)),Vector3.zero,Quaternion.identity);
@@ -312,7 +313,8 @@ public abstract class GameEngineSingletonPhoton<T> : Photon.MonoBehaviour where 
 		                    		obj = (GameObject)Instantiate(Resources.Load(name, typeof(GameObject)),Vector3.zero,Quaternion.identity);
 		                    	}
 		                    }
-		                    catch(Exception){
+		                    catch(Exception e){
+		                    	Debug.LogWarning("GameEngineSingletonPhoton: can't load the prefab of "+type+", "+e.Message);
 		                    }
 	                    }
                         

@@ -259,6 +259,12 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 		{
 			Save(true);
 		}
+		else
+		{
+			// Time in the background is not played: count on from the total saved at the pause.
+			lastPlayedSeconds = plist.getInt("PlayTimeSeconds", lastPlayedSeconds);
+			startDate = DateTime.Now;
+		}
 	}
 
 	void OnApplicationQuit()
@@ -310,8 +316,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
                 fTmp.Flush();
                 fTmp.Close(); fTmp = null;
 
-                File.Delete(path);
-                File.Move(pathTmp, path);
+                File.Move(pathTmp, path, true);
                 result = true;
             }
             
