@@ -178,10 +178,11 @@ public class GameEngineMenu : MonoBehaviour
 
     // Set the anchors and sizes of the UI to be what they're supposed to be
     RectTransform rt  = GetComponent< RectTransform >();
-    // Zero offsets with anchors reaching (1,1) make the rect fill its parent.
+    // Zero offsets with anchors from (0,0) to (1,1) make the rect fill its parent.
     rt.offsetMin        = new Vector2(0, 0);
     rt.offsetMax        = new Vector2(0, 0);
     rt.anchoredPosition = new Vector2(0, 0);
+    rt.anchorMin        = new Vector2(0, 0);
     rt.anchorMax        = new Vector2(1, 1);
 
     // Throws during Awake if no object named "MenuManager" exists in the scene.

@@ -268,7 +268,8 @@ public class GameEngineMenuManager : MonoBehaviour
 
     void DelayedOpenMenu()
     {
-        CurrentMenu.IsOpen = true;
+        if (CurrentMenu != null)
+            CurrentMenu.IsOpen = true;
     }
 
     /// <summary>
@@ -278,7 +279,7 @@ public class GameEngineMenuManager : MonoBehaviour
     /// </summary>
     public void BackMenu()
     {
-        ShowMenu(CurrentMenu.previousMenu, false);
+        ShowMenu(CurrentMenu != null ? CurrentMenu.previousMenu : null, false);
     }
 
     #region Menu Stack Management

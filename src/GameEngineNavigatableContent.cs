@@ -145,7 +145,7 @@ public class GameEngineNavigatableContent : MonoBehaviour {
         SetNavigationDown(focusableNodes[i].transform, GetFocusable(focusableNodes[Mathf.Min(focusableNodes.Count - 1, i + columnCount)]));
         int num = i % columnCount;
         int num2 = (i + 1) % columnCount;
-        int num3 = (i - 1) % columnCount;
+        int num3 = (i - 1 + columnCount) % columnCount;
         // Right is set only when the next index stays in the same row, so the last column keeps
         // its existing link; left likewise only when not in the first column.
         if (num2 > num) {

@@ -62,10 +62,11 @@ public class GameEngineRewardPopupNodeCurrency : GameEngineRewardPopupNode
 
     public override void Show()
     {
-        base.Show();
-        // Without animation, the label jumps straight to the full amount.
+        // Without animation, the label jumps straight to the full amount. Set picks the
+        // currency's particle system before the reveal plays it.
         factor = 1.0f;
         Set();
+        base.Show();
     }
 
     public void Set()

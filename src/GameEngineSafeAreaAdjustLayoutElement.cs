@@ -64,14 +64,13 @@ public class GameEngineSafeAreaAdjustLayoutElement : GameEngineSafeAreaBase
             }
         }
 
-        // If both sides are Enlarge, this assignment replaces the left-side width instead of
-        // adding to it.
+        // If both sides are Enlarge, the right-side width adds to the left-side one.
         switch (insetRight)
         {
             case (InsetMode.Enlarge):
             {
                 var left = (GetScreenRectPosition(rectTransform).right - safeArea.right);
-                layoutElement.minWidth = (initialLayoutElementMinimumSize + left);
+                layoutElement.minWidth = ((insetLeft == InsetMode.Enlarge ? layoutElement.minWidth : initialLayoutElementMinimumSize) + left);
                 break;
             }
         }

@@ -52,13 +52,13 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 	};
 
 	/// <summary>
-	/// The getter always returns 0, so the value handed to ScrollRect below is 0 whatever was set.
+	/// The setter hands the value to ScrollRect and eases toward it.
 	/// </summary>
 	public float verticalNormalizedPosition 
 	{
 		get
 		{	
-			return 0.0f;
+			return scrollRect.verticalNormalizedPosition;
 		}
 		set 
 		{
@@ -69,7 +69,7 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 				return;
 			}
 
-			scrollRect.verticalNormalizedPosition = verticalNormalizedPosition;
+			scrollRect.verticalNormalizedPosition = value;
 
 			lerp = true;
 
@@ -327,12 +327,12 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 			}
 			else
 			{
-				if(contentRectTransform.anchoredPosition.x < -((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f))
+				if(contentRectTransform.rect.width >= rectTransformViewport.rect.width && contentRectTransform.anchoredPosition.x < -((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f))
 				{
 					reachedMin = true;
 					reachedMax = false;
 				}
-				if(contentRectTransform.anchoredPosition.x > ((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f))
+				if(contentRectTransform.rect.width >= rectTransformViewport.rect.width && contentRectTransform.anchoredPosition.x > ((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f))
 				{
 					reachedMax = true;
 					reachedMin = false;
@@ -484,7 +484,7 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 
 		if(scrollRect.vertical)
 		{
-			// Only the lower end is clamped; an entry near the other end may target past it.
+			// Both ends are clamped, so an entry near either end does not target past it.
 			lerpTarget.y = nodeRect.center.y - contentRectTransform.rect.height / 2.0f ;
 
 			if(contentRectTransform.rect.height < rectTransformViewport.rect.height)
@@ -495,14 +495,27 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 			{
 				lerpTarget.y = -((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f);
 			}
+			else if (lerpTarget.y > ((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f))
+			{
+				lerpTarget.y = ((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f);
+			}
 		}
 		else
 		{
 			lerpTarget.x = nodeRect.center.x - contentRectTransform.rect.width / 2.0f;
 
-			if(lerpTarget.x < -((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f))
+			// Content narrower than the viewport has no scroll range and stays centred.
+			if (contentRectTransform.rect.width < rectTransformViewport.rect.width)
+			{
+				lerpTarget.x = 0.0f;
+			}
+			else if(lerpTarget.x < -((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f))
 			{
 				lerpTarget.x = -((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f);
+			}
+			else if (lerpTarget.x > ((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f))
+			{
+				lerpTarget.x = ((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f);
 			}
 		}
 	}

@@ -170,12 +170,12 @@ public class GameEngineShopItem : GameEngineFocusableSelect {
     {
         if (ifActiveOnly)
         {
-            if (GameEngineInput.Instance.selectedGameObject != buttonAction)
+            if (GameEngineInput.Instance.selectedGameObject != buttonAction.gameObject)
             {
                 return null;
             }
 
-            if (GameEngineInput.Instance.selectedGameObject.activeSelf)
+            if (!GameEngineInput.Instance.selectedGameObject.activeSelf)
             {
                 return null;
             }

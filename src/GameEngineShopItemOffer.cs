@@ -153,7 +153,7 @@ public class GameEngineShopItemOffer : GameEngineShopItem
         else
         {
             System.TimeSpan time = System.TimeSpan.FromSeconds(availableInSeconds);
-            buttonGrantable.labelHint.text = "NEXT IN\n" + time.Hours.ToString("00")+":"+time.Minutes.ToString("00")+":"+time.Seconds.ToString("00");
+            buttonGrantable.labelHint.text = "NEXT IN\n" + ((int)time.TotalHours).ToString("00")+":"+time.Minutes.ToString("00")+":"+time.Seconds.ToString("00");
         }
     }
 

@@ -88,7 +88,7 @@ public class GameEngineShopItemPurchasable : GameEngineShopItem
         }
 
         EnableOwningButton();
-        if(!buttonOwn.gameObject.activeSelf)
+        if(buttonOwn == null || !buttonOwn.gameObject.activeSelf)
         {
             EnablePurchaseButton();
         }
@@ -149,7 +149,7 @@ public class GameEngineShopItemPurchasable : GameEngineShopItem
             buttonPurchase.price.gameObject.SetActive(true);
         }
 
-        if(buttonPurchase.price.gameObject.activeSelf)
+        if(buttonPurchase.price != null && buttonPurchase.price.gameObject.activeSelf)
         {
             string purchaseHint = storeItem.itemDefinition.consumablePurchaseCountTemplate;
 

@@ -250,7 +250,7 @@ public class GameEngineShopPanel : MonoBehaviour {
     
     /// <summary>
     /// In a grid, the default navigation would move one node at a time. This links up and down by a
-    /// row of 4 instead, and links the edge rows across categories.
+    /// row of gridColumns instead, and links the edge rows across categories.
     /// </summary>
     public void RebuildNavigation()
     {
@@ -273,15 +273,15 @@ public class GameEngineShopPanel : MonoBehaviour {
                 }
 
                 for (int i = 0; i < currentList.Count; i++) {
-                    // Up and down move by 4 and clamp to the list's ends. In a list of 6, down
-                    // from index 3 goes to 5, and up from 2 stays at 0.
-                    scrollView.SetNavigationUp (currentList [i].transform, currentList [Math.Max (0, i - 4)].GetFocusable ());
-                    scrollView.SetNavigationDown (currentList [i].transform, currentList [Math.Min (currentList.Count - 1, i + 4)].GetFocusable ());
-                    // C# keeps the sign of the dividend, so at i = 0 iRemainL is -1. The left link
-                    // is set there, and Math.Max makes it point to the node itself.
-                    int iRemain  = i % (4);
-                    int iRemainR = (i+1) % (4);
-                    int iRemainL = (i - 1) % (4);
+                    // Up and down move by gridColumns and clamp to the list's ends. With 4 columns in a
+                    // list of 6, down from index 3 goes to 5, and up from 2 stays at 0.
+                    scrollView.SetNavigationUp (currentList [i].transform, currentList [Math.Max (0, i - gridColumns)].GetFocusable ());
+                    scrollView.SetNavigationDown (currentList [i].transform, currentList [Math.Min (currentList.Count - 1, i + gridColumns)].GetFocusable ());
+                    // iRemainL wraps to the last column at i = 0, so the first column keeps its left
+                    // link.
+                    int iRemain  = i % (gridColumns);
+                    int iRemainR = (i+1) % (gridColumns);
+                    int iRemainL = (i - 1 + gridColumns) % (gridColumns);
 
                     //if there is a #ColumnsGrid+1 itens, we need to launch a new line
                     if (iRemainR > iRemain) {
@@ -297,19 +297,20 @@ public class GameEngineShopPanel : MonoBehaviour {
                 //if there is a previous category, we need to connect it
                 if (lastList != null) {
                     // The first row of this category links up to the same column in the previous
-                    // category's last row. If the previous list has 6 items, its last row starts
-                    // at 4. Column 0 maps to 4, and columns 1 to 3 clamp to 5.
-                    for (int i = 0; i < Math.Min(4,currentList.Count); i++) {
-                        scrollView.SetNavigationUp (currentList [i].transform, lastList [Math.Min ((lastList.Count - 1)/4*4 + i,lastList.Count-1)].GetFocusable ());
+                    // category's last row. With 4 columns and 6 items in the previous list, its
+                    // last row starts at 4. Column 0 maps to 4, and columns 1 to 3 clamp to 5.
+                    for (int i = 0; i < Math.Min(gridColumns,currentList.Count); i++) {
+                        scrollView.SetNavigationUp (currentList [i].transform, lastList [Math.Min ((lastList.Count - 1)/gridColumns*gridColumns + i,lastList.Count-1)].GetFocusable ());
                     }
                 }
                 //if there is a next category, we need to connect it
                 if (nextList != null) {
-                    // This category's last row starts at (Count-1)/4*4, which is 4 for 7 items.
+                    // This category's last row starts at (Count-1)/gridColumns*gridColumns, which is 4 for 7 items
+                    // in 4 columns.
                     // Its columns link down to the same column in the next category's first row,
                     // clamped to that list's length.
-                    for (int i = ((currentList.Count - 1)/4)*4; i < Math.Min(((currentList.Count - 1)/4)*4+4,currentList.Count); i++) {
-                        scrollView.SetNavigationDown (currentList [i].transform, nextList [Math.Min(i-(((currentList.Count - 1)/4)*4),nextList.Count - 1)].GetFocusable ());
+                    for (int i = ((currentList.Count - 1)/gridColumns)*gridColumns; i < Math.Min(((currentList.Count - 1)/gridColumns)*gridColumns+gridColumns,currentList.Count); i++) {
+                        scrollView.SetNavigationDown (currentList [i].transform, nextList [Math.Min(i-(((currentList.Count - 1)/gridColumns)*gridColumns),nextList.Count - 1)].GetFocusable ());
                     }                
                 }
 

@@ -228,6 +228,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 			}
 	
 			// Re-applies the selected page without animation and clamps it to the new page count.
+			selectedPage = Math.Min(selectedPage, pages - 1);
 			ScrollToIntern(selectedPage, true);
 
 			if(scrollIndicators!=null)
@@ -244,8 +245,9 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		int requiredPage=0;
 		int pageUntil=0;
 
-		// Both values are truncated to int, e.g. x 650 and itemSize 300 give item 2.
-		int currItemPos = (int) item.anchoredPosition.x / (int) itemSize;
+		// Both values are truncated to int, e.g. x 650 and itemSize 300 give item 2. Vertical pages
+		// count from the bottom, so an item's offset down from the top is counted from the end.
+		int currItemPos = horizontal ? (int) item.anchoredPosition.x / (int) itemSize : countItems - 1 - (int) -item.anchoredPosition.y / (int) itemSize;
 
 		// requiredPage is the lowest page that still shows the item and pageUntil is the highest.
 		// With 3 visible, item 5 is visible on pages 3 to 5.

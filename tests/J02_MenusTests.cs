@@ -117,4 +117,21 @@ public class J02_MenusTests : GameTest
         RunUntilOpen<MenuMain>();
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void J02_BackWithoutBackLink_BeforeADelayedOpen_LeavesNoMenuAndBackAgainDoesNothing()
+    {
+        StartGame();
+        MenuLoginZendator login = Manager.menuLoginZendator;
+        login.openDelayTime = 0.5f;
+        // A pushed menu has no back link: its back button closes it before the delayed open fires.
+        Manager.PushMenu(login);
+        login.OnBackClicked();
+        EngineHost.RunFor(1f);
+        Assert.Null(Manager.CurrentMenu);
+        Assert.False(login.IsOpen);
+        login.OnBackClicked();
+        Assert.Null(Manager.CurrentMenu);
+        Assert.Empty(errors);
+    }
 }

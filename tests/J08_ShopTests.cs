@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PlayFab;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -66,6 +67,30 @@ public class J08_ShopTests : GameTest
         EngineHost.RunFrames(10);
         Assert.DoesNotContain("PurchaseItem", PlayFabServerStandIn.calls);
         Assert.False(board.storeItem.itemDefinition.unlocked);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void J08_DragEndsNearTheLastItem_SnapStopsAtTheScrollLimit()
+    {
+        MenuShop shop = OpenCategory(StartGame(), 0);
+        EngineHost.RunFrames(10);
+        // Laid out as the engine's layout would: a 400 high view over three 250 high nodes (content 750, scroll
+        // range -175..175), the drag released at 170, where the view's centre is over the last node.
+        ScrollRect scrollRect = shop.showPanelItems.scrollRect;
+        scrollRect.viewport.sizeDelta = new Vector2(300f, 400f);
+        scrollRect.content.sizeDelta = new Vector2(300f, 750f);
+        int i = 0;
+        foreach (RectTransform node in scrollRect.content)
+        {
+            node.sizeDelta = new Vector2(300f, 250f);
+            node.anchoredPosition = new Vector2(0f, -125f - 250f * i++);
+        }
+        scrollRect.content.anchoredPosition = new Vector2(0f, 170f);
+
+        shop.showPanelItems.scrollView.OnEndDrag(new PointerEventData(EventSystem.current));
+        EngineHost.RunFrames(120);
+        Assert.InRange(scrollRect.content.anchoredPosition.y, 174f, 175f);
         Assert.Empty(errors);
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PlayFab;
 using PlayFab.ClientModels;
+using UnityEngine.Purchasing;
 using UnityEngine;
 using Xunit;
 
@@ -75,6 +76,21 @@ public class J13_RewardPopupTests : GameTest
         popup.OnActionClicked();
         RunUntilOpen<MenuMain>();
         Assert.DoesNotContain(PlayFabServerStandIn.cloudScriptCalls, c => c.FunctionName == "ConsumeReward");
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void J13_PurchasedCash_RevealPlaysTheCashParticles()
+    {
+        // A cash pack bought in the shop shows its node at once (no animation): the reveal plays the cash burst.
+        MenuMain main = StartGame();
+        main.menuHeader.OnAddCashClicked();
+        MenuShop shop = RunUntilOpen<MenuShop>();
+        BillingStandIn.SetPays(true);
+        ((GameEngineShopItemPurchasable)shop.shopPanelCurrency.items[0]).OnPurchaseClicked();
+        GameEngineRewardPopupNodeCurrency cash = RunUntilOpen<MenuRewardPopup>().listContent.GetComponentInChildren<GameEngineRewardPopupNodeCurrency>();
+        Assert.Equal("10 Cash", cash.label.text);
+        Assert.True(cash.transform.Find("particleSystemCash").GetComponent<ParticleSystem>().isPlaying);
         Assert.Empty(errors);
     }
 }

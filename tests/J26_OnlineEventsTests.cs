@@ -3,6 +3,7 @@ using System.Linq;
 using ExitGames.Client.Photon;
 using PlayFab;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class J26_OnlineEventsTests : MatchTest
@@ -141,5 +142,25 @@ public class J26_OnlineEventsTests : MatchTest
         RunUntil(() => online.buttonNext.interactable);
         Assert.Equal("Skate Park", online.selectedEventCollection.Name);
         Assert.Equal("event_park", online.selectedEventConfiguration.EventID);
+    }
+
+    [Fact]
+    public void J26_CollectionList_OpensAtItsTopWithoutAJumpToTheBottom()
+    {
+        SetEvents(Permanent, "");
+        MenuMain main = StartGame();
+        main.OnPlayClicked();
+        RunUntilOpen<MenuGameMode>().menuButtonGameModes[2].OnClicked();
+        MenuOnlineChallenges online = RunUntilOpen<MenuOnlineChallenges>();
+        // A list taller than its view, as the engine's layout sizes them: 1000 in a 400 high view.
+        ScrollRect scrollRect = online.panelEventCollections.scrollView.GetComponent<ScrollRect>();
+        scrollRect.viewport.sizeDelta = new Vector2(300f, 400f);
+        scrollRect.content.sizeDelta = new Vector2(300f, 1000f);
+
+        // Built on the next click: the list is put at its top at once, not first at its bottom.
+        online.OnNextClicked();
+        RunUntil(() => CollectionButton(online) != null);
+        Assert.True(scrollRect.verticalNormalizedPosition > 0.95f);
+        Assert.Empty(errors);
     }
 }
