@@ -341,10 +341,10 @@ public class GameProfile: GameEngineGameProfile<GameProfile>
                         }
                     }
                 }
+
+                sortedSkateboards = true;
             }
         }
-
-        sortedSkateboards = true;
     }
 
     public void SetLastPlayedEventCollection(EventCollection eventCollection)

@@ -192,9 +192,9 @@ public class HUD : MonoBehaviour
         // UnregisterCallbacks removes this handler and must run before the scene unloads, as
         // OnBackToMenu does.
         GameEngineSingleton<Items>.Instance.onItemUnlockedByReward += OnRewardItemUnlocked;
-        // selectedGameModeDefinition is read here without a null check, but the check a few lines
-        // below does test for null.
-        if (GameEngineSingleton<GameProfile>.Instance.selectedGameModeDefinition.gameMode != GameMode.Tutorial)
+        // No selected game mode plays as Training (as in Game.Awake), so it counts as a game played.
+        if (GameEngineSingleton<GameProfile>.Instance.selectedGameModeDefinition == null
+            || GameEngineSingleton<GameProfile>.Instance.selectedGameModeDefinition.gameMode != GameMode.Tutorial)
         {
             GameEngineSingleton<Items>.Instance.AccountForReward(RewardConditionType.GamesPlayed);
         }
@@ -296,6 +296,7 @@ public class HUD : MonoBehaviour
         if (!show && !allowConnectIssue)
             return;
 
+        bool startBlink = show && show != showingConnectIssues;
         if (show != showingConnectIssues)
         {
             playerInfoOpponent.connectIssue.gameObject.SetActive(show);
@@ -307,10 +308,9 @@ public class HUD : MonoBehaviour
             showingConnectIssues = show;
         }
 
-        if (show)
+        if (startBlink)
         {
-            // This is not guarded by the state change above, so every call with show=true adds
-            // another 1 s repeating blink. Several of them can toggle on the same second.
+            // Started only when the warning comes up, so repeated calls don't add more blinks.
             InvokeRepeating("BlinkConnectionIssue", 1f, 1f);
         }
     }
@@ -480,6 +480,8 @@ public class HUD : MonoBehaviour
             // otherwise. This mirrors the layout chosen in Awake.
             if (!GameEngineSingleton<NetworkManager>.Instance.localPlayer.photonPlayer.IsMasterClient)
             {
+                if (GameEngineSingleton<PlayerAccount>.Instance.userProfile == null)
+                    return;
                 menuPlayerProfilePopup.playerID = GameEngineSingleton<PlayerAccount>.Instance.userProfile.userPlayerAccountID;
             }
             else

@@ -223,9 +223,10 @@ public class JoypadData
         bool button1Push = gameEngineInput.GetButton("Pass", indexPlayer);
         bool button1PushStart = gameEngineInput.GetButtonDown("Pass", indexPlayer);
 
-        // A gamepad release ends a press only if the press began on the gamepad. A touch-started
-        // button3 sets pushStartWithJoypad false, so the gamepad cannot end it.
-        if (!button1Push && button1 > 0 && pushStartWithJoypad)
+        // Buttons 1 and 2 are pressed only on the gamepad, so its release ends them. A release
+        // ends button3 only if its press began on the gamepad: a touch-started button3 sets
+        // pushStartWithJoypad false, so the gamepad cannot end it.
+        if (!button1Push && button1 > 0)
         {
             button1 = Joypad.PUSH_END;
         }
@@ -239,7 +240,7 @@ public class JoypadData
         bool button2Push = gameEngineInput.GetButton("Shoot", indexPlayer);
         bool button2PushStart = gameEngineInput.GetButtonDown("Shoot", indexPlayer);
 
-        if (!button2Push && button2 > 0 && pushStartWithJoypad)
+        if (!button2Push && button2 > 0)
         {
             button2 = Joypad.PUSH_END;
         }
@@ -318,10 +319,16 @@ public class JoypadData
 
     private void HandleTouchInput(Vector2 touchPos, TouchPhase touchPhase, int fingerId)
     {
+        // A finger that only one stick holds stays that stick's when it slides into the other half
+        // (a touch that begins is a new finger).
+        bool held = fingerId != -1 && touchPhase != TouchPhase.Began;
+        bool leftOnlyFinger = held && fingerId == fingerIdLeft && fingerId != fingerIdRight;
+        bool rightOnlyFinger = held && fingerId == fingerIdRight && fingerId != fingerIdLeft;
+
         // The left stick takes touches in the left half of the screen, below 85% of its height. An
         // end or cancel from the tracked finger is also taken wherever it lands, so the stick
         // still releases after the finger slides out.
-        if (GameEngineMath.DoesLeftBottomRectContainPoint(new Rect(0f, 0f, Screen.width * 0.5f, Screen.height * 0.85f), touchPos) || ((touchPhase == TouchPhase.Ended || touchPhase == TouchPhase.Canceled) && fingerId != -1 && fingerId == fingerIdLeft))
+        if ((GameEngineMath.DoesLeftBottomRectContainPoint(new Rect(0f, 0f, Screen.width * 0.5f, Screen.height * 0.85f), touchPos) && !rightOnlyFinger) || ((touchPhase == TouchPhase.Ended || touchPhase == TouchPhase.Canceled) && fingerId != -1 && fingerId == fingerIdLeft))
         {
             RectTransform rk = joypadVisuals.joyBack.GetComponent<RectTransform>();
             float r = rk.rect.width * 0.5f * joypadVisuals.canvas.scaleFactor;
@@ -370,7 +377,7 @@ public class JoypadData
 
         // This uses the same zones, mirrored to the right half. It is not an else, so one touch at
         // the exact midline can feed both sticks.
-        if (GameEngineMath.DoesLeftBottomRectContainPoint(new Rect(Screen.width * 0.5f, 0f, Screen.width * 0.5f, Screen.height * 0.85f), touchPos) || ((touchPhase == TouchPhase.Ended || touchPhase == TouchPhase.Canceled) && fingerId != -1 && fingerId == fingerIdRight))
+        if ((GameEngineMath.DoesLeftBottomRectContainPoint(new Rect(Screen.width * 0.5f, 0f, Screen.width * 0.5f, Screen.height * 0.85f), touchPos) && !leftOnlyFinger) || ((touchPhase == TouchPhase.Ended || touchPhase == TouchPhase.Canceled) && fingerId != -1 && fingerId == fingerIdRight))
         {   
             RectTransform rk = joypadVisuals.joyBackR.GetComponent<RectTransform>();
             float r = rk.rect.width * 0.5f * joypadVisuals.canvas.scaleFactor;

@@ -347,9 +347,13 @@ public class GameEnginePlayerAccountNotification
 		if (isEgliable)
 			return true;
 
-		// Only an empty Platform or "Android" passes; any other value, including "iOS", makes the
-		// notification ineligible in this build.
+		// Only an empty Platform or this build's platform ("Android", or "iOS" in an iOS build)
+		// passes; any other value makes the notification ineligible.
+#if UNITY_IOS
+		if (string.IsNullOrEmpty(this.Platform) == false && Platform!="iOS")
+#else
 		if (string.IsNullOrEmpty(this.Platform) == false && Platform!="Android")
+#endif
 		{
 			return false;
 		}

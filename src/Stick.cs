@@ -545,8 +545,9 @@ public class Stick : MonoBehaviour
 		int rndClip = UnityEngine.Random.Range(0, clipsYell.Length);
 		audioImpactBody.PlayOneShot(clipsYell[rndClip]);
 
-		// Ints give 2 or 3 seconds.
+		// Ints give 2 or 3 seconds, counted from this yell.
 		timeBeforeAllowYell = UnityEngine.Random.Range(2, 4);
+		timerLastYell = 0f;
 	}
 
 	bool PlayerStateAllowsYell()
@@ -583,8 +584,8 @@ public class Stick : MonoBehaviour
 		{
 			float velocityY = skateboard.GetVelocityY();
 
-			if (skateboard.timerInAir > 0.2f && velocityY > 10
-			    || (skateboard.timerInAir > 0.75f && velocityY > -1.5f && velocityY < 0f)
+			if ((skateboard.timerInAir > 0.2f && velocityY > 10
+			    || (skateboard.timerInAir > 0.75f && velocityY > -1.5f && velocityY < 0f))
 				&& PlayerStateAllowsYell())
 			{
 				PlayYell();

@@ -44,15 +44,15 @@ public class TrickDefinition : ItemDefinition
     }
 
     /// <summary>
-    /// Store data can override boardRotateSpeed. The value is parsed with the current culture's
-    /// float format.
+    /// Store data can override boardRotateSpeed. The value is parsed with the invariant float
+    /// format (a period as decimal separator), whatever the device's locale.
     /// </summary>
     public override void OnCatalogItemReceived(PlayFab.ClientModels.CatalogItem catalogItem)
     {
         base.OnCatalogItemReceived(catalogItem);
         if (itemCustomStoreData != null && itemCustomStoreData.ContainsKey("boardRotateSpeed"))
         {
-            boardRotateSpeed = float.Parse((String)(itemCustomStoreData["boardRotateSpeed"]));
+            boardRotateSpeed = float.Parse((String)(itemCustomStoreData["boardRotateSpeed"]), System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 

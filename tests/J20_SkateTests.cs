@@ -153,4 +153,22 @@ public class J20_SkateTests : SkateTest
         Assert.True(apex[0] > 1f && apex[0] < apex[1] - 0.5f, apex[0] + " / " + apex[1]);
         Assert.Empty(errors);
     }
+
+    // A steering finger that slides past the midline stays the left stick's: the right stick doesn't follow it, and
+    // lifting it there lets go of the left stick without a release of the right stick's jump button.
+    [Fact]
+    public void J20_Touch_SteeringFingerSlidingIntoTheRightHalfStaysOnTheLeftStick()
+    {
+        Play();
+        Touch(0, 200, 150, TouchPhase.Began);
+        EngineHost.RunFrames(10);
+        Touch(0, Screen.width - 60, 250, TouchPhase.Moved);
+        Assert.Equal(Vector2.zero, game.joypad.joyR);
+        Assert.NotEqual(Vector2.zero, game.joypad.joyL);
+        Touch(0, Screen.width - 60, 250, TouchPhase.Ended);
+        Assert.Equal(Vector2.zero, game.joypad.joyL);
+        Assert.Equal(0, game.joypad.button3);
+        Assert.NotEqual(3, game.joypad.lastButtonPushed);
+        Assert.Empty(errors);
+    }
 }

@@ -1,3 +1,5 @@
+using System.Globalization;
+using PlayFab;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +68,25 @@ public class J21_TrickTests : SkateTest
         OllieTrick(1, 0);
         RunUntil(() => game.score.Value != 200, 60);
         Assert.Equal(300, game.score.Value);
+        Assert.Empty(errors);
+    }
+
+    // The store data's board rotate speed ("2.5") reads the same on a device whose locale writes "2,5".
+    [Fact]
+    public void J21_TrickStoreData_RotateSpeedReadsAlikeInEveryLocale()
+    {
+        PlayFabServerStandIn.catalog.Find(c => c.ItemId == "trick_kickflip").CustomData = "{\"boardRotateSpeed\":\"2.5\"}";
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            StartGame();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(2.5f, Profile.trickUpLeft.boardRotateSpeed);
         Assert.Empty(errors);
     }
 }

@@ -100,4 +100,22 @@ public class J23_MatchHudTests : SkateTest
         Assert.Equal("Rewards", hud.activeRewardBubble.rewardText.text);
         Assert.Empty(errors);
     }
+
+    // A level started while no game mode is selected plays as free ride (Game.Awake): the HUD comes up and the round runs.
+    [Fact]
+    public void J23_MatchHud_LevelStartedWithNoModeSelectedPlaysAsFreeRide()
+    {
+        StartGame();
+        Assert.Null(Profile.selectedGameModeDefinition);
+        LevelDefinition level = Profile.levelDefinitions.Find(l => l.isFreeRideLevel);
+        Manager.StartGame(Manager.CurrentMenu, level.sceneName);
+        RunUntil(() => SceneManager.GetActiveScene().name == level.sceneName && Global.global.game.skater != null);
+        game = Global.global.game;
+        Assert.False(game.isTutor);
+        Global.global.hud.menuPrepare.OnPlayClicked();
+        RunUntil(() => game.start == 1);
+        EngineHost.RunFrames(30);
+        Assert.Equal((int)game.time / 60 + ":" + ((int)game.time % 60).ToString("00"), Global.global.hud.playerInfoLocal.labelTime.text);
+        Assert.Empty(errors);
+    }
 }
