@@ -289,7 +289,7 @@ public class MenuHeader : MonoBehaviour {
     public void UpdateHeader() {
         UpdateUserData();
 
-        if (GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn()) {
+        if (!GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn()) {
             this.canvasHeaderPanelTop.interactable = false;
             this.canvasHeaderPanelTop.blocksRaycasts = false;
             this.canvasHeaderPanelTop.alpha = 0.3f;

@@ -1,5 +1,7 @@
 using PlayFab;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -45,6 +47,31 @@ public class J01_StartTests : GameTest
         RunUntil(() => game.start == 1);
         EngineHost.RunFor(10f);
         Assert.True(game.time < game.roundTime);
+        Assert.Empty(errors);
+    }
+
+    // The header's top panel is dimmed and locked only while no one is logged in (offline play); the logged-in guest gets
+    // it whole.
+    [Fact]
+    public void J01_Start_HeaderTopPanelEnabledOnlineDimmedOffline()
+    {
+        MenuHeader header = StartGame().menuHeader;
+        Assert.True(header.canvasHeaderPanelTop.interactable);
+        Assert.Equal(1f, header.canvasHeaderPanelTop.alpha);
+
+        Restart();
+        PlayFabServerStandIn.unreachable = true;
+        SceneManager.LoadScene(Scenes.MenuScene);
+        RunUntilOpen<Dialog>().OnLeftButtonClicked();
+        MenuMain main = RunUntilOpen<MenuMain>();
+        header = main.menuHeader;
+        // The free-coins tile adds 50 offline coins, and the header shows them.
+        main.OnPlayClicked();
+        ExecuteEvents.Execute(RunUntilOpen<MenuGameMode>().menuButtonGameModes[3].gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        RunUntil(() => header.labelCoins.text == "150");
+        Assert.False(Account.IsUserLoggedIn());
+        Assert.False(header.canvasHeaderPanelTop.interactable);
+        Assert.Equal(0.3f, header.canvasHeaderPanelTop.alpha);
         Assert.Empty(errors);
     }
 }
