@@ -159,12 +159,15 @@ public class MenuMatchResult : Menu {
 		revengeStarted = false;
 		requestedRevenge = false;
 		opponentRequestedRevenge = false;
+		opponentLeftResult = false;
+		opponentIsFriend = false;
 		finishedCoinAnimation = false;
 		checkingFunds = false;
 		finishingEvent = false;
 		cachedStartRevenge = false;
 		cachedBackMenu = null;
 		timeSinceCoinAnimation = 0;
+		coins = 0;
 
 		revengeValueable = false;
 
@@ -199,9 +202,10 @@ public class MenuMatchResult : Menu {
 		else
 		{
 			previewOther.buttonAddFriend.gameObject.SetActive(true);
-			// Adds a new listener every time the menu opens while the opponent is not a chat
-			// friend. opponentIsFriend keeps later clicks from sending a second request once one
-			// has succeeded.
+			// The listener of an earlier opening is replaced, so one click sends one request.
+			// opponentIsFriend keeps later clicks from sending a second request once one has
+			// succeeded.
+			previewOther.buttonAddFriend.onClick.RemoveAllListeners();
 			previewOther.buttonAddFriend.onClick.AddListener(() =>
 			{
 				if (!opponentIsFriend)
@@ -570,8 +574,9 @@ public class MenuMatchResult : Menu {
 	}
 	
 	/// <summary>
-	/// Runs a second count-up of the Prize while the backend doubles the win. Success and failure
-	/// both end the doubling state, so the screen cannot stay locked.
+	/// Runs a second count-up of the Prize while the backend doubles the win; a failure stops it at
+	/// the single prize. Success and failure both end the doubling state, so the screen cannot stay
+	/// locked.
 	/// </summary>
 	public void OnVideoWatched ()
 	{
@@ -614,6 +619,10 @@ public class MenuMatchResult : Menu {
 		},
 		(GameEnginePlayerAccountErrorExecuteCloudScript error) =>
 		{
+			// Nothing was doubled: the second count-up ends at once on the single prize.
+			potLeft = 0;
+			coins = 0;
+			deductPot = 0;
 			EndDoublingCoins ();
 		});
 	}
