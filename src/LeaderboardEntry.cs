@@ -47,12 +47,16 @@ public class LeaderboardEntry : MonoBehaviour
             }
             else
             {
-                // The callback can arrive after this row has been reused or destroyed, and it
-                // writes to whatever the row holds by then.
+                // The callback can arrive after this row has been reused or destroyed; the row
+                // takes the picture only while it still shows the same URL.
+                string url = avatarURL;
                 GameEnginePlayerAccount<PlayerAccount>.GetAvatarFromURL(avatarURL, delegate (Sprite result) {
                     if (result != null)
                     {
-                        SetAvatarSprite(result);
+                        if (url == avatarURL)
+                        {
+                            SetAvatarSprite(result);
+                        }
 
                         if (leaderboardEntry != null)
                         {

@@ -79,6 +79,8 @@ public class MenuFriends : Menu
           {
               int count = 0;
               HideSpinner();
+              // Entries from the answer to an earlier Rebuild that was still pending go too.
+              GameEngineMisc.DestroyChildGameObjects(scrollRect.content.transform, true, true, true);
 
               foreach (GameEnginePlayerAccountFriendsListEntry friendEntry in result.entries)
               {

@@ -197,9 +197,13 @@ public class MenuLeaderboard : Menu
         }
         
 		TimeSpan timeLeft = this.nextReset.Value.Subtract(DateTime.UtcNow);
+        if (timeLeft < TimeSpan.Zero)
+        {
+            timeLeft = TimeSpan.Zero;
+        }
 
         // Below one day the text is hh:mm:ss; for example 1 day 3 h 5 min 9 s left shows "Resets
-        // in 1 days and 03:05:09". A reset time already past gives negative parts.
+        // in 1 days and 03:05:09". A reset time already past shows 00:00:00.
         if (timeLeft.Days == 0 )
         {           
             this.labelResetTime.text = "Resets in " + timeLeft.Hours.ToString("D2") + ":" + timeLeft.Minutes.ToString("D2") + ":" + timeLeft.Seconds.ToString("D2") + "";

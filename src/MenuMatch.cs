@@ -190,6 +190,10 @@ public class MenuMatch : Menu
         if (!SanityCheck())
         {
             ShowMenu(menuMain, true);
+            if (challengeRequest != null)
+            {
+                challengeRequest.sendRequest = false;
+            }
         }
         else
         {
@@ -214,8 +218,8 @@ public class MenuMatch : Menu
 
             notificationsEnabled = true;
         }
-        // The challenge request is sent even when the sanity check has failed and the menu is
-        // returning to the main menu.
+        // The challenge request is sent only when the sanity check has passed; a failed check
+        // aborted it above.
         if (challengeRequest != null && challengeRequest.sendRequest)
         {
             challengeRequest.sendRequest = false;

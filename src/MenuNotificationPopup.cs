@@ -88,9 +88,7 @@ public class MenuNotificationPopup : Menu
         else
         {
             labelDescription.gameObject.SetActive(true);
-            // Bottom padding is restored from the saved top value, not the saved bottom, so a
-            // layout with unequal top and bottom padding shows the top amount here.
-            this.layoutContent.padding.bottom = this.layoutContentRectOffset.top;
+            this.layoutContent.padding.bottom = this.layoutContentRectOffset.bottom;
         }
         labelAction.text = notification.ActionLabel;
         image.gameObject.SetActive(false);
@@ -267,6 +265,7 @@ public class MenuNotificationPopup : Menu
     private void ShowOldPrice(string price, string currency)
     {
         panelActionDesc.gameObject.SetActive(true);
+        labelActionDesc.gameObject.SetActive(true);
         labelActionDesc.text = price;
         if (currency == "CN")
         {

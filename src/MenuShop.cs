@@ -362,12 +362,16 @@ public class MenuShop : Menu
 		private void LoadAsset()
 		{
 			MonoSingleton<Load>.instance.LoadAssets("adprefab", "Image");
-			// The handler is added on every Awake and is never removed, and every finished load
-			// replaces prefab.
-			Load.OnLoadFinlish += (ob) =>
+			// The handler is added on every Awake; it takes only the "Image" asset, and removes
+			// itself once it has it.
+			Action<UnityEngine.Object> onLoaded = null;
+			onLoaded = (ob) =>
 			{
 				Debug.Log("加载的物体名称：" + ob.name);
+				if (ob.name != "Image") return;
 				prefab = (GameObject)ob;
+				Load.OnLoadFinlish -= onLoaded;
 			};
+			Load.OnLoadFinlish += onLoaded;
 		}
 }

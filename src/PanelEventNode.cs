@@ -222,6 +222,7 @@ public class PanelEventNode : MonoBehaviour {
 
     if (eventConfiguration.Prizes != null && eventConfiguration.Prizes.Count > 0) {
       panelEventStats.gameObject.SetActive (true);
+      panelPrize.gameObject.SetActive (true);
 
       // If the player's rank has a prize it is shown; otherwise the first-place prize is shown as
       // a target, and only when it is above zero.

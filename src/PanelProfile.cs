@@ -31,6 +31,7 @@ public class PanelProfile : MonoBehaviour {
   public PlayerAccountProfile currentProfile;
   public void ShowProfileNotFound () {
     panelUserNotFound.gameObject.SetActive (true);
+    panelProfile.gameObject.SetActive (false);
     labelUserNotFound.text = "USER DIDN'T PLAY " + GameEngine.buildConfiguration.appName.ToUpper () + " YET.";
     panelLoading.gameObject.SetActive (false);
   }
