@@ -217,7 +217,7 @@ public class MenuShop : Menu
 	{
 		base.OnMenuOpened();
 		// prefab is set only after the asset load callback fires; if it has not fired yet, no ad
-		// button is made. Each open adds another button.
+		// button is made. Each open adds a button, and OnMenuClosed cleans it away with the panel.
 		if(prefab!=null)
 		{
 			var adgame = GameObject.Instantiate(prefab, adParent);
