@@ -22,12 +22,11 @@ public class GameEngineSerializablePatchableInt {
 	public void OnPatchDownloaded()
     {		
 		// Without a patch, _value is defaultValue.
+		_value = defaultValue;
 		if (GameEngineSingleton<GameEnginePatch>.Instance.plist == null)
 		{
-			_value = defaultValue;
 			return;
 		}
-		_value = defaultValue;
 
 		object value = GameEngineSingleton<GameEnginePatch>.Instance.plist.GetValueForPath(patchString);
 
