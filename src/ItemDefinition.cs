@@ -19,9 +19,9 @@ public class ItemDefinition : GameEngineItemDefinition
         // is 4 and allows one whose rank is 5.
         if (itemCustomStoreData != null && itemCustomStoreData.ContainsKey("Rank"))
         {
-            int val = int.Parse((String)itemCustomStoreData["Rank"]);
+            int rankRequired = int.Parse((String)itemCustomStoreData["Rank"]);
             int rank = GameEngineSingleton<PlayerAccount>.Instance.userProfile.rank;
-            if (rank < val)
+            if (rank < rankRequired)
             {
                 return false;
             }
@@ -42,9 +42,9 @@ public class ItemDefinition : GameEngineItemDefinition
 
         if (itemCustomStoreData != null && itemCustomStoreData.ContainsKey("Rank"))
         {
-            int val = int.Parse((String)itemCustomStoreData["Rank"]);
+            int rankRequired = int.Parse((String)itemCustomStoreData["Rank"]);
             int rank = GameEngineSingleton<PlayerAccount>.Instance.userProfile.rank;
-            if (rank < val)
+            if (rank < rankRequired)
             {
                 return false;
             }

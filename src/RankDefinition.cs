@@ -50,15 +50,15 @@ public class RankDefinition : ScriptableObject
 		int[] xp = GameEngineSingleton<PlayerAccount>.Instance.titleData.XP;
 		if (xp != null)
 		{
-			int num = 0;
+			int xpTotal = 0;
 			this.ranks = new List<Rank>();
 			Rank rank = null;
 			for (int i = 0; i < xp.Length; i++)
 			{
 				rank = new Rank();
-				rank.xpRequired = num;
+				rank.xpRequired = xpTotal;
 				rank.relativeXpRequiredForNextRank = xp[i];
-				num += xp[i];
+				xpTotal += xp[i];
 				this.ranks.Add(rank);
 			}
 			if (rank != null)
@@ -89,8 +89,8 @@ public class RankDefinition : ScriptableObject
 	public int xpRelativeToRank(int xp)
 	{
 		this.ValidateData();
-		int num = this.xpToRank(xp);
-		return xp - this.ranks[num].xpRequired;
+		int rank = this.xpToRank(xp);
+		return xp - this.ranks[rank].xpRequired;
 	}
 
 	public int xpRequiredForNextRank(int xp)
