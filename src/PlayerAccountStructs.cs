@@ -46,8 +46,8 @@ public class GameEnginePlayerAccountCurrencyLabelRepresentation : MonoBehaviour
 		if (imageCurrency != null)
 		{
 			// An unknown currency code hides the icon but still shows the amount.
-			GameEnginePlayerAccountCurrencyConfiguration condiguration = GameEngineSingleton<PlayerAccount>.Instance.GetCurrencyConfiguration(currencyCode);
-			if (condiguration == null)
+			GameEnginePlayerAccountCurrencyConfiguration configuration = GameEngineSingleton<PlayerAccount>.Instance.GetCurrencyConfiguration(currencyCode);
+			if (configuration == null)
 			{
 				imageCurrency.gameObject.SetActive(false);
 			}
@@ -57,18 +57,18 @@ public class GameEnginePlayerAccountCurrencyLabelRepresentation : MonoBehaviour
 				if (showStack)
 				{
 					// Falls back to the single sprite when no stack sprite is assigned.
-					if (condiguration.spriteStack)
+					if (configuration.spriteStack)
 					{
-						imageCurrency.sprite = condiguration.spriteStack;
+						imageCurrency.sprite = configuration.spriteStack;
 					}
 					else
 					{
-						imageCurrency.sprite = condiguration.sprite;
+						imageCurrency.sprite = configuration.sprite;
 					}
 				}
 				else
 				{
-					imageCurrency.sprite = condiguration.sprite;
+					imageCurrency.sprite = configuration.sprite;
 				}
 			}
 		}
@@ -88,12 +88,12 @@ public class GameEnginePlayerAccountCurrencyLabelRepresentation : MonoBehaviour
 	/// </summary>
 	public void SetVirtualCurrency(Dictionary<string, uint> bundledCurrencies)
 	{
-		foreach (GameEnginePlayerAccountCurrencyConfiguration condiguration in GameEngineSingleton<PlayerAccount>.Instance.currencyConfiguration)
+		foreach (GameEnginePlayerAccountCurrencyConfiguration configuration in GameEngineSingleton<PlayerAccount>.Instance.currencyConfiguration)
 		{
-			if (bundledCurrencies.ContainsKey(condiguration.shortName))
+			if (bundledCurrencies.ContainsKey(configuration.shortName))
 			{
 				// uint values above int.MaxValue do not fit this cast.
-				SetVirtualCurrency(condiguration.shortName, (int)bundledCurrencies[condiguration.shortName]);
+				SetVirtualCurrency(configuration.shortName, (int)bundledCurrencies[configuration.shortName]);
 			}
 		}
 	}
@@ -332,7 +332,7 @@ public class GameEnginePlayerAccountNotification
 	public string MessageCenterHeader;
 
 	//cached results of "Is eligible"
-	bool isEgliable = false;
+	bool isEligible = false;
 
 	//cached results of "ConfigureStore"
 	bool storeConfigured = false;
@@ -344,7 +344,7 @@ public class GameEnginePlayerAccountNotification
 	/// </summary>
 	public bool IsEligible()
 	{
-		if (isEgliable)
+		if (isEligible)
 			return true;
 
 		// Only an empty Platform or this build's platform ("Android", or "iOS" in an iOS build)
@@ -385,7 +385,7 @@ public class GameEnginePlayerAccountNotification
 				return false;
 		}
 
-		isEgliable = true;
+		isEligible = true;
 		return true;
 	}
 
