@@ -195,7 +195,7 @@ public class MenuMatchResult : Menu {
 			}
 		}
 
-		if (GameEngineSingleton<NetworkManager>.Instance.GetChatFriend(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.oponnentPlayerID) != null)
+		if (GameEngineSingleton<NetworkManager>.Instance.GetChatFriend(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.opponentPlayerID) != null)
 		{
 			previewOther.buttonAddFriend.gameObject.SetActive(false);
 		}
@@ -211,10 +211,10 @@ public class MenuMatchResult : Menu {
 				if (!opponentIsFriend)
 				{
 					previewOther.labelAddFriend.text = "ADDING...";
-					GameEngineSingleton<PlayerAccount>.Instance.AddFriend(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.oponnentPlayerID, () =>
+					GameEngineSingleton<PlayerAccount>.Instance.AddFriend(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.opponentPlayerID, () =>
 					{
 						previewOther.labelAddFriend.text = "NOW FRIENDS";
-						GameEngineSingleton<NetworkManager>.Instance.AddChatFriend(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.oponnentPlayerID);
+						GameEngineSingleton<NetworkManager>.Instance.AddChatFriend(GameEngineSingleton<GameProfile>.Instance.multiplayerResult.opponentPlayerID);
 						opponentIsFriend = true;
 					}, (PlayFabError error) =>
 					{
@@ -611,7 +611,7 @@ public class MenuMatchResult : Menu {
 		Dictionary<string, object> revengeFeeArguments = new Dictionary<string, object>();
 		revengeFeeArguments.Add("Pot", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Prize);
 		revengeFeeArguments.Add("Event", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.EventID);
-		revengeFeeArguments.Add("OpponentID", GameEngineSingleton<GameProfile>.Instance.multiplayerResult.oponnentPlayerID);
+		revengeFeeArguments.Add("OpponentID", GameEngineSingleton<GameProfile>.Instance.multiplayerResult.opponentPlayerID);
 
 		GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("DoubleWonCoins", revengeFeeArguments, (GameEnginePlayerAccountExecuteCloudScriptResult result, Dictionary<string, object> resultArguments) =>
 		{

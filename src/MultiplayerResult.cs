@@ -31,8 +31,8 @@ public class MultiplayerResult
 	public string country;
 	public Sprite profileImage;
 
-	public string oppponenName;
-	public string oponnentPlayerID;
+	public string opponentName;
+	public string opponentPlayerID;
 	public int opponentRank;
 	public string opponentCountry;
 	public string opponentAvatarURL;
@@ -82,8 +82,8 @@ public class MultiplayerResult
 
 		if (opponent != null)
 		{
-			oppponenName = opponent.name;
-			oponnentPlayerID = opponent.playFabId;
+			opponentName = opponent.name;
+			opponentPlayerID = opponent.playFabId;
 			opponentRank = opponent.rank;
 			opponentCountry = opponent.location;
 			opponentAvatarURL = opponent.avatarURL;

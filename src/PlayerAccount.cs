@@ -248,8 +248,8 @@ public class PlayerAccount : GameEnginePlayerAccount<PlayerAccount>
         functionParameters.Add("LastLeague", rankInfo.league.name);
         functionParameters.Add("League", rankInfoNew.league.name);
         functionParameters.Add("XPLoss", multiplayerResult.xpLoss);
-        functionParameters.Add("OpponentName", multiplayerResult.oppponenName);
-        functionParameters.Add("OpponentID", multiplayerResult.oponnentPlayerID);
+        functionParameters.Add("OpponentName", multiplayerResult.opponentName);
+        functionParameters.Add("OpponentID", multiplayerResult.opponentPlayerID);
         functionParameters.Add("OpponentCountry", multiplayerResult.opponentCountry);
         functionParameters.Add("OpponentAvatar", multiplayerResult.opponentAvatarURL);
         functionParameters.Add("EventReason", GameProfile.Instance.selectedEventReason.ToString());

@@ -76,7 +76,7 @@ public class PlayerMatchPreviewNode : MonoBehaviour {
 					text += " (retired)";
 				}
 			}
-			Set(multiplayerResult.oppponenName, multiplayerResult.opponentRank, multiplayerResult.opponentProfileImage, multiplayerResult.opponentCountry, text);
+			Set(multiplayerResult.opponentName, multiplayerResult.opponentRank, multiplayerResult.opponentProfileImage, multiplayerResult.opponentCountry, text);
 		} else {
 			string text = string.Empty;
 			if (doRefund) {
