@@ -1273,7 +1273,7 @@ public class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where T : GameE
         }
 
         Action<PlayFabError> failed = error => { if (onError != null) onError(FormatError(error)); };
-        GameEnginePlayerAccountGetCombinedLeadeboardResult combined = new GameEnginePlayerAccountGetCombinedLeadeboardResult();
+        GameEnginePlayerAccountGetCombinedLeaderboardResult combined = new GameEnginePlayerAccountGetCombinedLeaderboardResult();
         PlayFabClientAPI.GetLeaderboard(new GetLeaderboardRequest { StatisticName = statisticName, StartPosition = 0, MaxResultsCount = 100, ProfileConstraints = ProfileConstraints() }, leaderboard =>
         {
             combined.Leaderboard = leaderboard;

@@ -152,7 +152,7 @@ public class PlayerAccountRewards
 }
 
 
-public class GameEnginePlayerAccountGetCombinedLeadeboardResult
+public class GameEnginePlayerAccountGetCombinedLeaderboardResult
 {
 	public GetLeaderboardResult Leaderboard;
 	public GetLeaderboardAroundPlayerResult Player;
