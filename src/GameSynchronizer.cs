@@ -224,7 +224,7 @@ public class GameSynchronizer : PunBehaviour, INetworkManagerListener, IGameEngi
 	public void PlayerLeftGame(NetworkPlayer player, bool localDisconnected = false)
 	{
 		// Check if the player just left (else was already left and left this member checked to the next if)
-		Boolean playerLeftJust = !player.leftGame;
+		Boolean playerJustLeft = !player.leftGame;
 		player.leftGame = true;
 
 		TryCreateResult(localDisconnected);
@@ -263,7 +263,7 @@ public class GameSynchronizer : PunBehaviour, INetworkManagerListener, IGameEngi
 			}
 			
 			// Update cached message if opponent did not left voluntarily
-			if(playerLeftJust && !player.hasFinished && player.connectionState == GameEngineNetworkPlayer.ConnectionState.Disconnected)
+			if(playerJustLeft && !player.hasFinished && player.connectionState == GameEngineNetworkPlayer.ConnectionState.Disconnected)
 			{
 				NetworkManager.Instance.cachedRevengeMessage = "NoRevenge";
 			}

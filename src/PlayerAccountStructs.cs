@@ -424,10 +424,10 @@ public class GameEnginePlayerAccountNotification
 		// suppressed. This check runs before any item lookups.
 		if (string.IsNullOrEmpty(this.SkipItem) == false && string.IsNullOrEmpty(this.PurchaseStoreId) == false)
 		{
-			GameEngineStore plist = GameEngineSingleton<PlayerAccount>.Instance.GetStore(this.PurchaseStoreId);
-			if (plist != null)
+			GameEngineStore store = GameEngineSingleton<PlayerAccount>.Instance.GetStore(this.PurchaseStoreId);
+			if (store != null)
 			{
-				GameEngineStoreItem item = plist.GetStoreItem(this.SkipItem);
+				GameEngineStoreItem item = store.GetStoreItem(this.SkipItem);
 				if (item != null)
 				{
 					GameEngineItemDefinition itemDefinition = item.itemDefinition;
@@ -445,15 +445,15 @@ public class GameEnginePlayerAccountNotification
 		// resolved an ItemDefinition.
 		if (ItemDefinition == null && string.IsNullOrEmpty(this.PurchaseItem) == false)
 		{
-			GameEngineStore plist = GameEngineSingleton<PlayerAccount>.Instance.GetStore(this.PurchaseStoreId);
-			if (plist == null)
+			GameEngineStore store = GameEngineSingleton<PlayerAccount>.Instance.GetStore(this.PurchaseStoreId);
+			if (store == null)
 			{
 				if (DebugNotification)
 					Debug.Log(string.Empty + this.Id + "(" + this.Title + "): PurchaseStoreId '"+PurchaseStoreId+"' not (yet) available");
 				return false;
 			}
 
-			this.StoreItem = plist.GetStoreItem(this.PurchaseItem);
+			this.StoreItem = store.GetStoreItem(this.PurchaseItem);
 			if (this.StoreItem == null)
 			{
 				if (DebugNotification)
@@ -469,15 +469,15 @@ public class GameEnginePlayerAccountNotification
 
 		if (ItemDefinitionOriginal == null && string.IsNullOrEmpty(this.PurchaseOriginalItem) == false)
 		{
-			GameEngineStore plist = GameEngineSingleton<PlayerAccount>.Instance.GetStore(this.PurchaseOriginalStoreId);
-			if (plist == null)
+			GameEngineStore store = GameEngineSingleton<PlayerAccount>.Instance.GetStore(this.PurchaseOriginalStoreId);
+			if (store == null)
 			{
 				if (DebugNotification)
 					Debug.Log(string.Empty + this.Id + "(" + this.Title + "): PurchaseOriginalStoreId '" + PurchaseOriginalStoreId + "' not (yet) available");
 				return false;
 			}
 
-			this.StoreItemOriginal = plist.GetStoreItem(this.PurchaseOriginalItem);
+			this.StoreItemOriginal = store.GetStoreItem(this.PurchaseOriginalItem);
 			if (this.StoreItemOriginal == null)
 			{
 				if (DebugNotification)
