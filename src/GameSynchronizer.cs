@@ -981,7 +981,7 @@ public class GameSynchronizer : PunBehaviour, INetworkManagerListener, IGameEngi
 				
 				// Analytics
 				GameEngineAnalytics.Instance.DesignEvent("Match:End:BothFinished");
-				GameEngineAnalytics.Instance.DesignEvent(string.Format("Match:Done:Finished"));
+				GameEngineAnalytics.Instance.DesignEvent("Match:Done:Finished");
 			}
 			
 			return true;

@@ -168,11 +168,9 @@ public class PlayerAccount : GameEnginePlayerAccount<PlayerAccount>
 
             functionParameters.Add("BoardID", boardID);
 
-            Dictionary<string, object> arguments = functionParameters;
-
             ExecuteCloudScript(
                 functionName,
-                arguments,
+                functionParameters,
                 (resultGrantTestBoard, resultArgumentsGrantTestBoard) => {
                     if (_result != null) { _result(); }
                 },
@@ -256,11 +254,9 @@ public class PlayerAccount : GameEnginePlayerAccount<PlayerAccount>
         functionParameters.Add("UniqueEventID", eventConfiguration.UniqueEventID);
         functionParameters.Add("RefundableDisconnect", multiplayerResult.refundableDisconnect);
 
-        Dictionary<string, object> arguments = functionParameters;
-
         if (!String.IsNullOrEmpty(testBoard))
         {
-            arguments.Add("TestBoard", testBoard);
+            functionParameters.Add("TestBoard", testBoard);
         }
 
         ExecuteCloudScript(
@@ -270,7 +266,7 @@ public class PlayerAccount : GameEnginePlayerAccount<PlayerAccount>
 
                 ExecuteCloudScript(
                     "FinishedEventEvaluate",
-                    arguments,
+                    functionParameters,
                     (resultFinishedEventEvaluate, resultArgumentsEvaluate) => {
 
                         lastFinishedEvaluateResultArguments = resultArgumentsEvaluate;
