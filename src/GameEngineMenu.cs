@@ -400,16 +400,16 @@ public class GameEngineMenu : MonoBehaviour
     navigationJustEnabled = true;
   }
 
-  virtual public void OnMenuPop( GameEngineMenu popedMenu = null )
+  virtual public void OnMenuPop( GameEngineMenu poppedMenu = null )
   {
 
   }
 
-  virtual public void OnMenuPoped( GameEngineMenu popedMenu = null )
+  virtual public void OnMenuPopped( GameEngineMenu poppedMenu = null )
   {
     // Once a notification pop-up is removed from above this menu, the next queued notification is
     // offered.
-    if( NotificationIsMenu( popedMenu ) )
+    if( NotificationIsMenu( poppedMenu ) )
       NotificationShow();
   }
 

@@ -396,7 +396,7 @@ public class GameEngineMenuManager : MonoBehaviour
         if (pop != null)
         {
 
-            GameEngineMenu popingMenu = CurrentMenu;
+            GameEngineMenu poppedMenu = CurrentMenu;
             CurrentMenu = pop;
 
             if (CurrentMenu.GetComponent<CanvasGroup>() != null)
@@ -404,7 +404,7 @@ public class GameEngineMenuManager : MonoBehaviour
 
             CurrentMenu.EnableNavigation();
             if (!ignoreNotify)
-                CurrentMenu.OnMenuPoped(popingMenu);
+                CurrentMenu.OnMenuPopped(poppedMenu);
 
 
         }

@@ -151,7 +151,7 @@ public class MenuChallengeRequest : Menu
     /// If the request was aborted while a child menu such as the profile popup was on top, this
     /// menu pops itself once it is back on top.
     /// </summary>
-    public override void OnMenuPoped(GameEngineMenu menu)
+    public override void OnMenuPopped(GameEngineMenu menu)
     {
         if (IsOpen)
         {

@@ -508,7 +508,7 @@ public class MenuMatchResult : Menu {
 	/// <summary>
 	/// Blocked while the event is finishing or funds are being checked. Leaving to any menu other
 	/// than the match tells the opponent that the rematch is refused. If a notification is showing,
-	/// the target is remembered and opened from OnMenuPoped.
+	/// the target is remembered and opened from OnMenuPopped.
 	/// </summary>
 	void GoToMenu (Menu menu)
 	{
@@ -705,7 +705,7 @@ public class MenuMatchResult : Menu {
 
 	/// <summary>
 	/// If a funds check is still running, the start is deferred to PostFundableCheck. If a
-	/// notification is showing, it is deferred to OnMenuPoped.
+	/// notification is showing, it is deferred to OnMenuPopped.
 	/// </summary>
 	void TryStartRevenge ()
 	{
@@ -996,9 +996,9 @@ public class MenuMatchResult : Menu {
 	/// After a notification closes: leave if disconnected, otherwise run any deferred rematch or
 	/// navigation. If a rematch is still not affordable, the funds check is run again.
 	/// </summary>
-	public override void OnMenuPoped(GameEngineMenu menu)
+	public override void OnMenuPopped(GameEngineMenu menu)
 	{
-		base.OnMenuPoped(menu);
+		base.OnMenuPopped(menu);
 		if (NotificationIsMenu(menu) && !NotificationIsShown())
 		{
 			if (!GameEngineSingleton<NetworkManager>.Instance.IsConnected())

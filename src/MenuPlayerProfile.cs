@@ -110,9 +110,9 @@ public class MenuPlayerProfile : Menu
 		});
 	}
 
-    public override void OnMenuPoped(GameEngineMenu popedMenu = null)
+    public override void OnMenuPopped(GameEngineMenu poppedMenu = null)
     {
-        base.OnMenuPoped(popedMenu);
+        base.OnMenuPopped(poppedMenu);
 		UpdateProfile();
     }
 
