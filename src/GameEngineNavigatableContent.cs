@@ -17,9 +17,9 @@ public class GameEngineNavigatableContent : MonoBehaviour {
   /// own Selectable is used.
   /// </summary>
   public Selectable GetFocusable (Transform rect) {
-    GameEngineFocusableSelect component = rect.GetComponent<GameEngineFocusableSelect>();
-    if ((bool)component) {
-      return component.GetFocusable();
+    GameEngineFocusableSelect focusableSelect = rect.GetComponent<GameEngineFocusableSelect>();
+    if ((bool)focusableSelect) {
+      return focusableSelect.GetFocusable();
     }
     return rect.GetComponent<Selectable>();
   }
@@ -34,27 +34,27 @@ public class GameEngineNavigatableContent : MonoBehaviour {
     if (to < 0 || to >= focusableNodes.Count) {
       return;
     }
-    Transform selectable = focusableNodes[from];
-    Transform rect = focusableNodes[to];
-    SetNavigationDown(selectable, GetFocusable(rect));
+    Transform fromNode = focusableNodes[from];
+    Transform toNode = focusableNodes[to];
+    SetNavigationDown(fromNode, GetFocusable(toNode));
   }
   public virtual void SetNavigationDown (int from, Selectable selectable) {
     if (from < 0 || from >= focusableNodes.Count) {
       return;
     }
-    Transform selectable2 = focusableNodes[from];
-    SetNavigationDown(selectable2, selectable);
+    Transform fromNode = focusableNodes[from];
+    SetNavigationDown(fromNode, selectable);
   }
   public virtual void SetNavigationDown (Transform selectable, int to) {
-    GameEngineFocusable component = selectable.GetComponent<GameEngineFocusable>();
-    if (component == null) {
+    GameEngineFocusable focusable = selectable.GetComponent<GameEngineFocusable>();
+    if (focusable == null) {
       return;
     }
     if (to < 0 || to >= focusableNodes.Count) {
       return;
     }
-    Transform rect = focusableNodes[to];
-    SetNavigationDown(component.GetComponent<Transform>(), GetFocusable(rect));
+    Transform toNode = focusableNodes[to];
+    SetNavigationDown(focusable.GetComponent<Transform>(), GetFocusable(toNode));
   }
   public virtual void SetNavigationUp (int from, int to) {
     if (from < 0 || from >= focusableNodes.Count) {
@@ -63,27 +63,27 @@ public class GameEngineNavigatableContent : MonoBehaviour {
     if (to < 0 || to >= focusableNodes.Count) {
       return;
     }
-    Transform selectable = focusableNodes[from];
-    Transform rect = focusableNodes[to];
-    SetNavigationUp(selectable, GetFocusable(rect));
+    Transform fromNode = focusableNodes[from];
+    Transform toNode = focusableNodes[to];
+    SetNavigationUp(fromNode, GetFocusable(toNode));
   }
   public virtual void SetNavigationUp (int from, Selectable selectable) {
     if (from < 0 || from >= focusableNodes.Count) {
       return;
     }
-    Transform selectable2 = focusableNodes[from];
-    SetNavigationUp(selectable2, selectable);
+    Transform fromNode = focusableNodes[from];
+    SetNavigationUp(fromNode, selectable);
   }
   public virtual void SetNavigationUp (Selectable selectable, int to) {
-    GameEngineFocusable component = selectable.GetComponent<GameEngineFocusable>();
-    if (component == null) {
+    GameEngineFocusable focusable = selectable.GetComponent<GameEngineFocusable>();
+    if (focusable == null) {
       return;
     }
     if (to < 0 || to >= focusableNodes.Count) {
       return;
     }
-    Transform rect = focusableNodes[to];
-    SetNavigationUp(component.GetComponent<RectTransform>(), GetFocusable(rect));
+    Transform toNode = focusableNodes[to];
+    SetNavigationUp(focusable.GetComponent<RectTransform>(), GetFocusable(toNode));
   }
   /// <summary>
   /// Sets the link on every GameEngineFocusable below the node, including the node itself.
@@ -130,9 +130,9 @@ public class GameEngineNavigatableContent : MonoBehaviour {
   /// </summary>
   public virtual void RebuildNavigation () {
     RebuildFocusableNodesList();
-    GameEngineFlowLayoutGroup component = content.GetComponent<GameEngineFlowLayoutGroup>();
-    if (component != null) {
-      int columnCount = component.columnCount;
+    GameEngineFlowLayoutGroup flowLayout = content.GetComponent<GameEngineFlowLayoutGroup>();
+    if (flowLayout != null) {
+      int columnCount = flowLayout.columnCount;
       // A zero or negative column count would break the modulo below, so navigation is left
       // unchanged.
       if (columnCount <= 0) {
@@ -143,15 +143,15 @@ public class GameEngineNavigatableContent : MonoBehaviour {
         // last node; e.g. 5 nodes in 3 columns, node 2 down goes to node 4.
         SetNavigationUp(focusableNodes[i].transform, GetFocusable(focusableNodes[Mathf.Max(0, i - columnCount)]));
         SetNavigationDown(focusableNodes[i].transform, GetFocusable(focusableNodes[Mathf.Min(focusableNodes.Count - 1, i + columnCount)]));
-        int num = i % columnCount;
-        int num2 = (i + 1) % columnCount;
-        int num3 = (i - 1 + columnCount) % columnCount;
+        int column = i % columnCount;
+        int nextColumn = (i + 1) % columnCount;
+        int previousColumn = (i - 1 + columnCount) % columnCount;
         // Right is set only when the next index stays in the same row, so the last column keeps
         // its existing link; left likewise only when not in the first column.
-        if (num2 > num) {
+        if (nextColumn > column) {
           SetNavigationRight(focusableNodes[i].transform, GetFocusable(focusableNodes[Mathf.Min(focusableNodes.Count - 1, i + 1)]));
         }
-        if (num3 < num) {
+        if (previousColumn < column) {
           SetNavigationLeft(focusableNodes[i].transform, GetFocusable(focusableNodes[Mathf.Max(0, i - 1)]));
         }
       }
