@@ -100,9 +100,9 @@ public class GameEngineMenuManager : MonoBehaviour
         GC.Collect();
 
         // hide the title of the menu
-        if (((Menu)caller).menuHeader != null)
+        if (caller.menuHeader != null)
         {
-            ((Menu)caller).menuHeader.FadeOutPanel(0f);
+            caller.menuHeader.FadeOutPanel(0f);
         }
 
         StartCoroutine(LoadLevel(sceneName));

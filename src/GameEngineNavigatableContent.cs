@@ -18,7 +18,7 @@ public class GameEngineNavigatableContent : MonoBehaviour {
   /// </summary>
   public Selectable GetFocusable (Transform rect) {
     GameEngineFocusableSelect focusableSelect = rect.GetComponent<GameEngineFocusableSelect>();
-    if ((bool)focusableSelect) {
+    if (focusableSelect) {
       return focusableSelect.GetFocusable();
     }
     return rect.GetComponent<Selectable>();
@@ -119,9 +119,8 @@ public class GameEngineNavigatableContent : MonoBehaviour {
   public virtual void RebuildFocusableNodesList () {
     focusableNodes = new List<Transform>();
     foreach (Transform item in content) {
-      Transform transform = item;
-      if (transform.gameObject.activeSelf) {
-        focusableNodes.Add(transform);
+      if (item.gameObject.activeSelf) {
+        focusableNodes.Add(item);
       }
     }
   }

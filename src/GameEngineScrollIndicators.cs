@@ -29,7 +29,7 @@ public class GameEngineScrollIndicators : MonoBehaviour {
 
             for (; diff > 0; diff--)
             {
-                Transform child = (Transform)GameObject.Instantiate(original);
+                Transform child = GameObject.Instantiate(original);
                 child.SetParent(this.transform, false);
                 child.localScale = original.localScale;
             }

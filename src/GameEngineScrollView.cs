@@ -204,7 +204,7 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 	/// </summary>
 	public void EnsureVisible(GameObject child)
 	{
-		selectedRectTransform = (RectTransform)child.GetComponent<RectTransform>();
+		selectedRectTransform = child.GetComponent<RectTransform>();
 
 
 

@@ -140,7 +140,7 @@ public class GameEngineShopPanel : MonoBehaviour {
                     if (shopPanelCategory.categoryName == currentCategory) {
                         // A header is created only when the category changes.
                         if (panelCategory == null || panelCategory.category.categoryName != currentCategory) {
-                            panelCategory = (GameEngineShopCategoryPanel) ((GameObject) Instantiate (shopPanelCategory.prefabCategoryPanel.gameObject, scrollRect.content, false)).GetComponent<GameEngineShopCategoryPanel>();
+                            panelCategory = Instantiate (shopPanelCategory.prefabCategoryPanel.gameObject, scrollRect.content, false).GetComponent<GameEngineShopCategoryPanel>();
                             panelCategory.gameObject.SetActive (true);
 
                             // fill out the properties
@@ -163,8 +163,7 @@ public class GameEngineShopPanel : MonoBehaviour {
             }
 
             // item 
-            GameEngineShopItem newItem = null;
-            newItem = (GameEngineShopItem) ((GameObject) Instantiate (storeItem.itemDefinition.prefabNodeItem.gameObject, scrollRect.content, false)).GetComponent<GameEngineShopItem>();
+            GameEngineShopItem newItem = Instantiate (storeItem.itemDefinition.prefabNodeItem.gameObject, scrollRect.content, false).GetComponent<GameEngineShopItem>();
 
             // The node name is category_name, for example "Drinks_Ale".
             newItem.gameObject.name = "" + storeItem.itemDefinition.itemCategory + "_" + storeItem.itemDefinition.itemName;
