@@ -75,10 +75,10 @@ public class GameEngineMenuManager : MonoBehaviour
 
         if (canvasLoading != null)
         {
-            Transform fland= FindchildWithCondition.Instance.FindChiled(canvasLoading.transform, "Text");
-            if (fland != null)
+            Transform loadingText= FindchildWithCondition.Instance.FindChiled(canvasLoading.transform, "Text");
+            if (loadingText != null)
             {
-                fland.GetComponent<Text>().text = "加载中...";
+                loadingText.GetComponent<Text>().text = "加载中...";
             }
         }
     }

@@ -50,7 +50,7 @@ public class GameEngineMoreGamesMenu : Menu {
     DestroyImmediate(sourceEntry.gameObject);
   }
   public void OnScreenPropertiesChanged () {
-    RectTransform component = scrollRect.GetComponent<RectTransform>();
+    RectTransform scrollRectTransform = scrollRect.GetComponent<RectTransform>();
     // Landscape scrolls sideways in two rows of cells one third of the view wide; portrait scrolls
     // down in two columns of cells one third of the view high.
     if (Screen.width > Screen.height) {
@@ -58,7 +58,7 @@ public class GameEngineMoreGamesMenu : Menu {
       scrollRect.horizontal = true;
       gridLayoutGroup.constraint = GridLayoutGroup.Constraint.FixedRowCount;
       gridLayoutGroup.constraintCount = 2;
-      gridLayoutGroup.cellSize = new Vector2(component.rect.size.x / 3f, component.rect.size.y / 2f);
+      gridLayoutGroup.cellSize = new Vector2(scrollRectTransform.rect.size.x / 3f, scrollRectTransform.rect.size.y / 2f);
       gridLayoutGroup.spacing = new Vector2(0f, 0f);
       gridLayoutGroup.startAxis = GridLayoutGroup.Axis.Vertical;
     }
@@ -67,7 +67,7 @@ public class GameEngineMoreGamesMenu : Menu {
       scrollRect.horizontal = false;
       gridLayoutGroup.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
       gridLayoutGroup.constraintCount = 2;
-      gridLayoutGroup.cellSize = new Vector2(component.rect.size.x / 2f, component.rect.size.y / 3f);
+      gridLayoutGroup.cellSize = new Vector2(scrollRectTransform.rect.size.x / 2f, scrollRectTransform.rect.size.y / 3f);
       gridLayoutGroup.spacing = new Vector2(0f, 0f);
       gridLayoutGroup.startAxis = GridLayoutGroup.Axis.Horizontal;
     }

@@ -39,8 +39,8 @@ public class GameEngineSafeAreaInset : GameEngineSafeAreaBase {
 	public override void ApplySafeArea(Rect safeArea)
 	{
         // -Vector2.one marks "no change"; an edge left at that value is not written back.
-        var o_left = -Vector2.one;
-        var o_right = -Vector2.one;
+        var newOffsetMin = -Vector2.one;
+        var newOffsetMax = -Vector2.one;
 
 		if( debug )
 		{
@@ -73,10 +73,10 @@ public class GameEngineSafeAreaInset : GameEngineSafeAreaBase {
 				Debug.Log("inset left by " + offsetX);
 			}
 
-			o_left = rectTransform.offsetMin + new Vector2(offsetX, 0.0f);
+			newOffsetMin = rectTransform.offsetMin + new Vector2(offsetX, 0.0f);
             if (insetLeft == InsetMode.Move)
 			{
-				o_right = rectTransform.offsetMax + new Vector2(offsetX, 0.0f);
+				newOffsetMax = rectTransform.offsetMax + new Vector2(offsetX, 0.0f);
 			}
 			
 		}
@@ -105,19 +105,19 @@ public class GameEngineSafeAreaInset : GameEngineSafeAreaBase {
             // the right amount.
             if (insetRight == InsetMode.Move)
 			{
-				o_left = rectTransform.offsetMin + new Vector2(offsetX, 0.0f);
+				newOffsetMin = rectTransform.offsetMin + new Vector2(offsetX, 0.0f);
 			}
-            o_right = rectTransform.offsetMax + new Vector2(offsetX, 0.0f);
+            newOffsetMax = rectTransform.offsetMax + new Vector2(offsetX, 0.0f);
         }
 
         //update offset min max
-		if (o_left != -Vector2.one && o_left != rectTransform.offsetMin)
+		if (newOffsetMin != -Vector2.one && newOffsetMin != rectTransform.offsetMin)
 		{
-			rectTransform.offsetMin = o_left;
+			rectTransform.offsetMin = newOffsetMin;
 		}
-        if (o_right != -Vector2.one && o_right != rectTransform.offsetMax)
+        if (newOffsetMax != -Vector2.one && newOffsetMax != rectTransform.offsetMax)
         {
-            rectTransform.offsetMax = o_right;
+            rectTransform.offsetMax = newOffsetMax;
         }
 	}
 }

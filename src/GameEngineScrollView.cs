@@ -242,28 +242,28 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 		{
 			var offset = selectedPosition - above;
 			var newScrollRectPosition = currentScrollRectPosition + offset;
-			float nsrp_ = 0;
+			float newNormalizedPosition = 0;
 
 			// Content no larger than the viewport has no scroll range; 1 avoids dividing by zero.
 			if (contentDifference == 0)
 			{
-				nsrp_ = 1;
+				newNormalizedPosition = 1;
 			}
 			else
 			{
-				nsrp_ = newScrollRectPosition / contentDifference;
+				newNormalizedPosition = newScrollRectPosition / contentDifference;
 			}
 
 			if (scrollRect.vertical)
 			{
 				// Maps the normalised position n to diff/2 - n*diff, the same space as the setter
 				// above.
-				lerpTarget.y = (((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f) - (nsrp_ * 2.0f) * ((contentRectTransform.rect.height - rectTransformViewport.rect.height)/2.0f));
+				lerpTarget.y = (((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f) - (newNormalizedPosition * 2.0f) * ((contentRectTransform.rect.height - rectTransformViewport.rect.height)/2.0f));
 			}
 			else
 			{
 
-				lerpTarget.x = (((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f) - (nsrp_ * 2.0f) * ((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f));
+				lerpTarget.x = (((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f) - (newNormalizedPosition * 2.0f) * ((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f));
 			}
 
 			lerp = true;
@@ -273,25 +273,25 @@ public class GameEngineScrollView : GameEngineNavigatableContent, IBeginDragHand
 			var offset = selectedPosition - below;
 			var newScrollRectPosition = currentScrollRectPosition + offset;
 
-			float nsrp_ = 0;
+			float newNormalizedPosition = 0;
 
 			if (contentDifference == 0)
 			{
-				nsrp_ = 1;
+				newNormalizedPosition = 1;
 			}
 			else
 			{
-				nsrp_ = newScrollRectPosition / contentDifference;
+				newNormalizedPosition = newScrollRectPosition / contentDifference;
 			}
 
 			if (scrollRect.vertical)
 			{
-				lerpTarget.y = (((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f) - (nsrp_ * 2.0f) * ((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f));
+				lerpTarget.y = (((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f) - (newNormalizedPosition * 2.0f) * ((contentRectTransform.rect.height - rectTransformViewport.rect.height) / 2.0f));
 			}
 			else
 			{
 
-				lerpTarget.x = (((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f) - (nsrp_ * 2.0f) * ((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f));
+				lerpTarget.x = (((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f) - (newNormalizedPosition * 2.0f) * ((contentRectTransform.rect.width - rectTransformViewport.rect.width) / 2.0f));
 			}
 			lerp = true;
 		}

@@ -606,10 +606,10 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 	        float remainingDistance = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
 	        contentRectTransform.localPosition =
 	            Vector3.Lerp(contentRectTransform.localPosition, lerpTarget, 15f*Time.unscaledDeltaTime);
-	        float currenDistance = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
+	        float currentDistance = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
 	        // The animation ends within one unit of the target, or if the distance grew. It then
 	        // lands exactly on the anchor and reports the page it settled on.
-	        if (currenDistance < 1.0f || remainingDistance < currenDistance)
+	        if (currentDistance < 1.0f || remainingDistance < currentDistance)
 	        {
 	            contentRectTransform.localPosition = lerpTarget;
 	            lerp = false;
