@@ -69,8 +69,8 @@ public class GameEngineSafeAreaAdjustLayoutElement : GameEngineSafeAreaBase
         {
             case (InsetMode.Enlarge):
             {
-                var left = (GetScreenRectPosition(rectTransform).right - safeArea.right);
-                layoutElement.minWidth = ((insetLeft == InsetMode.Enlarge ? layoutElement.minWidth : initialLayoutElementMinimumSize) + left);
+                var right = (GetScreenRectPosition(rectTransform).right - safeArea.right);
+                layoutElement.minWidth = ((insetLeft == InsetMode.Enlarge ? layoutElement.minWidth : initialLayoutElementMinimumSize) + right);
                 break;
             }
         }

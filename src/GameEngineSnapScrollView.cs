@@ -443,10 +443,10 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		// example, starting on page 1 with 3 visible and 5 pages goes to page 4.
 		if(pageOnDragStart<pages-1)
 		{
-			int prevPage = Mathf.Min(pages-1, pageOnDragStart + itemsVisibleAtOnce);
+			int nextPage = Mathf.Min(pages-1, pageOnDragStart + itemsVisibleAtOnce);
 			lerp = true;
-			lerpTarget = pagesAnchorPosition[prevPage];
-			PageChanged(prevPage);
+			lerpTarget = pagesAnchorPosition[nextPage];
+			PageChanged(nextPage);
 		}
 	}
 
