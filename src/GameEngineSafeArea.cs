@@ -11,10 +11,10 @@ public class GameEngineSafeArea {
 		var w = Screen.safeArea.width;
 		var h = Screen.safeArea.height;
 
-		x = GameEngineMath.ScaleValueWithSource( x, 0, Screen.width * 1.0f, 0, 1136 );
-		w = GameEngineMath.ScaleValueWithSource( w, 0, Screen.width * 1.0f, 0, 1136 );
-		y = GameEngineMath.ScaleValueWithSource( y, 0, Screen.height * 1.0f, 0, 640 );
-		h = GameEngineMath.ScaleValueWithSource( h, 0, Screen.height * 1.0f, 0, 640 );
+		x = GameEngineMath.ScaleValueWithSource( x, 0, Screen.width, 0, 1136 );
+		w = GameEngineMath.ScaleValueWithSource( w, 0, Screen.width, 0, 1136 );
+		y = GameEngineMath.ScaleValueWithSource( y, 0, Screen.height, 0, 640 );
+		h = GameEngineMath.ScaleValueWithSource( h, 0, Screen.height, 0, 640 );
 
 		return new Rect( x, y, w, h );
 	}
