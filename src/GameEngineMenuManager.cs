@@ -75,10 +75,10 @@ public class GameEngineMenuManager : MonoBehaviour
 
         if (canvasLoading != null)
         {
-            Transform fland= FindchildWithCondition.Instance.FindChiled(canvasLoading.transform, "Text");
-            if (fland != null)
+            Transform loadingText= FindchildWithCondition.Instance.FindChiled(canvasLoading.transform, "Text");
+            if (loadingText != null)
             {
-                fland.GetComponent<Text>().text = "加载中...";
+                loadingText.GetComponent<Text>().text = "加载中...";
             }
         }
     }
@@ -100,9 +100,9 @@ public class GameEngineMenuManager : MonoBehaviour
         GC.Collect();
 
         // hide the title of the menu
-        if (((Menu)caller).menuHeader != null)
+        if (caller.menuHeader != null)
         {
-            ((Menu)caller).menuHeader.FadeOutPanel(0f);
+            caller.menuHeader.FadeOutPanel(0f);
         }
 
         StartCoroutine(LoadLevel(sceneName));
@@ -396,7 +396,7 @@ public class GameEngineMenuManager : MonoBehaviour
         if (pop != null)
         {
 
-            GameEngineMenu popingMenu = CurrentMenu;
+            GameEngineMenu poppedMenu = CurrentMenu;
             CurrentMenu = pop;
 
             if (CurrentMenu.GetComponent<CanvasGroup>() != null)
@@ -404,7 +404,7 @@ public class GameEngineMenuManager : MonoBehaviour
 
             CurrentMenu.EnableNavigation();
             if (!ignoreNotify)
-                CurrentMenu.OnMenuPoped(popingMenu);
+                CurrentMenu.OnMenuPopped(poppedMenu);
 
 
         }

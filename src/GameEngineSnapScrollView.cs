@@ -443,10 +443,10 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 		// example, starting on page 1 with 3 visible and 5 pages goes to page 4.
 		if(pageOnDragStart<pages-1)
 		{
-			int prevPage = Mathf.Min(pages-1, pageOnDragStart + itemsVisibleAtOnce);
+			int nextPage = Mathf.Min(pages-1, pageOnDragStart + itemsVisibleAtOnce);
 			lerp = true;
-			lerpTarget = pagesAnchorPosition[prevPage];
-			PageChanged(prevPage);
+			lerpTarget = pagesAnchorPosition[nextPage];
+			PageChanged(nextPage);
 		}
 	}
 
@@ -606,10 +606,10 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IEndDr
 	        float remainingDistance = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
 	        contentRectTransform.localPosition =
 	            Vector3.Lerp(contentRectTransform.localPosition, lerpTarget, 15f*Time.unscaledDeltaTime);
-	        float currenDistance = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
+	        float currentDistance = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
 	        // The animation ends within one unit of the target, or if the distance grew. It then
 	        // lands exactly on the anchor and reports the page it settled on.
-	        if (currenDistance < 1.0f || remainingDistance < currenDistance)
+	        if (currentDistance < 1.0f || remainingDistance < currentDistance)
 	        {
 	            contentRectTransform.localPosition = lerpTarget;
 	            lerp = false;
