@@ -583,7 +583,7 @@ public class GameEngineItemDefinition : ScriptableObject
 	/// Counts as fully owned while a non-stackable item still has time or uses left, which stops
 	/// repeat purchases of consumables that are not used up.
 	/// </summary>
-	public virtual bool IsMaxiumumOwned(GameEngineStoreItemPrices prices = null)
+	public virtual bool IsMaximumOwned(GameEngineStoreItemPrices prices = null)
 	{
 		if(itemType == ItemType.AlwaysUnlocked)
 		{
@@ -646,7 +646,7 @@ public class GameEngineItemDefinition : ScriptableObject
 		if (this.itemPurchasable == ItemAvailable.DoesntOwnInstanceAndHasVirtualCurrency && this.instances.Count > 0) 
 			return false;
 
-		if (this.IsMaxiumumOwned (prices))
+		if (this.IsMaximumOwned (prices))
 			return false;
 
 		return GameEngineSingleton<PlayerAccount>.Instance.IsItemFundable(this, prices);
@@ -686,7 +686,7 @@ public class GameEngineItemDefinition : ScriptableObject
 			return false;
 		
 		// for consumable items we don't stop purchasing if already owned
-		if (this.IsMaxiumumOwned(prices))
+		if (this.IsMaximumOwned(prices))
 			return false;
 		
 		if (prices.purchaseWithVirtualCurrency)

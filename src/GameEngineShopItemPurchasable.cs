@@ -114,7 +114,7 @@ public class GameEngineShopItemPurchasable : GameEngineShopItem
 
     public void EnableOwningButton()
     {
-        if(!storeItem.CanPurchaseItem() && storeItem.IsMaxiumumOwned() && buttonOwn != null)
+        if(!storeItem.CanPurchaseItem() && storeItem.IsMaximumOwned() && buttonOwn != null)
         {
             buttonOwn.gameObject.SetActive(true);
             buttonOwn.labelHint.text = "YOURS";
@@ -304,7 +304,7 @@ public class GameEngineShopItemPurchasable : GameEngineShopItem
             return;
         }
 
-        if(storeItem.IsMaxiumumOwned())
+        if(storeItem.IsMaximumOwned())
         {
             return;
         }

@@ -24,9 +24,9 @@ public class GameEngineStoreItem
         return itemDefinition.CanPurchaseItem(prices);
     }
 
-    public bool IsMaxiumumOwned()
+    public bool IsMaximumOwned()
     {
-        return itemDefinition.IsMaxiumumOwned(prices);
+        return itemDefinition.IsMaximumOwned(prices);
     }
 
     public bool IsFundable()
