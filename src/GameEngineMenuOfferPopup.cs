@@ -214,7 +214,7 @@ public class GameEngineMenuOfferPopup : Menu {
 		GameEngineSingleton<GameEngineAudio>.Instance.Click(false);
 
 		// An ineligible offer closes the popup without starting any request.
-		if (!offerItem.IsEgliable()) {
+		if (!offerItem.IsEligible()) {
 			menuManager.PopMenu(true);
 			return;
 		}

@@ -43,7 +43,7 @@ public class GameEngineOfferItem : GameEngineItemDefinition
     /// An offer counts while it is held and not expired; with actionRequired it must also lead somewhere (an in-app
     /// item to buy or a link).
     /// </summary>
-    public bool IsEgliable(bool actionRequired = false)
+    public bool IsEligible(bool actionRequired = false)
     {
         if (instancesCount == 0 || DisabledByFilterRules())
             return false;

@@ -1059,7 +1059,7 @@ public class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where T : GameE
 
     List<GameEngineOfferItem> GetEligibleOffers()
     {
-        return GameEngineSingleton<Items>.Instance.GetAvailableOfferItems().Where(o => o != null && o.IsEgliable()).ToList();
+        return GameEngineSingleton<Items>.Instance.GetAvailableOfferItems().Where(o => o != null && o.IsEligible()).ToList();
     }
 
     public int GetCountOffers()

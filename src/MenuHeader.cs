@@ -129,9 +129,9 @@ public class MenuHeader : MonoBehaviour {
     }
 
     public void OnOfferClicked() {
-        // Clicks do nothing unless an offer exists and IsEgliable(true) accepts it.
+        // Clicks do nothing unless an offer exists and IsEligible(true) accepts it.
         if (GameEngineSingleton<PlayerAccount>.Instance.activeOffer == null) { return; }
-        if (!GameEngineSingleton<PlayerAccount>.Instance.activeOffer.IsEgliable(true)) { return; }
+        if (!GameEngineSingleton<PlayerAccount>.Instance.activeOffer.IsEligible(true)) { return; }
 
         GameEngineSingleton<GameEngineAudio>.Instance.Click();
         GameEngineMenuManager.menuManager.PushMenu(GameEngineMenuManager.menuManager.menuOfferPopup);
