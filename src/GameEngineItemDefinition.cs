@@ -617,7 +617,7 @@ public class GameEngineItemDefinition : ScriptableObject
 	/// When virtualCurrencies is given, the price currency must appear in that list. The funding
 	/// check comes last, after the ownership rules.
 	/// </summary>
-	public virtual bool CanPurchasableWithVirtualCurrency(GameEngineStoreItemPrices prices = null, List<string> virtualCurrencies = null)
+	public virtual bool CanPurchaseWithVirtualCurrency(GameEngineStoreItemPrices prices = null, List<string> virtualCurrencies = null)
 	{
 		if(itemType == ItemType.AlwaysUnlocked)
 			return false;
@@ -691,7 +691,7 @@ public class GameEngineItemDefinition : ScriptableObject
 		
 		if (prices.purchaseWithVirtualCurrency)
 		{
-			if (!this.CanPurchasableWithVirtualCurrency(prices))
+			if (!this.CanPurchaseWithVirtualCurrency(prices))
 				return false;
 			
 			return GameEngineSingleton<PlayerAccount>.Instance.IsItemFundable(this, prices);

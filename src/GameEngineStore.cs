@@ -40,7 +40,7 @@ public class GameEngineStore
                     continue;
             }
 
-            if (item.CanPurchasableWithVirtualCurrency(virtualCurrencies))
+            if (item.CanPurchaseWithVirtualCurrency(virtualCurrencies))
             {
                 return true;
             }

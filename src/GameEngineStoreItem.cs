@@ -44,8 +44,8 @@ public class GameEngineStoreItem
         return itemDefinition.IsPurchasableWithVirtualCurrency(prices);
     }
 
-    public bool CanPurchasableWithVirtualCurrency(List<string> virtualCurrencies = null)
+    public bool CanPurchaseWithVirtualCurrency(List<string> virtualCurrencies = null)
     {
-        return itemDefinition.CanPurchasableWithVirtualCurrency(prices, virtualCurrencies);
+        return itemDefinition.CanPurchaseWithVirtualCurrency(prices, virtualCurrencies);
     }
 }

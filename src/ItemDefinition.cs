@@ -33,9 +33,9 @@ public class ItemDefinition : GameEngineItemDefinition
     /// <summary>
     /// Uses the same rank gate as CanPurchaseItem, applied to virtual currency purchases.
     /// </summary>
-    public override bool CanPurchasableWithVirtualCurrency(GameEngineStoreItemPrices prices = null, List<string> virtualCurrencies = null)
+    public override bool CanPurchaseWithVirtualCurrency(GameEngineStoreItemPrices prices = null, List<string> virtualCurrencies = null)
     {
-        if (!base.CanPurchasableWithVirtualCurrency(prices, virtualCurrencies))
+        if (!base.CanPurchaseWithVirtualCurrency(prices, virtualCurrencies))
         {
             return false;
         }
