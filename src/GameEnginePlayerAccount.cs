@@ -1319,7 +1319,7 @@ public class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where T : GameE
         return statisticName != null && leaderboards.TryGetValue(statisticName, out results) ? results : null;
     }
 
-    public void ClearAndUpdateLederboard(string statisticName)
+    public void ClearAndUpdateLeaderboard(string statisticName)
     {
         leaderboards.Remove(statisticName);
         GetLeaderboardEntries(statisticName, false, null, null);

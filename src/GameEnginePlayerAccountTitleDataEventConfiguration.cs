@@ -46,7 +46,7 @@ public class GameEnginePlayerAccountTitleDataEventConfiguration
 
     public void FetchLeaderboard()
     {
-        GameEngineSingleton<PlayerAccount>.Instance.ClearAndUpdateLederboard(Leaderboard);
+        GameEngineSingleton<PlayerAccount>.Instance.ClearAndUpdateLeaderboard(Leaderboard);
     }
 
     /// <summary>
