@@ -37,31 +37,30 @@ public class GameEngineMisc : MonoBehaviour {
   /// before any destroy.
   /// </summary>
   public static int DestroyChildGameObjects (Transform transform, bool unlink = false, bool delayedDestroyBugWorkaround = true, bool removeFromInitialMenuSelection = true) {
-    int num = 0;
+    int count = 0;
     GameEngineMenu componentInParent = null;
     if (removeFromInitialMenuSelection) {
       componentInParent = transform.GetComponentInParent<GameEngineMenu>();
     }
-    foreach (Transform item in transform) {
-      Transform transform2 = item;
-      num++;
+    foreach (Transform child in transform) {
+      count++;
       // Removing the Selectable from the parent menu keeps its initial selection from pointing at
       // an object about to be destroyed.
       if (componentInParent != null && removeFromInitialMenuSelection) {
-        componentInParent.RemoveInitialSelectable(transform2.GetComponent<UnityEngine.UI.Selectable>());
+        componentInParent.RemoveInitialSelectable(child.GetComponent<UnityEngine.UI.Selectable>());
       }
-      transform2.gameObject.SetActive(value: false);
+      child.gameObject.SetActive(value: false);
       if (delayedDestroyBugWorkaround) {
-        Destroy(transform2.gameObject, 0.1f);
+        Destroy(child.gameObject, 0.1f);
       }
       else {
-        Destroy(transform2.gameObject);
+        Destroy(child.gameObject);
       }
     }
     if (unlink) {
       transform.DetachChildren();
     }
-    return num;
+    return count;
   }
   /// <summary>
   /// Spaces are stripped from the list but not from match, so match must carry no spaces.
@@ -72,9 +71,9 @@ public class GameEngineMisc : MonoBehaviour {
       return false;
     }
     str = str.Replace(" ", string.Empty);
-    string[] array = str.Split(',');
-    foreach (string tar in array) {
-      if (tar.Equals(match, StringComparison.InvariantCultureIgnoreCase)) {
+    string[] entries = str.Split(',');
+    foreach (string entry in entries) {
+      if (entry.Equals(match, StringComparison.InvariantCultureIgnoreCase)) {
         return true;
       }
     }
@@ -98,11 +97,11 @@ public class GameEngineMisc : MonoBehaviour {
   /// below one are ignored by the int cast.
   /// </summary>
   public static string GetMins (double seconds) {
-    int num = (int)(seconds / 60.0);
+    int minutes = (int)(seconds / 60.0);
     if ((int)seconds % 60 > 0) {
-      num++;
+      minutes++;
     }
-    return string.Empty + num + " min";
+    return string.Empty + minutes + " min";
   }
   /// <summary>
   /// Write, read and delete errors are swallowed; a failed load returns null.
@@ -143,11 +142,11 @@ public class GameEngineMisc : MonoBehaviour {
       return null;
     }
     try {
-      int num = 10;
-      int num2 = texture.width;
-      int num3 = texture.height;
+      int steps = 10;
+      int originalWidth = texture.width;
+      int originalHeight = texture.height;
       Texture2D texture2D = texture;
-      int num4 = 0;
+      int step = 0;
       // Format conversion copies pixels into a new texture; the caller's texture is left as is.
       if (format != texture.format) {
         texture2D = new Texture2D(texture.width, texture.height, format, false);
@@ -155,11 +154,11 @@ public class GameEngineMisc : MonoBehaviour {
       }
       string result;
       while (true) {
-        if (num4 != 0) {
+        if (step != 0) {
           // Size is always computed from the original dimensions, so steps do not compound. E.g.
           // 200x100 at step 3 becomes 140x70.
-          int width = (int)((float)num2 * ((float)(num - num4) / (float)num));
-          int height = (int)((float)num3 * ((float)(num - num4) / (float)num));
+          int width = (int)((float)originalWidth * ((float)(steps - step) / (float)steps));
+          int height = (int)((float)originalHeight * ((float)(steps - step) / (float)steps));
           GameEngineTextureScale.Bilinear(texture2D, width, height);
         }
         byte[] bytes = jpeg ? (texture2D.EncodeToJPG()) : (texture2D.EncodeToPNG());
@@ -168,19 +167,19 @@ public class GameEngineMisc : MonoBehaviour {
           break;
         }
         Debug.Log("TextureToString: image to big ( " + result.Length + "), allowed is " + maxLength + ", scale down...");
-        num4++;
-        if (num4 == 1 && texture2D == texture) {
+        step++;
+        if (step == 1 && texture2D == texture) {
           // On the first shrink a copy is made so the scaling never alters the caller's texture
           // (a format conversion already made one).
           texture2D = UnityEngine.Object.Instantiate(texture2D);
         }
-        if (num4 == num) {
+        if (step == steps) {
           UnityEngine.Object.Destroy(texture2D);
           return null;
         }
       }
-      if (num4 != 0) {
-        Debug.Log("TextureToString: image was too big, scaled down by " + (float)(num - num4) / (float)num + ", final size: " + result.Length);
+      if (step != 0) {
+        Debug.Log("TextureToString: image was too big, scaled down by " + (float)(steps - step) / (float)steps + ", final size: " + result.Length);
       }
       if (texture2D != texture) {
         UnityEngine.Object.Destroy(texture2D);
@@ -230,9 +229,9 @@ public class GameEngineMisc : MonoBehaviour {
   }
   public static Vector2 Vector2FromString (string str) {
     // Expects "x,y"; fewer parts throw IndexOutOfRange, and parsing follows the current culture.
-    string[] array = str.Split(',');
-    float x = Convert.ToSingle(array[0]);
-    float y = Convert.ToSingle(array[1]);
+    string[] parts = str.Split(',');
+    float x = Convert.ToSingle(parts[0]);
+    float y = Convert.ToSingle(parts[1]);
     return new Vector2(x, y);
   }
   /// <summary>
@@ -240,21 +239,21 @@ public class GameEngineMisc : MonoBehaviour {
   /// days or more, else total hours, e.g. 30 h 5 min gives "30:05:00".
   /// </summary>
   public static double GetTimeUntilString (DateTime? utcTime, out string timeRemaining) {
-    double num = -1.0;
+    double seconds = -1.0;
     if (utcTime.HasValue) {
-      DateTime dateTime = DateTime.UtcNow;
-      if (utcTime.Value.CompareTo(dateTime) >= 0) {
-        num = (utcTime.Value - dateTime).TotalSeconds;
+      DateTime now = DateTime.UtcNow;
+      if (utcTime.Value.CompareTo(now) >= 0) {
+        seconds = (utcTime.Value - now).TotalSeconds;
       }
     }
-    if (num == -1.0) {
+    if (seconds == -1.0) {
       timeRemaining = "00:00:00";
     }
-    else if (num == 0.0) {
+    else if (seconds == 0.0) {
       timeRemaining = "00:00:00";
     }
     else {
-      TimeSpan timeSpan = TimeSpan.FromSeconds(num);
+      TimeSpan timeSpan = TimeSpan.FromSeconds(seconds);
       if (timeSpan.Days >= 2) {
         timeRemaining = string.Empty + timeSpan.Days + "d, " + timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
       }
@@ -262,24 +261,24 @@ public class GameEngineMisc : MonoBehaviour {
         timeRemaining = (timeSpan.Hours + timeSpan.Days * 24).ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
       }
     }
-    return num;
+    return seconds;
   }
   /// <summary>
   /// Compares the build's gameVersion with the argument; both must parse as System.Version or this
   /// throws. Equal versions return true in both checks.
   /// </summary>
   public static bool IsVersionGreaterOrEqual (string version) {
-    Version version2 = new Version(GameEngine.buildConfiguration.gameVersion);
-    Version version3 = new Version(version);
-    if (version2.CompareTo(version3) >= 0) {
+    Version buildVersion = new Version(GameEngine.buildConfiguration.gameVersion);
+    Version otherVersion = new Version(version);
+    if (buildVersion.CompareTo(otherVersion) >= 0) {
       return true;
     }
     return false;
   }
   public static bool IsVersionLowerOrEqual (string version) {
-    Version version2 = new Version(GameEngine.buildConfiguration.gameVersion);
-    Version version3 = new Version(version);
-    if (version2.CompareTo(version3) <= 0) {
+    Version buildVersion = new Version(GameEngine.buildConfiguration.gameVersion);
+    Version otherVersion = new Version(version);
+    if (buildVersion.CompareTo(otherVersion) <= 0) {
       return true;
     }
     return false;
