@@ -187,28 +187,28 @@ public class GameEngineItems<T> : GameEngineSingleton<T> where T : GameEngineSin
 
 	public virtual List<GameEngineOfferItem> GetAvailableOfferItems() 
 	{
-		List<GameEngineOfferItem> lsitOfferItems = new List<GameEngineOfferItem>();
+		List<GameEngineOfferItem> offerItems = new List<GameEngineOfferItem>();
 		foreach (GameEngineItemDefinition item in this.items) {
 			// Uses instancesCount rather than the instance list. The cast gives null for an item
 			// of this type that is not a GameEngineOfferItem.
 			if (item.itemType == GameEngineItemDefinition.ItemType.Offer && item.instancesCount > 0) {
-				lsitOfferItems.Add(item as GameEngineOfferItem);
+				offerItems.Add(item as GameEngineOfferItem);
 			}
 		}
-		return lsitOfferItems;
+		return offerItems;
 	}
 
     public virtual List<GameEngineRewardItem> GetAvailableRewardItems()
     {
-        List<GameEngineRewardItem> lsitRewardItems = new List<GameEngineRewardItem>();
+        List<GameEngineRewardItem> rewardItems = new List<GameEngineRewardItem>();
         foreach (GameEngineItemDefinition item in this.items)
         {
             if (item.itemType == GameEngineItemDefinition.ItemType.Reward && item.instancesCount > 0)
             {
-                lsitRewardItems.Add(item as GameEngineRewardItem);
+                rewardItems.Add(item as GameEngineRewardItem);
             }
         }
-        return lsitRewardItems;
+        return rewardItems;
     }
 
     /// <summary>
