@@ -34,8 +34,8 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
         // persistentDataPath result stays.
         string result=Path.Combine(Application.persistentDataPath, fileName);
 
-        string sResultSims = result;
-        sResultSims = "/data/data/" + Application.identifier +"/files/"+fileName;
+        string packageFilesPath = result;
+        packageFilesPath = "/data/data/" + Application.identifier +"/files/"+fileName;
         
         
         try
@@ -47,13 +47,13 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
             {
                 using(var currentActivityObject = unityPlayerJC.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
-                    IntPtr obj = AndroidJNI.CallObjectMethod(currentActivityObject.GetRawObject(), methodID, new jvalue[0]);
+                    IntPtr filesDir = AndroidJNI.CallObjectMethod(currentActivityObject.GetRawObject(), methodID, new jvalue[0]);
 
-                    IntPtr fileObject = AndroidJNI.FindClass("java/io/File");
-                    IntPtr absloutePath = AndroidJNIHelper.GetMethodID(fileObject, "getAbsolutePath", "()Ljava/lang/String;");
+                    IntPtr fileClass = AndroidJNI.FindClass("java/io/File");
+                    IntPtr getAbsolutePath = AndroidJNIHelper.GetMethodID(fileClass, "getAbsolutePath", "()Ljava/lang/String;");
                     // A null Java string leaves result null, which is replaced by the package
                     // files path below.
-                    result = AndroidJNI.CallStringMethod(obj, absloutePath, new jvalue[0]);
+                    result = AndroidJNI.CallStringMethod(filesDir, getAbsolutePath, new jvalue[0]);
                     //this should return: /data/data/com.xxxx/files/
                     if (result!=null)
                         result = Path.Combine(result, fileName);
@@ -68,7 +68,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
         // we still haven't got a result, then return the default app files path
         if(result==null)
         {
-            result = sResultSims;
+            result = packageFilesPath;
         }
 
         return result;
