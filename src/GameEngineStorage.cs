@@ -34,8 +34,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
         // persistentDataPath result stays.
         string result=Path.Combine(Application.persistentDataPath, fileName);
 
-        string packageFilesPath = result;
-        packageFilesPath = "/data/data/" + Application.identifier +"/files/"+fileName;
+        string packageFilesPath = "/data/data/" + Application.identifier +"/files/"+fileName;
         
         
         try
@@ -77,20 +76,15 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
     // Returns the path where we should store the game save, no existance tests.
     public static string GetAbsoluteStoragePath(string fileName)
     {
-        string result=null;
-
-        result = GetInternalStoragePath(fileName);
-        return result;
+        return GetInternalStoragePath(fileName);
     }
 
     // Returns the path of an existing game save, falling back to the storage path.
     public static string GetAbsoluteExistingStoragePath(string fileName)
     {
-        string result=null;
-
         // Outside the editor the probe order is: the internal path, /data/data/<id>/files/,
         // /data/data/<id>/, then persistentDataPath. If none exists, the write path is returned.
-        result = GetInternalStoragePath(fileName);
+        string result = GetInternalStoragePath(fileName);
 
         try
         {
