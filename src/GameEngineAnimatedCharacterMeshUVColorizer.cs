@@ -41,7 +41,7 @@ public class GameEngineAnimatedCharacterMeshUVColorizer : MonoBehaviour
 		{
 			Destroy(newMesh);
 		}
-		newMesh = Instantiate(originalMesh) as Mesh;
+		newMesh = Instantiate(originalMesh);
 		meshRenderer.sharedMesh = newMesh;
 	}
 	
@@ -125,9 +125,9 @@ public class GameEngineAnimatedCharacterMeshUVColorizer : MonoBehaviour
 		Texture2D tex = meshRenderer.material.mainTexture as Texture2D;
 		
 		// Pixel sizes truncate: a 512 wide texture with 0.2 gives 102 pixel columns per part.
-		int texWidth = (int)((float)tex.width * partsSizeNormalized);
+		int texWidth = (int)(tex.width * partsSizeNormalized);
 		int x = texWidth * part;
-		int texHeight = (int)((float)tex.height * colorsSizeNormalized);
+		int texHeight = (int)(tex.height * colorsSizeNormalized);
 		int y = tex.height - (texHeight * (colorIndex + 1));
 		
 		for (int xx = 0; xx < texWidth; xx++)

@@ -762,7 +762,7 @@ public class GameEngineItemDefinition : ScriptableObject
 				{
 					System.DateTime rechargeTime = GameEngineSingleton<PlayerAccount>.Instance.userProfile.userVirtualCurrencyRechargeTimes[catalogPrices.purchaseCurrencyID].RechargeTime;
 					System.DateTime now = System.DateTime.UtcNow;
-					int expirationSeconds = (int)((System.DateTime)rechargeTime - (System.DateTime)now).TotalSeconds;
+					int expirationSeconds = (int)(rechargeTime - now).TotalSeconds;
 
 					return System.Math.Max(expirationSeconds, 0);
 				}

@@ -84,10 +84,10 @@ public class GameEngineMisc : MonoBehaviour {
   /// gives offset (0.25,0) and scale (0.125,0.125).
   /// </summary>
   public static void SpriteFromAtlasToMaterial (Sprite sprite, Material material) {
-    float x = 1f / (float)sprite.texture.width * sprite.textureRect.x;
-    float y = 1f / (float)sprite.texture.height * sprite.textureRect.y;
+    float x = 1f / sprite.texture.width * sprite.textureRect.x;
+    float y = 1f / sprite.texture.height * sprite.textureRect.y;
     Vector2 offset = new Vector2(x, y);
-    Vector2 scale = new Vector2(1f / (float)sprite.texture.width * sprite.textureRect.width, 1f / (float)sprite.texture.height * sprite.textureRect.height);
+    Vector2 scale = new Vector2(1f / sprite.texture.width * sprite.textureRect.width, 1f / sprite.texture.height * sprite.textureRect.height);
     material.mainTexture = sprite.texture;
     material.mainTextureOffset = offset;
     material.mainTextureScale = scale;
@@ -157,8 +157,8 @@ public class GameEngineMisc : MonoBehaviour {
         if (step != 0) {
           // Size is always computed from the original dimensions, so steps do not compound. E.g.
           // 200x100 at step 3 becomes 140x70.
-          int width = (int)((float)originalWidth * ((float)(steps - step) / (float)steps));
-          int height = (int)((float)originalHeight * ((float)(steps - step) / (float)steps));
+          int width = (int)(originalWidth * ((float)(steps - step) / steps));
+          int height = (int)(originalHeight * ((float)(steps - step) / steps));
           GameEngineTextureScale.Bilinear(texture2D, width, height);
         }
         byte[] bytes = jpeg ? (texture2D.EncodeToJPG()) : (texture2D.EncodeToPNG());
@@ -179,7 +179,7 @@ public class GameEngineMisc : MonoBehaviour {
         }
       }
       if (step != 0) {
-        Debug.Log("TextureToString: image was too big, scaled down by " + (float)(steps - step) / (float)steps + ", final size: " + result.Length);
+        Debug.Log("TextureToString: image was too big, scaled down by " + (float)(steps - step) / steps + ", final size: " + result.Length);
       }
       if (texture2D != texture) {
         UnityEngine.Object.Destroy(texture2D);
