@@ -117,7 +117,6 @@ public class GameEngineItems<T> : GameEngineSingleton<T> where T : GameEngineSin
 			if(rewardItem.rewardCondition.valueRequired > 1)
 			{
 				returnString = returnString 
-					+ string.Empty
 					+ rewardItem.rewardCondition.valueCurrent
 					+ " / "
 					+ rewardItem.rewardCondition.valueRequired

@@ -101,7 +101,7 @@ public class GameEngineMisc : MonoBehaviour {
     if ((int)seconds % 60 > 0) {
       minutes++;
     }
-    return string.Empty + minutes + " min";
+    return minutes + " min";
   }
   /// <summary>
   /// Write, read and delete errors are swallowed; a failed load returns null.
@@ -255,7 +255,7 @@ public class GameEngineMisc : MonoBehaviour {
     else {
       TimeSpan timeSpan = TimeSpan.FromSeconds(seconds);
       if (timeSpan.Days >= 2) {
-        timeRemaining = string.Empty + timeSpan.Days + "d, " + timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
+        timeRemaining = timeSpan.Days + "d, " + timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");
       }
       else {
         timeRemaining = (timeSpan.Hours + timeSpan.Days * 24).ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00");

@@ -94,7 +94,7 @@ public abstract class GameEngineSingleton<T> : MonoBehaviour where T : GameEngin
     /// Tells whether singleton instance is instantiated.
     /// </summary>
     public static bool Instantiated () {
-        return _instance != null ? true : false; 
+        return _instance != null; 
     }
     /// <summary>
     /// Gets the instance of this singleton, finding, loading or creating it when needed.
@@ -267,7 +267,7 @@ public abstract class GameEngineSingletonPhoton<T> : Photon.MonoBehaviour where 
     /// Tells whether singleton instance is instantiated.
     /// </summary>
     public static bool Instantiated () {
-        return _instance != null ? true : false; 
+        return _instance != null; 
     }
     /// <summary>
     /// Gets the instance of this singleton, finding, loading or creating it when needed.
