@@ -583,7 +583,7 @@ public class GameEngineItemDefinition : ScriptableObject
 	/// Counts as fully owned while a non-stackable item still has time or uses left, which stops
 	/// repeat purchases of consumables that are not used up.
 	/// </summary>
-	public virtual bool IsMaxiumumOwned(GameEngineStoreItemPrices prices = null)
+	public virtual bool IsMaximumOwned(GameEngineStoreItemPrices prices = null)
 	{
 		if(itemType == ItemType.AlwaysUnlocked)
 		{
@@ -617,7 +617,7 @@ public class GameEngineItemDefinition : ScriptableObject
 	/// When virtualCurrencies is given, the price currency must appear in that list. The funding
 	/// check comes last, after the ownership rules.
 	/// </summary>
-	public virtual bool CanPurchasableWithVirtualCurrency(GameEngineStoreItemPrices prices = null, List<string> virtualCurrencies = null)
+	public virtual bool CanPurchaseWithVirtualCurrency(GameEngineStoreItemPrices prices = null, List<string> virtualCurrencies = null)
 	{
 		if(itemType == ItemType.AlwaysUnlocked)
 			return false;
@@ -646,7 +646,7 @@ public class GameEngineItemDefinition : ScriptableObject
 		if (this.itemPurchasable == ItemAvailable.DoesntOwnInstanceAndHasVirtualCurrency && this.instances.Count > 0) 
 			return false;
 
-		if (this.IsMaxiumumOwned (prices))
+		if (this.IsMaximumOwned (prices))
 			return false;
 
 		return GameEngineSingleton<PlayerAccount>.Instance.IsItemFundable(this, prices);
@@ -686,12 +686,12 @@ public class GameEngineItemDefinition : ScriptableObject
 			return false;
 		
 		// for consumable items we don't stop purchasing if already owned
-		if (this.IsMaxiumumOwned(prices))
+		if (this.IsMaximumOwned(prices))
 			return false;
 		
 		if (prices.purchaseWithVirtualCurrency)
 		{
-			if (!this.CanPurchasableWithVirtualCurrency(prices))
+			if (!this.CanPurchaseWithVirtualCurrency(prices))
 				return false;
 			
 			return GameEngineSingleton<PlayerAccount>.Instance.IsItemFundable(this, prices);
@@ -762,7 +762,7 @@ public class GameEngineItemDefinition : ScriptableObject
 				{
 					System.DateTime rechargeTime = GameEngineSingleton<PlayerAccount>.Instance.userProfile.userVirtualCurrencyRechargeTimes[catalogPrices.purchaseCurrencyID].RechargeTime;
 					System.DateTime now = System.DateTime.UtcNow;
-					int expirationSeconds = (int)((System.DateTime)rechargeTime - (System.DateTime)now).TotalSeconds;
+					int expirationSeconds = (int)(rechargeTime - now).TotalSeconds;
 
 					return System.Math.Max(expirationSeconds, 0);
 				}

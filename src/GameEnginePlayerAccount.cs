@@ -1059,7 +1059,7 @@ public class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where T : GameE
 
     List<GameEngineOfferItem> GetEligibleOffers()
     {
-        return GameEngineSingleton<Items>.Instance.GetAvailableOfferItems().Where(o => o != null && o.IsEgliable()).ToList();
+        return GameEngineSingleton<Items>.Instance.GetAvailableOfferItems().Where(o => o != null && o.IsEligible()).ToList();
     }
 
     public int GetCountOffers()
@@ -1319,7 +1319,7 @@ public class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where T : GameE
         return statisticName != null && leaderboards.TryGetValue(statisticName, out results) ? results : null;
     }
 
-    public void ClearAndUpdateLederboard(string statisticName)
+    public void ClearAndUpdateLeaderboard(string statisticName)
     {
         leaderboards.Remove(statisticName);
         GetLeaderboardEntries(statisticName, false, null, null);

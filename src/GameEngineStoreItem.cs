@@ -24,9 +24,9 @@ public class GameEngineStoreItem
         return itemDefinition.CanPurchaseItem(prices);
     }
 
-    public bool IsMaxiumumOwned()
+    public bool IsMaximumOwned()
     {
-        return itemDefinition.IsMaxiumumOwned(prices);
+        return itemDefinition.IsMaximumOwned(prices);
     }
 
     public bool IsFundable()
@@ -44,8 +44,8 @@ public class GameEngineStoreItem
         return itemDefinition.IsPurchasableWithVirtualCurrency(prices);
     }
 
-    public bool CanPurchasableWithVirtualCurrency(List<string> virtualCurrencies = null)
+    public bool CanPurchaseWithVirtualCurrency(List<string> virtualCurrencies = null)
     {
-        return itemDefinition.CanPurchasableWithVirtualCurrency(prices, virtualCurrencies);
+        return itemDefinition.CanPurchaseWithVirtualCurrency(prices, virtualCurrencies);
     }
 }
