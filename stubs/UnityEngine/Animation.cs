@@ -138,19 +138,19 @@ namespace UnityEngine
 			return ~crc;
 		}
 
-		Dictionary<string, object> P { get { return parameters ?? (parameters = new Dictionary<string, object>()); } }
+		Dictionary<string, object> Parameters { get { return parameters ?? (parameters = new Dictionary<string, object>()); } }
 
 		T Get<T>(string name)
 		{
 			object v;
-			return P.TryGetValue(name, out v) && v is T ? (T)v : default(T);
+			return Parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T);
 		}
 
 		public bool GetBool(string name) { return Get<bool>(name); }
-		public void SetBool(string name, bool value) { P[name] = value; }
-		public void SetInteger(string name, int value) { P[name] = value; }
-		public void SetTrigger(string name) { P[name] = true; }
-		public void ResetTrigger(string name) { P[name] = false; }
+		public void SetBool(string name, bool value) { Parameters[name] = value; }
+		public void SetInteger(string name, int value) { Parameters[name] = value; }
+		public void SetTrigger(string name) { Parameters[name] = true; }
+		public void ResetTrigger(string name) { Parameters[name] = false; }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { pending = stateName; pendingFade = 0f; }
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) { pending = stateName; pendingFade = normalizedTransitionDuration; }
@@ -222,7 +222,7 @@ namespace UnityEngine
 			if (target != null)
 			{
 				if (target.value == null && target.parameter != null && !played)
-					P[target.parameter] = false;
+					Parameters[target.parameter] = false;
 				if (played && target == current)
 					time = 0f; // Play of the running state starts it over, without callbacks
 				else
