@@ -409,8 +409,7 @@ internal static class PhotonServer
 			Debug.LogWarning("PhotonView: RPC " + method + " not sent: RPCs can only be sent in rooms.");
 			return;
 		}
-		PhotonStandIn.SentRpc rpc = new PhotonStandIn.SentRpc { method = method, target = target, args = args };
-		sentRpcs.Add(rpc);
+		sentRpcs.Add(new PhotonStandIn.SentRpc { method = method, target = target, args = args });
 		Room sentIn = room;
 		if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered || (target == PhotonTargets.MasterClient && local.IsMasterClient))
 		{
@@ -484,8 +483,7 @@ internal static class PhotonServer
 			view.viewID = 0;
 			view.instantiationData = null;
 		}
-		PhotonMessageInfo info = new PhotonMessageInfo(owner);
-		SendTo(made.GetComponents<UnityEngine.MonoBehaviour>(), "OnPhotonInstantiate", new object[] { info });
+		SendTo(made.GetComponents<UnityEngine.MonoBehaviour>(), "OnPhotonInstantiate", new object[] { new PhotonMessageInfo(owner) });
 		return made;
 	}
 

@@ -338,9 +338,8 @@ namespace PlayFab
         static LoginResult Login(Player player, bool created)
         {
             if (player.Banned) throw Fail(PlayFabErrorCode.AccountBanned, "The account making this request is currently banned");
-            LoginResult result = new LoginResult { NewlyCreated = created };
             currentPlayFabId = player.PlayFabId;
-            return result;
+            return new LoginResult { NewlyCreated = created };
         }
 
         // The calls, as the server handles them.

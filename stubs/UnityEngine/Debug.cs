@@ -19,8 +19,7 @@ namespace UnityEngine
         {
             if (!logEnabled) return;
             string text = message == null ? "Null" : message.ToString();
-            string line = logType == LogType.Log ? text : logType + ": " + text;
-            Console.WriteLine(line);
+            Console.WriteLine(logType == LogType.Log ? text : logType + ": " + text);
             Application.RaiseLog(text, logType == LogType.Exception ? text : "", logType);
         }
         public void LogException(Exception exception) { Log(LogType.Exception, exception); }

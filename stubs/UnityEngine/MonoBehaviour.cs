@@ -10,8 +10,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            object result = Engine.CallByName(this, methodName, value, value != null);
-            IEnumerator routine = result as IEnumerator;
+            IEnumerator routine = Engine.CallByName(this, methodName, value, value != null) as IEnumerator;
             if (routine == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");

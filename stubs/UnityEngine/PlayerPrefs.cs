@@ -41,8 +41,7 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void Save()
         {
-            Dictionary<string, object> v = Values;
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(v, Formatting.Indented));
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
         }
     }
 }
