@@ -476,7 +476,7 @@ internal static class PhotonServer
 			view.viewID = owner.ID * 1000 + (++owner.lastViewId);
 			view.instantiationData = data;
 		}
-		GameObject made = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+		GameObject made = UnityEngine.Object.Instantiate(prefab, position, rotation);
 		foreach (PhotonView view in views)
 		{
 			view.ownerId = 0;
