@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.SocialPlatforms, .GameCenter): the score and profile shapes the leaderboard code reads; nothing here signs in.
+// Stand-in for the Unity engine (UnityEngine.SocialPlatforms): the score and profile shapes the leaderboard code reads; nothing here signs in.
 namespace UnityEngine.SocialPlatforms
 {
 	public interface IUserProfile
@@ -14,5 +14,3 @@ namespace UnityEngine.SocialPlatforms
 		long value { get; }
 	}
 }
-
-namespace UnityEngine.SocialPlatforms.GameCenter { }
