@@ -33,7 +33,7 @@ namespace UnityEngine
 			EngineHost.BeforeUpdate += Latch;
 			EngineHost.Resetting += () =>
 			{
-				for (int i = 0; i < 3; i++) buttons[i] = now[i] = before[i] = false;
+				for (int i = 0; i < buttons.Length; i++) buttons[i] = now[i] = before[i] = false;
 				current = new Touch[0];
 				given = null;
 				mousePosition = Vector3.zero;
