@@ -1,4 +1,4 @@
-// J15: the wheel of fortune (MenuWheelFortune, WheelOfFortune, PlayerAccount.Spin*) on the PlayFab, billing and ad stand-ins.
+// The wheel of fortune (MenuWheelFortune, WheelOfFortune, PlayerAccount.Spin*) on the PlayFab, billing and ad stand-ins.
 using System;
 using System.Linq;
 using Newtonsoft.Json;

@@ -3,7 +3,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-// Uses the online match helpers of J27 (MatchTest.EnterMatch: the level of an online match, a rival in the room).
+// Uses the online match helpers (MatchTest.EnterMatch: the level of an online match, a rival in the room).
 public class J25_PrepareTests : MatchTest
 {
     // The player owns the board (granted on the server, inventory fetched again).

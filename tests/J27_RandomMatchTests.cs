@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Online match helpers (J27-J32): the opponent is a remote player the test adds to the room and speaks for through the
+// Online match helpers: the opponent is a remote player the test adds to the room and speaks for through the
 // Photon stand-in, in the game's own protocol (NetworkManager's view 999 "OnRPC", GameSynchronizer's view 998).
 public abstract class MatchTest : GameTest
 {

@@ -11,7 +11,7 @@ using Xunit;
 public class J36_NewsTests : GameTest
 {
     // The files the game downloads (UNITY_WWW_ROOT): a picture at https://news.example.com/pic.png (8 x 4).
-    readonly string root = Path.Combine(Path.GetTempPath(), "j36-" + Guid.NewGuid().ToString("N"));
+    readonly string root = Path.Combine(Path.GetTempPath(), "www-" + Guid.NewGuid().ToString("N"));
 
     public J36_NewsTests()
     {
