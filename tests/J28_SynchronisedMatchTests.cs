@@ -61,7 +61,7 @@ public class J28_SynchronisedMatchTests : MatchTest
     [InlineData(false)]
     public void J28_GiveUp_EndsTheMatchForTheOneWhoGaveUp(bool local)
     {
-        Game game = PlayMatch();
+        PlayMatch();
         if (local) Global.global.hud.menuPause.OnBackToMenuClicked();
         else Rpc("OnLeaveGame");
         RunUntil(() => Profile.multiplayerResult != null);
@@ -81,7 +81,7 @@ public class J28_SynchronisedMatchTests : MatchTest
     public void J28_Disconnect_GivesUpRefundablyAfterMinimumPlay(int minSecondsPlayed, bool refundable)
     {
         PlayFabServerStandIn.titleData["GameConfiguration"] = PlayFabServerStandIn.titleData["GameConfiguration"].Replace("\"MinSecondsPlayed\":30", "\"MinSecondsPlayed\":" + minSecondsPlayed);
-        Game game = PlayMatch();
+        PlayMatch();
         EngineHost.RunFor(2f);
         PhotonStandIn.SetUnreachable(DisconnectCause.DisconnectByServerTimeout);
         RunUntil(() => Profile.multiplayerResult != null);

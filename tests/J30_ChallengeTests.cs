@@ -120,7 +120,7 @@ public class J30_ChallengeTests : MatchTest
     {
         if (why == "locked") PlayFabServerStandIn.titleData["EventCollections"] = PlayFabServerStandIn.titleData["EventCollections"].Replace("\"LockRank\":0", "\"LockRank\":3");
         if (why == "coins") PlayFabServerStandIn.SetCloudScriptAnswer("PrepareStartEvent", a => new Dictionary<string, object> { { "InsufficientFunds", true } });
-        MenuOnlineChallenges online = ReceiveChallenge();
+        ReceiveChallenge();
         if (why == "locked")
         {
             RunUntil(() => Rejection() != null);

@@ -24,7 +24,7 @@ public class J32_ChatTests : MatchTest
     [Fact]
     public void J32_Taunt_ReachesTheOpponentAndHisShowsInHisBubbleWithItsSound()
     {
-        Game game = EnterMatch();
+        EnterMatch();
         HUD hud = Global.global.hud;
         Profile.GetChat("chat_nice").audioClip = AudioClip.Create("nice", 44100, 1, 44100, false);
 
