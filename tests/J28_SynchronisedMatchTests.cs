@@ -70,7 +70,7 @@ public class J28_SynchronisedMatchTests : MatchTest
         Assert.Equal(!local, result.win);
         Assert.Equal(local, result.xpLoss);
         Assert.Equal(local, PhotonStandIn.SentRpcs.Any(r => r.method == "OnLeaveGame"));
-        if (local) Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        if (local) Assert.Equal(Scenes.MenuScene, SceneManager.GetActiveScene().name);
         else Assert.Equal("I give up!", Global.global.hud.playerInfoOpponent.speechBubble.text.text);
     }
 
