@@ -61,7 +61,7 @@ public class J28_SynchronisedMatchTests : MatchTest
     [InlineData(false)]
     public void J28_GiveUp_EndsTheMatchForTheOneWhoGaveUp(bool local)
     {
-        Game game = PlayMatch();
+        PlayMatch();
         if (local) Global.global.hud.menuPause.OnBackToMenuClicked();
         else Rpc("OnLeaveGame");
         RunUntil(() => Profile.multiplayerResult != null);
@@ -70,7 +70,7 @@ public class J28_SynchronisedMatchTests : MatchTest
         Assert.Equal(!local, result.win);
         Assert.Equal(local, result.xpLoss);
         Assert.Equal(local, PhotonStandIn.SentRpcs.Any(r => r.method == "OnLeaveGame"));
-        if (local) Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        if (local) Assert.Equal(Scenes.MenuScene, SceneManager.GetActiveScene().name);
         else Assert.Equal("I give up!", Global.global.hud.playerInfoOpponent.speechBubble.text.text);
     }
 
@@ -81,7 +81,7 @@ public class J28_SynchronisedMatchTests : MatchTest
     public void J28_Disconnect_GivesUpRefundablyAfterMinimumPlay(int minSecondsPlayed, bool refundable)
     {
         PlayFabServerStandIn.titleData["GameConfiguration"] = PlayFabServerStandIn.titleData["GameConfiguration"].Replace("\"MinSecondsPlayed\":30", "\"MinSecondsPlayed\":" + minSecondsPlayed);
-        Game game = PlayMatch();
+        PlayMatch();
         EngineHost.RunFor(2f);
         PhotonStandIn.SetUnreachable(DisconnectCause.DisconnectByServerTimeout);
         RunUntil(() => Profile.multiplayerResult != null);
