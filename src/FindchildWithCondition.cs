@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The child finder as an object: FindChiled is TransformHelper.FindChiled.
+/// The child finder as an object: FindDescendant is TransformHelper.FindDescendant.
 /// </summary>
 public class FindchildWithCondition
 {
@@ -17,8 +17,8 @@ public class FindchildWithCondition
 		}
 	}
 
-	public Transform FindChiled(Transform root, string name)
+	public Transform FindDescendant(Transform root, string name)
 	{
-		return TransformHelper.FindChiled(root, name);
+		return TransformHelper.FindDescendant(root, name);
 	}
 }

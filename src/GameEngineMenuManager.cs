@@ -75,7 +75,7 @@ public class GameEngineMenuManager : MonoBehaviour
 
         if (canvasLoading != null)
         {
-            Transform fland= FindchildWithCondition.Instance.FindChiled(canvasLoading.transform, "Text");
+            Transform fland= FindchildWithCondition.Instance.FindDescendant(canvasLoading.transform, "Text");
             if (fland != null)
             {
                 fland.GetComponent<Text>().text = "加载中...";

@@ -38,7 +38,7 @@ public class Global : MonoBehaviour {
 
   public void Awake()
 	{
-		FindchildWithCondition.Instance.FindChiled (transform, "PauseButtonLarge").GetComponent<Button>().onClick.AddListener(() => {
+		FindchildWithCondition.Instance.FindDescendant (transform, "PauseButtonLarge").GetComponent<Button>().onClick.AddListener(() => {
 			MonoSingleton<CallAndroidHelper>.instance.CallAndroid("208", null);
 		});
 		// Assigned in Awake so later lookups skip the scene search.

@@ -17,9 +17,9 @@ public class MenuButtonGameModeFreeCoins : MenuButtonGameMode ,IPointerClickHand
 
         slidingTextOffline = "点击看视频免费得50金币";
 
-        FindchildWithCondition.Instance.FindChiled(transform, "LabelTitle").GetComponent<Text>().text = "免费金币";
-        FindchildWithCondition.Instance.FindChiled(transform, "LabelFreeCoins").GetComponent<Text>().text = "+50";
-        FindchildWithCondition.Instance.FindChiled(transform, "FreeCoins").gameObject.SetActive(false);
+        FindchildWithCondition.Instance.FindDescendant(transform, "LabelTitle").GetComponent<Text>().text = "免费金币";
+        FindchildWithCondition.Instance.FindDescendant(transform, "LabelFreeCoins").GetComponent<Text>().text = "+50";
+        FindchildWithCondition.Instance.FindDescendant(transform, "FreeCoins").gameObject.SetActive(false);
     }
 
     public override void OnUpdate()

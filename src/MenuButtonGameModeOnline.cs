@@ -16,7 +16,7 @@ public class MenuButtonGameModeOnline : MenuButtonGameMode
         slidingTextOffline = "即将到来!!!";
 		slidingTextOnline = "即将到来!!!";
 
-        FindchildWithCondition.Instance.FindChiled(transform, "LabelTitle").GetComponent<Text>().text = "实时演练";
+        FindchildWithCondition.Instance.FindDescendant(transform, "LabelTitle").GetComponent<Text>().text = "实时演练";
     }
 
 	// -----------------------------------------------------------------------------------

@@ -12,7 +12,7 @@ public class MenuButtonGameModeTutorial : MenuButtonGameMode
         base.Start();
         // Weight 0 for autoplay.
         autoPlayWeight = 0;
-        FindchildWithCondition.Instance.FindChiled(transform, "LabelTitle").GetComponent<Text>().text = "教学";
+        FindchildWithCondition.Instance.FindDescendant(transform, "LabelTitle").GetComponent<Text>().text = "教学";
     }
 
 	// -----------------------------------------------------------------------------------

@@ -231,14 +231,14 @@ public class MenuGameMode : Menu
     }
 
     private void Start() {
-        Text gushisheng = TransformHelper.FindChiled(transform, "NodeShop").FindChild("LabelTitle").GetComponent<Text>();
+        Text gushisheng = TransformHelper.FindDescendant(transform, "NodeShop").FindChild("LabelTitle").GetComponent<Text>();
         gushisheng.text = "更多精彩";
         gushisheng.fontSize = 38;
-        TransformHelper.FindChiled(transform, "NodeShop").GetComponent<Button>().onClick.AddListener(() =>{
+        TransformHelper.FindDescendant(transform, "NodeShop").GetComponent<Button>().onClick.AddListener(() =>{
             CallAndroidHelper.instance.CallAndroid("50", null);
         });
         // These buttons are made non-interactable here, after any state set in Awake.
-        TransformHelper.FindChiled(transform, "NodeMultiplayer").GetComponent<Button>().interactable = false;
-        TransformHelper.FindChiled(transform, "NodeFreeCoins").GetComponent<Button>().interactable = false;
+        TransformHelper.FindDescendant(transform, "NodeMultiplayer").GetComponent<Button>().interactable = false;
+        TransformHelper.FindDescendant(transform, "NodeFreeCoins").GetComponent<Button>().interactable = false;
     }
 }

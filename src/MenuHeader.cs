@@ -633,7 +633,7 @@ public class MenuHeader : MonoBehaviour {
             this.buttonLeaderboards.gameObject.SetActive(false);
         }
 
-        Transform panelCoins = this.transform.FindChiled("PanelCoins");
+        Transform panelCoins = this.transform.FindDescendant("PanelCoins");
 
         if (panelCoins != null) {
             panelCoins.GetComponent<Button>().interactable = false;
@@ -647,7 +647,7 @@ public class MenuHeader : MonoBehaviour {
             }
         }
 
-        Transform panelCash = this.transform.FindChiled("PanelCash");
+        Transform panelCash = this.transform.FindDescendant("PanelCash");
 
         if (panelCash != null) {
             panelCash.GetComponent<Button>().interactable = false;
@@ -659,7 +659,7 @@ public class MenuHeader : MonoBehaviour {
             }
         }
 
-        Transform userPanel = this.transform.FindChiled("PanelUser (1)");
+        Transform userPanel = this.transform.FindDescendant("PanelUser (1)");
 
         if (userPanel != null) {
             userPanel.gameObject.SetActive(false);

@@ -32,7 +32,7 @@ public class MenuMain : Menu
         Debug.Log("=========");
         // Looked up by name under this transform; if no such child exists, the chained calls fail
         // before the engine singletons below are initialized.
-        FindchildWithCondition.Instance.FindChiled(transform, "ButtonMoreGames").GetComponentInChildren<Text>().text = "离开\n游戏";
+        FindchildWithCondition.Instance.FindDescendant(transform, "ButtonMoreGames").GetComponentInChildren<Text>().text = "离开\n游戏";
 
         // The engine singletons are set up before base.Awake so the base menu can already rely on
         // them.

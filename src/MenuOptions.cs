@@ -132,10 +132,10 @@ public class MenuOptions : Menu
 	{
 		// Each lookup expects the named child to exist with a Text component; a missing child
 		// fails here during Awake.
-		FindchildWithCondition.Instance.FindChiled(transform, "LabelGameSettings").GetComponent<Text>().text = "选项";
-		FindchildWithCondition.Instance.FindChiled(transform, "LabelSelectTeams").GetComponent<Text>().text = "配置";
-		FindchildWithCondition.Instance.FindChiled(transform, "ButtonBack").GetComponentInChildren<Text>(true).text = "返回";
-		FindchildWithCondition.Instance.FindChiled(transform, "GraphicsQuality").GetComponentInChildren<Text>(true).text = "画面质量";
-		FindchildWithCondition.Instance.FindChiled(transform, "Sound").GetComponentInChildren<Text>(true).text = "声音";
+		FindchildWithCondition.Instance.FindDescendant(transform, "LabelGameSettings").GetComponent<Text>().text = "选项";
+		FindchildWithCondition.Instance.FindDescendant(transform, "LabelSelectTeams").GetComponent<Text>().text = "配置";
+		FindchildWithCondition.Instance.FindDescendant(transform, "ButtonBack").GetComponentInChildren<Text>(true).text = "返回";
+		FindchildWithCondition.Instance.FindDescendant(transform, "GraphicsQuality").GetComponentInChildren<Text>(true).text = "画面质量";
+		FindchildWithCondition.Instance.FindDescendant(transform, "Sound").GetComponentInChildren<Text>(true).text = "声音";
 	}
 }

@@ -29,7 +29,7 @@ public class MenuShop : Menu
 
 		// The ad button is placed in the currency panel's content; turning off height control
 		// keeps the height the prefab already has.
-		adParent = TransformHelper.FindChiled(transform, "ShopPanelCurrency").Find("Panel/Scroll View/Viewport/Content");
+		adParent = TransformHelper.FindDescendant(transform, "ShopPanelCurrency").Find("Panel/Scroll View/Viewport/Content");
 		var group = adParent.GetComponent<VerticalLayoutGroup>();
 		group.childControlHeight = false;
 		group.childForceExpandHeight = false;

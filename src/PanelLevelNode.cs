@@ -101,7 +101,7 @@ public class PanelLevelNode : MonoBehaviour {
       maps.Add ("Ramp Zone", "冲锋地带");
 
     }
-    var obj = FindchildWithCondition.Instance.FindChiled (this.transform, "LabelFeeHeader");
+    var obj = FindchildWithCondition.Instance.FindDescendant (this.transform, "LabelFeeHeader");
     obj.GetComponent<Text> ().text = "入场费";
   }
 

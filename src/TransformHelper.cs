@@ -8,13 +8,13 @@ public static class TransformHelper
 	/// <summary>
 	/// The first descendant of root named name (depth first, inactive ones included), or null.
 	/// </summary>
-	public static Transform FindChiled(this Transform root, string name)
+	public static Transform FindDescendant(this Transform root, string name)
 	{
 		foreach (Transform child in root)
 		{
 			if (child.name == name)
 				return child;
-			Transform found = FindChiled(child, name);
+			Transform found = FindDescendant(child, name);
 			if (found != null)
 				return found;
 		}
