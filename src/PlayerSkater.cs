@@ -185,7 +185,7 @@ public class PlayerSkater : MonoBehaviour
 		}
 		if (this.networkPlayer.hasTurn && this.skateboard != null)
 		{
-			this.skateboard.EnsureCorrctRideAudio();
+			this.skateboard.EnsureCorrectRideAudio();
 		}
 	}
 

@@ -165,7 +165,7 @@ public class Skateboard : MonoBehaviour {
 		Global.global.game.audioSourceRide.Play();
 	}
 
-	public void EnsureCorrctRideAudio()
+	public void EnsureCorrectRideAudio()
 	{
 		if (currentBoard != null)
 		{

@@ -210,10 +210,10 @@ public class Stick : MonoBehaviour
             if (rb != null)
             {
                 rb.isKinematic = false;
-                Collider colider = rb.GetComponent<Collider>();
-                if (colider != null)
+                Collider partCollider = rb.GetComponent<Collider>();
+                if (partCollider != null)
                 {
-                    colider.enabled = true;
+                    partCollider.enabled = true;
                     rb.gameObject.AddComponent<CollisionForwarder>();
                 }
 
@@ -821,7 +821,7 @@ public class Stick : MonoBehaviour
 		}
 	}
 
-	void LooseCap()
+	void LoseCap()
 	{
 		cap.parent = transform;
 
@@ -1577,10 +1577,10 @@ public class Stick : MonoBehaviour
         }
 
         // The cap comes off in 75% of crashes.
-        bool shouldLooseCap = UnityEngine.Random.value < 0.75f;
-        if (shouldLooseCap)
+        bool shouldLoseCap = UnityEngine.Random.value < 0.75f;
+        if (shouldLoseCap)
         {
-            LooseCap();
+            LoseCap();
         }
 
         if (photonView != null && photonView.isMine)
