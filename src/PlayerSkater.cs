@@ -79,11 +79,11 @@ public class PlayerSkater : MonoBehaviour
 		{
 			return;
 		}
-		int num = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedAnimatedCharacter", 0);
+		int index = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedAnimatedCharacter", 0);
 		// OthersBuffered means a player who joins later still receives the last character choice.
 		this.photonView.RPC("OnSwitchedAnimatedCharacter", PhotonTargets.OthersBuffered, new object[]
 		{
-			num
+			index
 		});
 	}
 
@@ -115,12 +115,12 @@ public class PlayerSkater : MonoBehaviour
 		{
 			return;
 		}
-		int num = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
+		int index = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
 		// Unlike the character message this is not buffered, so late joiners miss skateboard
 		// changes.
 		this.photonView.RPC("OnSwitchedSkateboard", PhotonTargets.Others, new object[]
 		{
-			num
+			index
 		});
 	}
 

@@ -685,10 +685,10 @@ public class Stick : MonoBehaviour
 		}
 		// Steps toward the target by rot3dspeed, scaled by the frame factor, and snaps once closer
 		// than one step. At speed 10, -10 goes to 0, then snaps to 10.
-		float num = rot3dspeed * Game.deltaTimeFactor;
-		if (Mathf.Abs(rot3dnow - rot3d) >= num)
+		float step = rot3dspeed * Game.deltaTimeFactor;
+		if (Mathf.Abs(rot3dnow - rot3d) >= step)
 		{
-            rot3dnow += ((rot3dnow >= rot3d) ? (-num) : num);
+            rot3dnow += ((rot3dnow >= rot3d) ? (-step) : step);
 		}
 		else
 		{
