@@ -926,10 +926,9 @@ public class Stick : MonoBehaviour
 
 	void PrepareTrick()
 	{
-		// By enum order, 27 and 28 are TrickRocketAir and TrickRocketAirEnd. These do not snap the
-		// board to the feet.
-		bool ignoreTrick26 = trick == 27 || trick == 28;
-		if (!ignoreTrick26)
+		// TrickRocketAir and TrickRocketAirEnd do not snap the board to the feet.
+		bool isRocketAir = trick == (int)AnimationState.TrickRocketAir || trick == (int)AnimationState.TrickRocketAirEnd;
+		if (!isRocketAir)
 		{
 			EventBoardToFeet();
 		}
