@@ -1007,9 +1007,9 @@ public class Stick : MonoBehaviour
 			}
 		}
 
-        // 0.017453292 is pi/180. This is the inverse of SetRot3d's mapping: a point 500 units out
+        // This is the inverse of SetRot3d's mapping: a point 500 units out
         // along rot3dhead, level with the skater.
-        Vector3 lookAtPosition = transform.position + new Vector3(Mathf.Cos(rot3dhead * 0.017453292f) * 500, 0, -Mathf.Sin(rot3dhead * 0.017453292f) * 500);
+        Vector3 lookAtPosition = transform.position + new Vector3(Mathf.Cos(rot3dhead * Mathf.Deg2Rad) * 500, 0, -Mathf.Sin(rot3dhead * Mathf.Deg2Rad) * 500);
         animator.SetLookAtPosition(lookAtPosition);
 	}
 	
