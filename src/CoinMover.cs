@@ -57,7 +57,7 @@ public class CoinMover : MonoBehaviour
         spawnTimer -= Time.deltaTime;
         while (coinsLeft > 0 && spawnTimer <= 0f)
         {
-            Transform coin = ((GameObject)Instantiate(prefabCoin, transform, false)).transform;
+            Transform coin = Instantiate(prefabCoin, transform, false).transform;
             coin.position = spawnFrom.position;
             coins.Add(coin);
             coinStarts.Add(spawnFrom.position);

@@ -82,7 +82,7 @@ public class GlitterManager : MonoBehaviour {
 	//FUnction to init a glitter based on MAx Count
 	private void InitGlitters() {
 		for (int i = 0; i < MAX_CNT_GLITTER; i++) {
-			GameObject glitter = (GameObject)Instantiate(prefabGlitter);
+			GameObject glitter = Instantiate(prefabGlitter);
 			glitters.Add(glitter);
 			glitter.transform.SetParent(gameObject.transform);
 		}

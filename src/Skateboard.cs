@@ -436,7 +436,7 @@ public class Skateboard : MonoBehaviour {
 		if (skateboardIndex == -1)
 			skateboardIndex = GameProfile.Instance.GetSelectedBoardIndexSave(0);
 
-		var boardObj = Instantiate(GetSkateboardDefinition(skateboardIndex).prefabSkateboard, mesh) as GameObject;
+		var boardObj = Instantiate(GetSkateboardDefinition(skateboardIndex).prefabSkateboard, mesh);
 		boardObj.layer = gameObject.layer;
 
 		//disable shadow receiving (interferes custom shadow freezed in the air)

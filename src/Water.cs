@@ -23,7 +23,7 @@ public class Water : MonoBehaviour {
 		Vector3 position = collider.gameObject.transform.position;
 		Vector3 waterPosition = transform.position;
 		position.y = waterPosition.y;
-		GameObject o = (GameObject)Instantiate(prefabWaterEffect.gameObject, position, Quaternion.identity);
+		GameObject o = Instantiate(prefabWaterEffect.gameObject, position, Quaternion.identity);
 		WaterParticle waterParticle = o.GetComponent<WaterParticle>();
 		float velocity = kVelocityForMaxVolume;
 		if (collider.attachedRigidbody != null) {
