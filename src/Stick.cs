@@ -217,11 +217,7 @@ public class Stick : MonoBehaviour
                     rb.gameObject.AddComponent<CollisionForwarder>();
                 }
 
-                Rigidbody rigidbody = rb.GetComponent<Rigidbody>();
-                if (rigidbody != null)
-                {
-                    rigidbody.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
-                }
+                rb.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
             }
         }
 
@@ -1163,8 +1159,7 @@ public class Stick : MonoBehaviour
 			}
 			if (faint == 2)
 			{
-				float minus = -1000;
-				animatedCharacter.bodyPelvis.AddForce(0f, minus, 0f);
+				animatedCharacter.bodyPelvis.AddForce(0f, -1000f, 0f);
 				animatedCharacter.bodyRightArm.AddForce(0f, -100f, 0f);
 				animatedCharacter.bodyLeftArm.AddForce(0f, -100f, 0f);
 			}
@@ -1447,9 +1442,7 @@ public class Stick : MonoBehaviour
 	
 	public bool canRun()
 	{
-        bool b = true;
-
-		return faint == 0 && standup == 0 && chearJump == 0 && trip == 0 && active == b;
+		return faint == 0 && standup == 0 && chearJump == 0 && trip == 0 && active;
 	}
 	
 	public void doRun()
