@@ -43,7 +43,7 @@ public class EditorSpawnPoints : MonoBehaviour
 
     void CreateSpawnPoint(float x, float z)
     {
-        int pass = 0;
+        int blockedSamples = 0;
         RaycastHit hit;
 
         // Casts down from a height of 99 and ignores layer 8 and triggers; a miss gives no point.
@@ -72,13 +72,13 @@ public class EditorSpawnPoints : MonoBehaviour
                 {
                     if (hit.point.y > y + 0.1f)
                     {
-                        pass += 1;
+                        blockedSamples += 1;
                     }
                 }
             }
         }
 
-        if (pass == 0)
+        if (blockedSamples == 0)
         {
             GameObject gameObject = new GameObject("SpawnPoint (Generated)");
             gameObject.transform.SetParent(transform);

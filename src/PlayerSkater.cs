@@ -146,7 +146,7 @@ public class PlayerSkater : MonoBehaviour
 		}
 		// The old turn is read before overwriting so the round offset time is updated only when a
 		// turn actually ends.
-		bool hasTurn = this.networkPlayer.hasTurn;
+		bool hadTurn = this.networkPlayer.hasTurn;
 		this.networkPlayer.hasTurn = turn;
 		if (this.photonView.isMine)
 		{
@@ -155,7 +155,7 @@ public class PlayerSkater : MonoBehaviour
 				Global.global.game.SetRoundStartTime();
 				Global.global.hud.ShowOpponentConnectionIssue(false);
 			}
-			else if (hasTurn)
+			else if (hadTurn)
 			{
 				Global.global.game.UpdateRoundOffsetTime();
 			}

@@ -57,14 +57,14 @@ public class RailController : MonoBehaviour
 
     public bool isHigherThanRail(Vector3 pos)
     {
-        float px = GetRailHeight(pos);
-        return (pos.y > px + 0.25f && pos.y < px + 1);
+        float railHeight = GetRailHeight(pos);
+        return (pos.y > railHeight + 0.25f && pos.y < railHeight + 1);
     }
 
     public bool isSameHeightAsRail(Vector3 pos)
     {
-        float px = GetRailHeight(pos);
-        return (pos.y > px - 0.1f && pos.y < px + 0.25f);
+        float railHeight = GetRailHeight(pos);
+        return (pos.y > railHeight - 0.1f && pos.y < railHeight + 0.25f);
     }
 
     public float GetRailHeight(Vector3 pos)
