@@ -75,7 +75,7 @@ public class GameEngineMenuManager : MonoBehaviour
 
         if (canvasLoading != null)
         {
-            Transform loadingText= FindchildWithCondition.Instance.FindChiled(canvasLoading.transform, "Text");
+            Transform loadingText= FindchildWithCondition.Instance.FindDescendant(canvasLoading.transform, "Text");
             if (loadingText != null)
             {
                 loadingText.GetComponent<Text>().text = "加载中...";

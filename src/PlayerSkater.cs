@@ -79,11 +79,11 @@ public class PlayerSkater : MonoBehaviour
 		{
 			return;
 		}
-		int num = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedAnimatedCharacter", 0);
+		int index = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedAnimatedCharacter", 0);
 		// OthersBuffered means a player who joins later still receives the last character choice.
 		this.photonView.RPC("OnSwitchedAnimatedCharacter", PhotonTargets.OthersBuffered, new object[]
 		{
-			num
+			index
 		});
 	}
 
@@ -115,12 +115,12 @@ public class PlayerSkater : MonoBehaviour
 		{
 			return;
 		}
-		int num = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
+		int index = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
 		// Unlike the character message this is not buffered, so late joiners miss skateboard
 		// changes.
 		this.photonView.RPC("OnSwitchedSkateboard", PhotonTargets.Others, new object[]
 		{
-			num
+			index
 		});
 	}
 
@@ -146,7 +146,7 @@ public class PlayerSkater : MonoBehaviour
 		}
 		// The old turn is read before overwriting so the round offset time is updated only when a
 		// turn actually ends.
-		bool hasTurn = this.networkPlayer.hasTurn;
+		bool hadTurn = this.networkPlayer.hasTurn;
 		this.networkPlayer.hasTurn = turn;
 		if (this.photonView.isMine)
 		{
@@ -155,7 +155,7 @@ public class PlayerSkater : MonoBehaviour
 				Global.global.game.SetRoundStartTime();
 				Global.global.hud.ShowOpponentConnectionIssue(false);
 			}
-			else if (hasTurn)
+			else if (hadTurn)
 			{
 				Global.global.game.UpdateRoundOffsetTime();
 			}
@@ -185,7 +185,7 @@ public class PlayerSkater : MonoBehaviour
 		}
 		if (this.networkPlayer.hasTurn && this.skateboard != null)
 		{
-			this.skateboard.EnsureCorrctRideAudio();
+			this.skateboard.EnsureCorrectRideAudio();
 		}
 	}
 

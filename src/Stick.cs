@@ -210,18 +210,14 @@ public class Stick : MonoBehaviour
             if (rb != null)
             {
                 rb.isKinematic = false;
-                Collider colider = rb.GetComponent<Collider>();
-                if (colider != null)
+                Collider partCollider = rb.GetComponent<Collider>();
+                if (partCollider != null)
                 {
-                    colider.enabled = true;
+                    partCollider.enabled = true;
                     rb.gameObject.AddComponent<CollisionForwarder>();
                 }
 
-                Rigidbody rigidbody = rb.GetComponent<Rigidbody>();
-                if (rigidbody != null)
-                {
-                    rigidbody.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
-                }
+                rb.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
             }
         }
 
@@ -685,10 +681,10 @@ public class Stick : MonoBehaviour
 		}
 		// Steps toward the target by rot3dspeed, scaled by the frame factor, and snaps once closer
 		// than one step. At speed 10, -10 goes to 0, then snaps to 10.
-		float num = rot3dspeed * Game.deltaTimeFactor;
-		if (Mathf.Abs(rot3dnow - rot3d) >= num)
+		float step = rot3dspeed * Game.deltaTimeFactor;
+		if (Mathf.Abs(rot3dnow - rot3d) >= step)
 		{
-            rot3dnow += ((rot3dnow >= rot3d) ? (-num) : num);
+            rot3dnow += ((rot3dnow >= rot3d) ? (-step) : step);
 		}
 		else
 		{
@@ -821,7 +817,7 @@ public class Stick : MonoBehaviour
 		}
 	}
 
-	void LooseCap()
+	void LoseCap()
 	{
 		cap.parent = transform;
 
@@ -926,10 +922,9 @@ public class Stick : MonoBehaviour
 
 	void PrepareTrick()
 	{
-		// By enum order, 27 and 28 are TrickRocketAir and TrickRocketAirEnd. These do not snap the
-		// board to the feet.
-		bool ignoreTrick26 = trick == 27 || trick == 28;
-		if (!ignoreTrick26)
+		// TrickRocketAir and TrickRocketAirEnd do not snap the board to the feet.
+		bool isRocketAir = trick == (int)AnimationState.TrickRocketAir || trick == (int)AnimationState.TrickRocketAirEnd;
+		if (!isRocketAir)
 		{
 			EventBoardToFeet();
 		}
@@ -1008,9 +1003,9 @@ public class Stick : MonoBehaviour
 			}
 		}
 
-        // 0.017453292 is pi/180. This is the inverse of SetRot3d's mapping: a point 500 units out
+        // This is the inverse of SetRot3d's mapping: a point 500 units out
         // along rot3dhead, level with the skater.
-        Vector3 lookAtPosition = transform.position + new Vector3(Mathf.Cos(rot3dhead * 0.017453292f) * 500, 0, -Mathf.Sin(rot3dhead * 0.017453292f) * 500);
+        Vector3 lookAtPosition = transform.position + new Vector3(Mathf.Cos(rot3dhead * Mathf.Deg2Rad) * 500, 0, -Mathf.Sin(rot3dhead * Mathf.Deg2Rad) * 500);
         animator.SetLookAtPosition(lookAtPosition);
 	}
 	
@@ -1164,8 +1159,7 @@ public class Stick : MonoBehaviour
 			}
 			if (faint == 2)
 			{
-				float minus = -1000;
-				animatedCharacter.bodyPelvis.AddForce(0f, minus, 0f);
+				animatedCharacter.bodyPelvis.AddForce(0f, -1000f, 0f);
 				animatedCharacter.bodyRightArm.AddForce(0f, -100f, 0f);
 				animatedCharacter.bodyLeftArm.AddForce(0f, -100f, 0f);
 			}
@@ -1448,9 +1442,7 @@ public class Stick : MonoBehaviour
 	
 	public bool canRun()
 	{
-        bool b = true;
-
-		return faint == 0 && standup == 0 && chearJump == 0 && trip == 0 && active == b;
+		return faint == 0 && standup == 0 && chearJump == 0 && trip == 0 && active;
 	}
 	
 	public void doRun()
@@ -1577,10 +1569,10 @@ public class Stick : MonoBehaviour
         }
 
         // The cap comes off in 75% of crashes.
-        bool shouldLooseCap = UnityEngine.Random.value < 0.75f;
-        if (shouldLooseCap)
+        bool shouldLoseCap = UnityEngine.Random.value < 0.75f;
+        if (shouldLoseCap)
         {
-            LooseCap();
+            LoseCap();
         }
 
         if (photonView != null && photonView.isMine)
