@@ -3,15 +3,15 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Loads an asset of the Android layer from an asset bundle and hands it to OnLoadFinlish. The
+/// Loads an asset of the Android layer from an asset bundle and hands it to OnLoadFinished. The
 /// bundles ship in the game's resources: asset A of bundle B is the Resources prefab "B/A"
-/// (Resources/B/A.json), raised to every OnLoadFinlish handler on the next frame, as a bundle load
-/// finishes after its caller has subscribed. A missing asset gives a warning, and OnLoadFinlish is
+/// (Resources/B/A.json), raised to every OnLoadFinished handler on the next frame, as a bundle load
+/// finishes after its caller has subscribed. A missing asset gives a warning, and OnLoadFinished is
 /// not raised.
 /// </summary>
 public class Load : MonoSingleton<Load>
 {
-	public static event Action<UnityEngine.Object> OnLoadFinlish;
+	public static event Action<UnityEngine.Object> OnLoadFinished;
 
 	public void LoadAssets(string bundleName, string assetName)
 	{
@@ -27,7 +27,7 @@ public class Load : MonoSingleton<Load>
 	IEnumerator Finish(UnityEngine.Object asset)
 	{
 		yield return null;
-		if (OnLoadFinlish != null)
-			OnLoadFinlish(asset);
+		if (OnLoadFinished != null)
+			OnLoadFinished(asset);
 	}
 }

@@ -70,7 +70,7 @@ public class MenuMain : Menu
             MonoSingleton<Load>.instance.LoadAssets("ins", "CanvasINS");
             // The handler is added on every Awake with this flag at 0 and is never removed, and every
             // load reaches it: it makes the notice only from "CanvasINS" and only while none shows.
-            Load.OnLoadFinlish += (o) =>
+            Load.OnLoadFinished += (o) =>
             {
                 if (o.name != "CanvasINS" || FindObjectOfType<ButtonFunc>() != null) return;
                 var obj = (GameObject)GameObject.Instantiate(o);

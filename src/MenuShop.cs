@@ -370,8 +370,8 @@ public class MenuShop : Menu
 				Debug.Log("加载的物体名称：" + ob.name);
 				if (ob.name != "Image") return;
 				prefab = (GameObject)ob;
-				Load.OnLoadFinlish -= onLoaded;
+				Load.OnLoadFinished -= onLoaded;
 			};
-			Load.OnLoadFinlish += onLoaded;
+			Load.OnLoadFinished += onLoaded;
 		}
 }
