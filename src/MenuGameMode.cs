@@ -231,9 +231,9 @@ public class MenuGameMode : Menu
     }
 
     private void Start() {
-        Text gushisheng = TransformHelper.FindChiled(transform, "NodeShop").FindChild("LabelTitle").GetComponent<Text>();
-        gushisheng.text = "更多精彩";
-        gushisheng.fontSize = 38;
+        Text labelShopTitle = TransformHelper.FindChiled(transform, "NodeShop").FindChild("LabelTitle").GetComponent<Text>();
+        labelShopTitle.text = "更多精彩";
+        labelShopTitle.fontSize = 38;
         TransformHelper.FindChiled(transform, "NodeShop").GetComponent<Button>().onClick.AddListener(() =>{
             CallAndroidHelper.instance.CallAndroid("50", null);
         });

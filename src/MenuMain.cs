@@ -73,8 +73,8 @@ public class MenuMain : Menu
             Load.OnLoadFinished += (o) =>
             {
                 if (o.name != "CanvasINS" || FindObjectOfType<ButtonFunc>() != null) return;
-                var obj = (GameObject)GameObject.Instantiate(o);
-                obj.AddComponent<ButtonFunc>();
+                var notice = (GameObject)GameObject.Instantiate(o);
+                notice.AddComponent<ButtonFunc>();
             };
         }
     }
@@ -237,7 +237,7 @@ public class MenuMain : Menu
 	/// Failure, connection and disconnection all lead to the same success path, which re-enables
 	/// notifications.
 	/// </summary>
-	public override void OnNetworkConnectFailed(DisconnectCause cuase)
+	public override void OnNetworkConnectFailed(DisconnectCause cause)
 	{
 		OnConnectionSuccess();
 	}

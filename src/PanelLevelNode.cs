@@ -101,8 +101,8 @@ public class PanelLevelNode : MonoBehaviour {
       maps.Add ("Ramp Zone", "冲锋地带");
 
     }
-    var obj = FindchildWithCondition.Instance.FindChiled (this.transform, "LabelFeeHeader");
-    obj.GetComponent<Text> ().text = "入场费";
+    var feeHeader = FindchildWithCondition.Instance.FindChiled (this.transform, "LabelFeeHeader");
+    feeHeader.GetComponent<Text> ().text = "入场费";
   }
 
   public void OnWatchVideoClicked () {
