@@ -129,10 +129,10 @@ public class MenuNotificationPopup : Menu
             }
             else if (notification.StoreItem.prices.purchaseWithRealCurrency && notification.StoreItem.prices.purchasePrice > 0)
             {
-                GameEngineInAppPurchaseProduct gameEngineInAppPurchaseProduct = GameEngineSingleton<GameEngineInAppPurchase>.Instance.GetProductByIdentifier(notification.StoreItem.itemDefinition.itemID);
-                if (gameEngineInAppPurchaseProduct != null)
+                GameEngineInAppPurchaseProduct product = GameEngineSingleton<GameEngineInAppPurchase>.Instance.GetProductByIdentifier(notification.StoreItem.itemDefinition.itemID);
+                if (product != null)
                 {
-                    labelAction.text = notification.ActionLabel + " " + gameEngineInAppPurchaseProduct.formattedPrice;
+                    labelAction.text = notification.ActionLabel + " " + product.formattedPrice;
                 }
             }
             else
@@ -147,20 +147,20 @@ public class MenuNotificationPopup : Menu
                 // else is ignored and shows no old price.
                 if (!string.IsNullOrEmpty(notification.OriginalPriceOverride))
                 {
-                    string[] array = notification.OriginalPriceOverride.Split(new char[]
+                    string[] parts = notification.OriginalPriceOverride.Split(new char[]
                     {
                         ' '
                     });
-                    if (array.Length == 2)
+                    if (parts.Length == 2)
                     {
                         int price = 0;
-                        string text = array[1];
-                        bool flag = int.TryParse(array[0], out price);
-                        if (flag && (text == "CA" || text == "CN"))
+                        string currency = parts[1];
+                        bool flag = int.TryParse(parts[0], out price);
+                        if (flag && (currency == "CA" || currency == "CN"))
                         {
                             // The override amount is shown without group separators, unlike the
                             // prices from store items.
-                            this.ShowOldPrice(price.ToString(), text);
+                            this.ShowOldPrice(price.ToString(), currency);
                         }
                     }
                 }
@@ -171,10 +171,10 @@ public class MenuNotificationPopup : Menu
                     this.ShowOldPrice(notification.StoreItemOriginal.prices.purchasePrice.ToString("N0"), notification.StoreItemOriginal.prices.purchaseCurrencyID);
                     if (notification.StoreItemOriginal.prices.purchaseWithRealCurrency)
                     {
-                        GameEngineInAppPurchaseProduct gameEngineInAppPurchaseProduct2 = GameEngineSingleton<GameEngineInAppPurchase>.Instance.GetProductByIdentifier(notification.StoreItemOriginal.itemDefinition.itemID);
-                        if (gameEngineInAppPurchaseProduct2 != null)
+                        GameEngineInAppPurchaseProduct originalProduct = GameEngineSingleton<GameEngineInAppPurchase>.Instance.GetProductByIdentifier(notification.StoreItemOriginal.itemDefinition.itemID);
+                        if (originalProduct != null)
                         {
-                            labelActionDesc.text = gameEngineInAppPurchaseProduct2.formattedPrice;
+                            labelActionDesc.text = originalProduct.formattedPrice;
                         }
                         else
                         {
@@ -217,11 +217,11 @@ public class MenuNotificationPopup : Menu
         // so the texture takes priority.
         if (!string.IsNullOrEmpty(notification.Image))
         {
-            foreach (MenuTitleNewsImages current in images)
+            foreach (MenuTitleNewsImages newsImage in images)
             {
-                if (current.name == notification.Image)
+                if (newsImage.name == notification.Image)
                 {
-                    image.sprite = current.sprite;
+                    image.sprite = newsImage.sprite;
                     image.gameObject.SetActive(true);
                     break;
                 }
@@ -247,11 +247,11 @@ public class MenuNotificationPopup : Menu
         // Only the first sound whose name matches is played.
         if (!string.IsNullOrEmpty(notification.Sound))
         {
-            foreach (MenuTitleNewsSounds current2 in sounds)
+            foreach (MenuTitleNewsSounds newsSound in sounds)
             {
-                if (current2.name == notification.Sound)
+                if (newsSound.name == notification.Sound)
                 {
-                    GameEngineSingleton<GameEngineAudio>.Instance.PlayOneShot(current2.audioClip, true, 1f);
+                    GameEngineSingleton<GameEngineAudio>.Instance.PlayOneShot(newsSound.audioClip, true, 1f);
                     break;
                 }
             }
@@ -319,13 +319,13 @@ public class MenuNotificationPopup : Menu
             // that header exists and is active.
             if (notification.CanShowInMessageCenter())
             {
-                GameObject gameObject = GameObject.FindGameObjectWithTag("MenuHeader");
-                if (gameObject != null && gameObject.activeSelf)
+                GameObject headerObject = GameObject.FindGameObjectWithTag("MenuHeader");
+                if (headerObject != null && headerObject.activeSelf)
                 {
-                    MenuHeader component = gameObject.GetComponent<MenuHeader>();
-                    if (component != null)
+                    MenuHeader header = headerObject.GetComponent<MenuHeader>();
+                    if (header != null)
                     {
-                        component.AnimateAddMessageCenter();
+                        header.AnimateAddMessageCenter();
                     }
                 }
             }
