@@ -155,8 +155,7 @@ public class MenuNotificationPopup : Menu
                     {
                         int price = 0;
                         string currency = parts[1];
-                        bool flag = int.TryParse(parts[0], out price);
-                        if (flag && (currency == "CA" || currency == "CN"))
+                        if (int.TryParse(parts[0], out price) && (currency == "CA" || currency == "CN"))
                         {
                             // The override amount is shown without group separators, unlike the
                             // prices from store items.
@@ -234,7 +233,7 @@ public class MenuNotificationPopup : Menu
             try
             {
                 Texture2D texture = notification.texture;
-                image.sprite = Sprite.Create(notification.texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+                image.sprite = Sprite.Create(notification.texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
             catch (Exception)
             {
