@@ -31,7 +31,6 @@ public class MenuNotificationPopup : Menu
     public Image imageBundleCash;
     public VerticalLayoutGroup layoutContent;
     private RectOffset layoutContentRectOffset;
-    private static Action pa;
 
     public MenuNotificationPopup()
     {
