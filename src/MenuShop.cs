@@ -47,11 +47,9 @@ public class MenuShop : Menu
 		foreach(var node in shopCategoryOverview.shopCategoryNodes)
 		{
 			// Each listener calls ShowCategoryFromNode with the node from its own loop pass.
-			var othis = this;
-
 			node.GetComponent<Button>().onClick.AddListener(() => {
 				GameEngineSingleton<GameEngineAudio>.Instance.Click(false);
-				othis.ShowCategoryFromNode(node);
+				ShowCategoryFromNode(node);
 			});
 		}
 	}
