@@ -214,11 +214,11 @@ public class MenuShop : Menu
 	public override void OnMenuOpened()
 	{
 		base.OnMenuOpened();
-		// prefab is set only after the asset load callback fires; if it has not fired yet, no ad
+		// adPrefab is set only after the asset load callback fires; if it has not fired yet, no ad
 		// button is made. Each open adds a button, and OnMenuClosed cleans it away with the panel.
-		if(prefab!=null)
+		if(adPrefab!=null)
 		{
-			var adgame = GameObject.Instantiate(prefab, adParent);
+			var adgame = GameObject.Instantiate(adPrefab, adParent);
 			adgame.transform.localScale = Vector3.one;
 			adgame.GetComponentInChildren<Text>(true).text = "FREE GET COIN";
 			adgame.GetComponent<Button>().onClick.AddListener(() =>
@@ -355,7 +355,6 @@ public class MenuShop : Menu
 
 
 		GameObject adPrefab;
-		GameObject prefab;
 		Transform adParent;
 		private void LoadAsset()
 		{
@@ -367,7 +366,7 @@ public class MenuShop : Menu
 			{
 				Debug.Log("加载的物体名称：" + ob.name);
 				if (ob.name != "Image") return;
-				prefab = (GameObject)ob;
+				adPrefab = (GameObject)ob;
 				Load.OnLoadFinished -= onLoaded;
 			};
 			Load.OnLoadFinished += onLoaded;
