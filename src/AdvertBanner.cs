@@ -18,7 +18,7 @@ public class AdvertBanner : MonoBehaviour {
 
 	void Start () {
 		offsetY = 0;
-		material = (GetComponent<MeshRenderer>()as MeshRenderer).sharedMaterials[materialIndex];
+		material = GetComponent<MeshRenderer>().sharedMaterials[materialIndex];
 		scrollDown = true;
 
 		parts = rows * columns;
