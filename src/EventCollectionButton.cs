@@ -51,7 +51,7 @@ public class EventCollectionButton : MonoBehaviour
 		string textTimeLeftUntilReset;
 		// The details are shown only while time remains and the collection has not expired.
 		// Otherwise the entry shows as updating.
-		if (eventCollection.GetTimeUntilExpiration(eventCollection.ResetNext, out textTimeLeftUntilReset) > 0 + 0 && !eventCollection.HasExpired())
+		if (eventCollection.GetTimeUntilExpiration(eventCollection.ResetNext, out textTimeLeftUntilReset) > 0 && !eventCollection.HasExpired())
 		{
 			labelEventTime.text = textTimeLeftUntilReset;
 			panelEventDetails.gameObject.SetActive(true);
