@@ -598,7 +598,7 @@ public class MenuMatch : Menu
                 HideSpinner();
                 GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Match:MatchMaking:Start:" + GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.eventID, (float)(DateTime.Now - timeStart).TotalSeconds);
                 int rankDiff = Mathf.Abs(GameEngineSingleton<NetworkManager>.Instance.opponentPlayer.rank - GameEngineSingleton<NetworkManager>.Instance.localPlayer.rank);
-                GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Match:RankDifference:" + GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.eventID, (float)rankDiff);
+                GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Match:RankDifference:" + GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.eventID, rankDiff);
                 menuManager.StartGame(menuManager.CurrentMenu, GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.levelDefinition.sceneName);
             }
         }

@@ -963,7 +963,7 @@ public class MenuMatchResult : Menu {
 	{
 		if (testBoard != null)
 		{
-			testBoardDialog = (DialogTextAndImage)GameObject.Instantiate(prefabDialog.gameObject).GetComponent<DialogTextAndImage>();
+			testBoardDialog = GameObject.Instantiate(prefabDialog.gameObject).GetComponent<DialogTextAndImage>();
 			testBoardDialog.onRightButton = WatchVideoForSkateboard;
 			testBoardDialog.labelHeader.text = "FREE SKATEBOARD TEST";
 			testBoardDialog.labelText.text = "Watch a short video and get " + testBoard.itemName + " free for " + GameEngineSingleton<PlayerAccount>.Instance.titleData.BoardTesting.ShownTestDuration + "!";

@@ -93,7 +93,7 @@ public class PanelProfile : MonoBehaviour {
     string statsWons = string.Empty + profile.winsTotal + " of " + (profile.winsTotal + profile.losesTotal);
     int total = profile.winsTotal + profile.losesTotal;
     if (total != 0) {
-      int percent = (int) ((float) profile.winsTotal / (float) total * 100f);
+      int percent = (int) ((float) profile.winsTotal / total * 100f);
       statsWons += " (" + percent + "%)";
     }
     labelWonGames.text = statsWons;
