@@ -417,8 +417,7 @@ public class MenuMatch : Menu
 
     bool CanPayEvent()
     {
-        bool result = GameEngineSingleton<NetworkManager>.Instance.localPlayer != null && !GameEngineSingleton<NetworkManager>.Instance.localPlayer.leftGame && GameEngineSingleton<NetworkManager>.Instance.opponentPlayer != null && !GameEngineSingleton<NetworkManager>.Instance.opponentPlayer.leftGame;
-        return result;
+        return GameEngineSingleton<NetworkManager>.Instance.localPlayer != null && !GameEngineSingleton<NetworkManager>.Instance.localPlayer.leftGame && GameEngineSingleton<NetworkManager>.Instance.opponentPlayer != null && !GameEngineSingleton<NetworkManager>.Instance.opponentPlayer.leftGame;
     }
 
     /// <summary>
