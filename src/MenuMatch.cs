@@ -761,9 +761,9 @@ public class MenuMatch : Menu
     void ShowReturnedFee()
     {
         canvasGroupPot.alpha = 1;
-        string val = GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Fee.ToString("N0");
-        playerPreviewNodeOwn1vs1.labelCoins.text = val;
-        playerPreviewNodeOther1vs1.labelCoins.text = val;
+        string fee = GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Fee.ToString("N0");
+        playerPreviewNodeOwn1vs1.labelCoins.text = fee;
+        playerPreviewNodeOther1vs1.labelCoins.text = fee;
         labelPot.text = "0";
         menuHeader.SetCoinsLabel(initialCoins);
     }
