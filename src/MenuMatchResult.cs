@@ -69,7 +69,7 @@ public class MenuMatchResult : Menu {
 	private bool opponentRequestedRevenge;
 	private float timeBeforeHideOpponentMessage;
 	private bool requestedRevenge;
-	private bool revengeValueable;
+	private bool revengeAffordable;
 	public CoinMover coinMoverOther;
 	public CoinMover coinMoverOwn;
 	public int lastRank;
@@ -169,7 +169,7 @@ public class MenuMatchResult : Menu {
 		timeSinceCoinAnimation = 0;
 		coins = 0;
 
-		revengeValueable = false;
+		revengeAffordable = false;
 
 		isDoublingCoins = false;
 
@@ -741,7 +741,7 @@ public class MenuMatchResult : Menu {
 	void UpdateRevengeButton ()
 	{
 		buttonRevenge.gameObject.SetActive(
-			revengeValueable &&
+			revengeAffordable &&
 			!handlingTestBoard && 
 			! isDoublingCoins &&
 			! requestedRevenge &&
@@ -838,7 +838,7 @@ public class MenuMatchResult : Menu {
 			() => 
 			{
 				// Can afford
-				this.revengeValueable = true;
+				this.revengeAffordable = true;
 				PostFundableCheck();
 			}, 
 			() => 
@@ -862,7 +862,7 @@ public class MenuMatchResult : Menu {
 		checkingFunds = false;
 		HideSpinner();
 
-		if (!this.revengeValueable && GameEngineSingleton<NetworkManager>.Instance.IsConnected() && GameEngineSingleton<NetworkManager>.Instance.opponentPlayer != null)
+		if (!this.revengeAffordable && GameEngineSingleton<NetworkManager>.Instance.IsConnected() && GameEngineSingleton<NetworkManager>.Instance.opponentPlayer != null)
 		{
 			GameEngineSingleton<NetworkManager>.Instance.SendPrivateMessage(new GameEngineChatMessage(GameEngineSingleton<NetworkManager>.Instance.opponentPlayer.playFabId, Defs.kRevengeRequestNo));
 		}
@@ -1013,7 +1013,7 @@ public class MenuMatchResult : Menu {
 			{
 				GoToMenu(cachedBackMenu);
 			}
-			else if (! revengeValueable)
+			else if (! revengeAffordable)
 			{
 				this.buttonBack.gameObject.SetActive(false);
 				menuHeader.FadeOutPanel(0.3f);
