@@ -608,12 +608,12 @@ public class MenuMatchResult : Menu {
 		buttonRevenge.gameObject.SetActive(false);
 		imageVS.gameObject.SetActive(true);
 				
-		Dictionary<string, object> revengeFeeArguments = new Dictionary<string, object>();
-		revengeFeeArguments.Add("Pot", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Prize);
-		revengeFeeArguments.Add("Event", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.EventID);
-		revengeFeeArguments.Add("OpponentID", GameEngineSingleton<GameProfile>.Instance.multiplayerResult.oponnentPlayerID);
+		Dictionary<string, object> doubleCoinsArguments = new Dictionary<string, object>();
+		doubleCoinsArguments.Add("Pot", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Prize);
+		doubleCoinsArguments.Add("Event", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.EventID);
+		doubleCoinsArguments.Add("OpponentID", GameEngineSingleton<GameProfile>.Instance.multiplayerResult.oponnentPlayerID);
 
-		GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("DoubleWonCoins", revengeFeeArguments, (GameEnginePlayerAccountExecuteCloudScriptResult result, Dictionary<string, object> resultArguments) =>
+		GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("DoubleWonCoins", doubleCoinsArguments, (GameEnginePlayerAccountExecuteCloudScriptResult result, Dictionary<string, object> resultArguments) =>
 		{
 			EndDoublingCoins();
 		},
