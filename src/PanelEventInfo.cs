@@ -23,13 +23,13 @@ public class PanelEventInfo : MonoBehaviour {
     GameEngineMisc.DestroyChildGameObjects (scrollRectTable.content.transform, true, true, true);
     int position = 1;
 
-    foreach (var o in eventConfiguration.Prizes) {
-      EventPrizeMoney current = null;
+    foreach (var prize in eventConfiguration.Prizes) {
+      EventPrizeMoney row = null;
 
-      current = GameObject.Instantiate (prefabPrizeMoney.gameObject, scrollRectTable.content.transform).GetComponent<EventPrizeMoney> ();
-      current.labelRank.text = string.Empty + position;
-      current.labelPrize.SetVirtualCurrency ("CN", o);
-      current.labelName.text = "WAITING...";
+      row = GameObject.Instantiate (prefabPrizeMoney.gameObject, scrollRectTable.content.transform).GetComponent<EventPrizeMoney> ();
+      row.labelRank.text = string.Empty + position;
+      row.labelPrize.SetVirtualCurrency ("CN", prize);
+      row.labelName.text = "WAITING...";
 
       position++;
     }
@@ -49,15 +49,15 @@ public class PanelEventInfo : MonoBehaviour {
     if (results != null) {
       // Reset every name first so players who dropped out of the prize ranks don't keep their old
       // row.
-      foreach (Transform a in scrollRectTable.content.transform) {
-        EventPrizeMoney i = a.GetComponent<EventPrizeMoney> ();
-        i.labelName.text = "WAITING...";
+      foreach (Transform child in scrollRectTable.content.transform) {
+        EventPrizeMoney row = child.GetComponent<EventPrizeMoney> ();
+        row.labelName.text = "WAITING...";
       }
       foreach (var entry in results.entries) {
         // Positions are 1-based; an entry at position 0 or below would make GetChild throw.
         if (entry.position < maxRank) {
-          EventPrizeMoney i = scrollRectTable.content.transform.GetChild (entry.position - 1).GetComponent<EventPrizeMoney> ();
-          i.labelName.text = entry.userDisplayName;
+          EventPrizeMoney row = scrollRectTable.content.transform.GetChild (entry.position - 1).GetComponent<EventPrizeMoney> ();
+          row.labelName.text = entry.userDisplayName;
         }
       }
     }
