@@ -232,19 +232,19 @@ public class MenuGameModeFreeRide : Menu
         // instead.
         if (! GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn())
         {
-            var prefabDialog = GameObject.Instantiate<GameObject>(this.prefabDialog.gameObject).GetComponent<Dialog>();
+            var dialog = GameObject.Instantiate<GameObject>(this.prefabDialog.gameObject).GetComponent<Dialog>();
 
-            prefabDialog.labelHeader.text = "金币不足";
-            prefabDialog.labelButtonLeft.text = "确定";
+            dialog.labelHeader.text = "金币不足";
+            dialog.labelButtonLeft.text = "确定";
 
-            prefabDialog.labelTitle.text = "去看广告得更多金币";
-            prefabDialog.labelText.text = string.Empty;
-            prefabDialog.onLeftButton = OnPlayOnline;
-            prefabDialog.initialSelectedGameObject = prefabDialog.panelButtonLeft;
-            prefabDialog.onCloseIsLeft = true;
+            dialog.labelTitle.text = "去看广告得更多金币";
+            dialog.labelText.text = string.Empty;
+            dialog.onLeftButton = OnPlayOnline;
+            dialog.initialSelectedGameObject = dialog.panelButtonLeft;
+            dialog.onCloseIsLeft = true;
 
 
-            menuManager.PushMenu(prefabDialog);
+            menuManager.PushMenu(dialog);
         }
         else
         {
