@@ -338,14 +338,14 @@ public class WheelOfFortune : MonoBehaviour {
 
 			wheelState = WheelState.Accelerating;
 
-			int c = 12;
-			int z = spinTarget - lastSpinTarget;
+			int pieCount = 12;
+			int piesToTurn = spinTarget - lastSpinTarget;
 
-			if (z < 0) {
-				z = c + z;
+			if (piesToTurn < 0) {
+				piesToTurn = pieCount + piesToTurn;
 			}
 
-			float rotationDestination = lastEndRotation + (z * kPieAngle) + (360 * 4) - overRotation + UnityEngine.Random.Range(-9f, 9f);
+			float rotationDestination = lastEndRotation + (piesToTurn * kPieAngle) + (360 * 4) - overRotation + UnityEngine.Random.Range(-9f, 9f);
 			destinationRotation = rotationDestination;
 			lastSpinTarget = spinTarget;
 
