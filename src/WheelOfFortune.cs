@@ -179,8 +179,7 @@ public class WheelOfFortune : MonoBehaviour {
 				closestPie = pie.imageKnob.gameObject;
 			}
 		}
-		float alpha2d =  GameEngineMath.AngleFromToD(stick.transform.position, closestPie.transform.position);
-		return alpha2d;
+		return GameEngineMath.AngleFromToD(stick.transform.position, closestPie.transform.position);
 	}
 
 	public void Reset() {
@@ -345,8 +344,7 @@ public class WheelOfFortune : MonoBehaviour {
 				piesToTurn = pieCount + piesToTurn;
 			}
 
-			float rotationDestination = lastEndRotation + (piesToTurn * kPieAngle) + (360 * 4) - overRotation + UnityEngine.Random.Range(-9f, 9f);
-			destinationRotation = rotationDestination;
+			destinationRotation = lastEndRotation + (piesToTurn * kPieAngle) + (360 * 4) - overRotation + UnityEngine.Random.Range(-9f, 9f);
 			lastSpinTarget = spinTarget;
 
 			animatorGlow.Play("Glow");
