@@ -67,9 +67,9 @@ public class NewsEntry : MonoBehaviour {
     image.sprite = null;
     image.color = new Color32 (0, 0, 0, 0);
     // The first popup image whose name equals notification.Image wins.
-    foreach (var o in popup.images) {
-      if (o.name == notification.Image) {
-        image.sprite = o.sprite;
+    foreach (var newsImage in popup.images) {
+      if (newsImage.name == notification.Image) {
+        image.sprite = newsImage.sprite;
         image.color = new Color32 (255, 255, 255, 255);
         break;
       }
