@@ -70,11 +70,11 @@ public class MenuMain : Menu
             MonoSingleton<Load>.instance.LoadAssets("ins", "CanvasINS");
             // The handler is added on every Awake with this flag at 0 and is never removed, and every
             // load reaches it: it makes the notice only from "CanvasINS" and only while none shows.
-            Load.OnLoadFinlish += (o) =>
+            Load.OnLoadFinished += (o) =>
             {
                 if (o.name != "CanvasINS" || FindObjectOfType<ButtonFunc>() != null) return;
-                var obj = (GameObject)GameObject.Instantiate(o);
-                obj.AddComponent<ButtonFunc>();
+                var notice = (GameObject)GameObject.Instantiate(o);
+                notice.AddComponent<ButtonFunc>();
             };
         }
     }
@@ -237,7 +237,7 @@ public class MenuMain : Menu
 	/// Failure, connection and disconnection all lead to the same success path, which re-enables
 	/// notifications.
 	/// </summary>
-	public override void OnNetworkConnectFailed(DisconnectCause cuase)
+	public override void OnNetworkConnectFailed(DisconnectCause cause)
 	{
 		OnConnectionSuccess();
 	}

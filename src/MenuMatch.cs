@@ -417,8 +417,7 @@ public class MenuMatch : Menu
 
     bool CanPayEvent()
     {
-        bool result = GameEngineSingleton<NetworkManager>.Instance.localPlayer != null && !GameEngineSingleton<NetworkManager>.Instance.localPlayer.leftGame && GameEngineSingleton<NetworkManager>.Instance.opponentPlayer != null && !GameEngineSingleton<NetworkManager>.Instance.opponentPlayer.leftGame;
-        return result;
+        return GameEngineSingleton<NetworkManager>.Instance.localPlayer != null && !GameEngineSingleton<NetworkManager>.Instance.localPlayer.leftGame && GameEngineSingleton<NetworkManager>.Instance.opponentPlayer != null && !GameEngineSingleton<NetworkManager>.Instance.opponentPlayer.leftGame;
     }
 
     /// <summary>
@@ -598,7 +597,7 @@ public class MenuMatch : Menu
                 HideSpinner();
                 GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Match:MatchMaking:Start:" + GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.eventID, (float)(DateTime.Now - timeStart).TotalSeconds);
                 int rankDiff = Mathf.Abs(GameEngineSingleton<NetworkManager>.Instance.opponentPlayer.rank - GameEngineSingleton<NetworkManager>.Instance.localPlayer.rank);
-                GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Match:RankDifference:" + GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.eventID, (float)rankDiff);
+                GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Match:RankDifference:" + GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.eventID, rankDiff);
                 menuManager.StartGame(menuManager.CurrentMenu, GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.eventDefinition.levelDefinition.sceneName);
             }
         }
@@ -762,9 +761,9 @@ public class MenuMatch : Menu
     void ShowReturnedFee()
     {
         canvasGroupPot.alpha = 1;
-        string val = GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Fee.ToString("N0");
-        playerPreviewNodeOwn1vs1.labelCoins.text = val;
-        playerPreviewNodeOther1vs1.labelCoins.text = val;
+        string fee = GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Fee.ToString("N0");
+        playerPreviewNodeOwn1vs1.labelCoins.text = fee;
+        playerPreviewNodeOther1vs1.labelCoins.text = fee;
         labelPot.text = "0";
         menuHeader.SetCoinsLabel(initialCoins);
     }

@@ -69,7 +69,7 @@ public class MenuMatchResult : Menu {
 	private bool opponentRequestedRevenge;
 	private float timeBeforeHideOpponentMessage;
 	private bool requestedRevenge;
-	private bool revengeValueable;
+	private bool revengeAffordable;
 	public CoinMover coinMoverOther;
 	public CoinMover coinMoverOwn;
 	public int lastRank;
@@ -169,7 +169,7 @@ public class MenuMatchResult : Menu {
 		timeSinceCoinAnimation = 0;
 		coins = 0;
 
-		revengeValueable = false;
+		revengeAffordable = false;
 
 		isDoublingCoins = false;
 
@@ -608,12 +608,12 @@ public class MenuMatchResult : Menu {
 		buttonRevenge.gameObject.SetActive(false);
 		imageVS.gameObject.SetActive(true);
 				
-		Dictionary<string, object> revengeFeeArguments = new Dictionary<string, object>();
-		revengeFeeArguments.Add("Pot", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Prize);
-		revengeFeeArguments.Add("Event", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.EventID);
-		revengeFeeArguments.Add("OpponentID", GameEngineSingleton<GameProfile>.Instance.multiplayerResult.opponentPlayerID);
+		Dictionary<string, object> doubleCoinsArguments = new Dictionary<string, object>();
+		doubleCoinsArguments.Add("Pot", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.Prize);
+		doubleCoinsArguments.Add("Event", GameEngineSingleton<GameProfile>.Instance.selectedEventConfiguration.EventID);
+		doubleCoinsArguments.Add("OpponentID", GameEngineSingleton<GameProfile>.Instance.multiplayerResult.opponentPlayerID);
 
-		GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("DoubleWonCoins", revengeFeeArguments, (GameEnginePlayerAccountExecuteCloudScriptResult result, Dictionary<string, object> resultArguments) =>
+		GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("DoubleWonCoins", doubleCoinsArguments, (GameEnginePlayerAccountExecuteCloudScriptResult result, Dictionary<string, object> resultArguments) =>
 		{
 			EndDoublingCoins();
 		},
@@ -741,7 +741,7 @@ public class MenuMatchResult : Menu {
 	void UpdateRevengeButton ()
 	{
 		buttonRevenge.gameObject.SetActive(
-			revengeValueable &&
+			revengeAffordable &&
 			!handlingTestBoard && 
 			! isDoublingCoins &&
 			! requestedRevenge &&
@@ -838,7 +838,7 @@ public class MenuMatchResult : Menu {
 			() => 
 			{
 				// Can afford
-				this.revengeValueable = true;
+				this.revengeAffordable = true;
 				PostFundableCheck();
 			}, 
 			() => 
@@ -862,7 +862,7 @@ public class MenuMatchResult : Menu {
 		checkingFunds = false;
 		HideSpinner();
 
-		if (!this.revengeValueable && GameEngineSingleton<NetworkManager>.Instance.IsConnected() && GameEngineSingleton<NetworkManager>.Instance.opponentPlayer != null)
+		if (!this.revengeAffordable && GameEngineSingleton<NetworkManager>.Instance.IsConnected() && GameEngineSingleton<NetworkManager>.Instance.opponentPlayer != null)
 		{
 			GameEngineSingleton<NetworkManager>.Instance.SendPrivateMessage(new GameEngineChatMessage(GameEngineSingleton<NetworkManager>.Instance.opponentPlayer.playFabId, Defs.kRevengeRequestNo));
 		}
@@ -963,7 +963,7 @@ public class MenuMatchResult : Menu {
 	{
 		if (testBoard != null)
 		{
-			testBoardDialog = (DialogTextAndImage)GameObject.Instantiate(prefabDialog.gameObject).GetComponent<DialogTextAndImage>();
+			testBoardDialog = GameObject.Instantiate(prefabDialog.gameObject).GetComponent<DialogTextAndImage>();
 			testBoardDialog.onRightButton = WatchVideoForSkateboard;
 			testBoardDialog.labelHeader.text = "FREE SKATEBOARD TEST";
 			testBoardDialog.labelText.text = "Watch a short video and get " + testBoard.itemName + " free for " + GameEngineSingleton<PlayerAccount>.Instance.titleData.BoardTesting.ShownTestDuration + "!";
@@ -1013,7 +1013,7 @@ public class MenuMatchResult : Menu {
 			{
 				GoToMenu(cachedBackMenu);
 			}
-			else if (! revengeValueable)
+			else if (! revengeAffordable)
 			{
 				this.buttonBack.gameObject.SetActive(false);
 				menuHeader.FadeOutPanel(0.3f);

@@ -31,7 +31,6 @@ public class MenuNotificationPopup : Menu
     public Image imageBundleCash;
     public VerticalLayoutGroup layoutContent;
     private RectOffset layoutContentRectOffset;
-    private static Action pa;
 
     public MenuNotificationPopup()
     {
@@ -129,10 +128,10 @@ public class MenuNotificationPopup : Menu
             }
             else if (notification.StoreItem.prices.purchaseWithRealCurrency && notification.StoreItem.prices.purchasePrice > 0)
             {
-                GameEngineInAppPurchaseProduct gameEngineInAppPurchaseProduct = GameEngineSingleton<GameEngineInAppPurchase>.Instance.GetProductByIdentifier(notification.StoreItem.itemDefinition.itemID);
-                if (gameEngineInAppPurchaseProduct != null)
+                GameEngineInAppPurchaseProduct product = GameEngineSingleton<GameEngineInAppPurchase>.Instance.GetProductByIdentifier(notification.StoreItem.itemDefinition.itemID);
+                if (product != null)
                 {
-                    labelAction.text = notification.ActionLabel + " " + gameEngineInAppPurchaseProduct.formattedPrice;
+                    labelAction.text = notification.ActionLabel + " " + product.formattedPrice;
                 }
             }
             else
@@ -147,20 +146,19 @@ public class MenuNotificationPopup : Menu
                 // else is ignored and shows no old price.
                 if (!string.IsNullOrEmpty(notification.OriginalPriceOverride))
                 {
-                    string[] array = notification.OriginalPriceOverride.Split(new char[]
+                    string[] parts = notification.OriginalPriceOverride.Split(new char[]
                     {
                         ' '
                     });
-                    if (array.Length == 2)
+                    if (parts.Length == 2)
                     {
                         int price = 0;
-                        string text = array[1];
-                        bool flag = int.TryParse(array[0], out price);
-                        if (flag && (text == "CA" || text == "CN"))
+                        string currency = parts[1];
+                        if (int.TryParse(parts[0], out price) && (currency == "CA" || currency == "CN"))
                         {
                             // The override amount is shown without group separators, unlike the
                             // prices from store items.
-                            this.ShowOldPrice(price.ToString(), text);
+                            this.ShowOldPrice(price.ToString(), currency);
                         }
                     }
                 }
@@ -171,10 +169,10 @@ public class MenuNotificationPopup : Menu
                     this.ShowOldPrice(notification.StoreItemOriginal.prices.purchasePrice.ToString("N0"), notification.StoreItemOriginal.prices.purchaseCurrencyID);
                     if (notification.StoreItemOriginal.prices.purchaseWithRealCurrency)
                     {
-                        GameEngineInAppPurchaseProduct gameEngineInAppPurchaseProduct2 = GameEngineSingleton<GameEngineInAppPurchase>.Instance.GetProductByIdentifier(notification.StoreItemOriginal.itemDefinition.itemID);
-                        if (gameEngineInAppPurchaseProduct2 != null)
+                        GameEngineInAppPurchaseProduct originalProduct = GameEngineSingleton<GameEngineInAppPurchase>.Instance.GetProductByIdentifier(notification.StoreItemOriginal.itemDefinition.itemID);
+                        if (originalProduct != null)
                         {
-                            labelActionDesc.text = gameEngineInAppPurchaseProduct2.formattedPrice;
+                            labelActionDesc.text = originalProduct.formattedPrice;
                         }
                         else
                         {
@@ -217,11 +215,11 @@ public class MenuNotificationPopup : Menu
         // so the texture takes priority.
         if (!string.IsNullOrEmpty(notification.Image))
         {
-            foreach (MenuTitleNewsImages current in images)
+            foreach (MenuTitleNewsImages newsImage in images)
             {
-                if (current.name == notification.Image)
+                if (newsImage.name == notification.Image)
                 {
-                    image.sprite = current.sprite;
+                    image.sprite = newsImage.sprite;
                     image.gameObject.SetActive(true);
                     break;
                 }
@@ -234,7 +232,7 @@ public class MenuNotificationPopup : Menu
             try
             {
                 Texture2D texture = notification.texture;
-                image.sprite = Sprite.Create(notification.texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+                image.sprite = Sprite.Create(notification.texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
             catch (Exception)
             {
@@ -247,11 +245,11 @@ public class MenuNotificationPopup : Menu
         // Only the first sound whose name matches is played.
         if (!string.IsNullOrEmpty(notification.Sound))
         {
-            foreach (MenuTitleNewsSounds current2 in sounds)
+            foreach (MenuTitleNewsSounds newsSound in sounds)
             {
-                if (current2.name == notification.Sound)
+                if (newsSound.name == notification.Sound)
                 {
-                    GameEngineSingleton<GameEngineAudio>.Instance.PlayOneShot(current2.audioClip, true, 1f);
+                    GameEngineSingleton<GameEngineAudio>.Instance.PlayOneShot(newsSound.audioClip, true, 1f);
                     break;
                 }
             }
@@ -319,13 +317,13 @@ public class MenuNotificationPopup : Menu
             // that header exists and is active.
             if (notification.CanShowInMessageCenter())
             {
-                GameObject gameObject = GameObject.FindGameObjectWithTag("MenuHeader");
-                if (gameObject != null && gameObject.activeSelf)
+                GameObject headerObject = GameObject.FindGameObjectWithTag("MenuHeader");
+                if (headerObject != null && headerObject.activeSelf)
                 {
-                    MenuHeader component = gameObject.GetComponent<MenuHeader>();
-                    if (component != null)
+                    MenuHeader header = headerObject.GetComponent<MenuHeader>();
+                    if (header != null)
                     {
-                        component.AnimateAddMessageCenter();
+                        header.AnimateAddMessageCenter();
                     }
                 }
             }

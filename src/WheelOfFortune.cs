@@ -179,8 +179,7 @@ public class WheelOfFortune : MonoBehaviour {
 				closestPie = pie.imageKnob.gameObject;
 			}
 		}
-		float alpha2d =  GameEngineMath.AngleFromToD(stick.transform.position, closestPie.transform.position);
-		return alpha2d;
+		return GameEngineMath.AngleFromToD(stick.transform.position, closestPie.transform.position);
 	}
 
 	public void Reset() {
@@ -338,15 +337,14 @@ public class WheelOfFortune : MonoBehaviour {
 
 			wheelState = WheelState.Accelerating;
 
-			int c = 12;
-			int z = spinTarget - lastSpinTarget;
+			int pieCount = 12;
+			int piesToTurn = spinTarget - lastSpinTarget;
 
-			if (z < 0) {
-				z = c + z;
+			if (piesToTurn < 0) {
+				piesToTurn = pieCount + piesToTurn;
 			}
 
-			float rotationDestination = lastEndRotation + (z * kPieAngle) + (360 * 4) - overRotation + UnityEngine.Random.Range(-9f, 9f);
-			destinationRotation = rotationDestination;
+			destinationRotation = lastEndRotation + (piesToTurn * kPieAngle) + (360 * 4) - overRotation + UnityEngine.Random.Range(-9f, 9f);
 			lastSpinTarget = spinTarget;
 
 			animatorGlow.Play("Glow");
